@@ -1,0 +1,90 @@
+using KoganeUnityLib;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UniRx;
+using UniRx.Triggers;
+
+namespace LansaNo.App.Action.Event
+{
+    /// <summary>
+    /// Moves a body at a fixed velocity once triggered, optionally stopping at a set point and then
+    /// firing the complete list.
+    /// </summary>
+    public class EventRigidVelocity : MonoBehaviour, IReceiveMessage
+    {
+        [SerializeField]
+        private Rigidbody2D _Rigid;
+
+        [SerializeField]
+        private Vector2 _Velocity = Vector2.zero;
+
+        [SerializeField]
+        [HideInInspector]
+        private Vector2 _StopPos = Vector2.zero;
+
+        [SerializeField]
+        private bool IsStop;
+
+        [SerializeField]
+        private List<GameObject> _CompleteAct = null;
+
+        private Vector2 _InitPos = Vector2.zero;
+        private bool IsComplete = false;
+
+        public void OnReceive()
+        {
+            // The start point is captured at trigger time, so progress toward the stop point is
+            // measured from wherever the body is then.
+            _InitPos = _Rigid.transform.position;
+
+            _Rigid.bodyType = RigidbodyType2D.Kinematic;
+            // Position is frozen for physics contacts while the velocity is set directly each
+            // fixed step.
+            _Rigid.constraints = RigidbodyConstraints2D.FreezeRotation | RigidbodyConstraints2D.FreezePositionX | RigidbodyConstraints2D.FreezePositionY;
+
+            // Each call adds another subscription, so receiving twice sets the velocity twice per
+            // step.
+            this.FixedUpdateAsObservable()
+                .Subscribe(_ => _FixedUpdate());
+        }
+
+        private void _FixedUpdate()
+        {
+            // 制限なし
+            if (IsStop == false)
+            {
+                _Rigid.velocity = _Velocity;
+                return;
+            }
+
+            // 制限あり
+            var a = _InitPos.x + _InitPos.y;
+            // Progress is compared on x plus y, so a start of (0,0), a stop of (3,1) and a body at
+            // (2,0) give 2 of 4, or 0.5.
+            var b = _StopPos.x + _StopPos.y;
+            var c = _Rigid.transform.position.x + _Rigid.transform.position.y;
+            // InverseLerp clamps to 0..1, and when start and stop sums are equal it returns 0, so
+            // the stop is never reached.
+            var p = Mathf.InverseLerp(a, b, c);
+
+            if (p < 1.0f && IsComplete == false)
+            {
+                _Rigid.velocity = _Velocity;
+                return;
+            }
+
+            // IsComplete keeps the snap and the events to a single run, and after that no velocity
+            // is set at all.
+            if (p >= 1.0f && IsComplete == false)
+            {
+                _Rigid.velocity = Vector2.zero;
+                _Rigid.transform.position = _StopPos;
+                IsComplete = true;
+
+                // Null entries in the list are skipped.
+                _CompleteAct.ForEach(x => x?.SendEvent());
+            }
+        }
+    }
+}

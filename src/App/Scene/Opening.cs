@@ -1,0 +1,42 @@
+namespace LansaNo.App.Scene
+{
+    using Core;
+    using Data;
+    using Manager;
+    using System;
+    using UniRx;
+    using UniRx.Triggers;
+    using UnityEngine;
+    using UnityEngine.Playables;
+
+    /// <summary>
+    /// Plays the opening cutscene and, when it stops, marks the opening seen and loads the first
+    /// stage.
+    /// </summary>
+    public class Opening : Base
+    {
+        [SerializeField]
+        private DataStage _DataStage;
+
+        public Opening()
+        {
+        }
+
+        private void Start()
+        {
+            Action<PlayableDirector> onStopped = delegate (PlayableDirector _) {
+                // Set here so Init no longer sends first-launch players straight to a stage.
+                SaveManager.Instance.Config.IsOpning = true;
+                SaveManager.Instance.Save();
+                // Uses the first entry of this object's own stage order, not the one in
+                // DataStageManager.
+                Singleton<SceneManager>.Instance?.Change($"Stage{this._DataStage.Order[0].StageNo}", true, null);
+            };
+            PlayableDirector pd = base.GetComponent<PlayableDirector>();
+            pd.stopped += onStopped;
+            base.OnDestroyAsObservable().Subscribe(delegate (Unit _) {
+                pd.stopped -= onStopped;
+            });
+        }
+    }
+}
