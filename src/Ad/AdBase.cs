@@ -1,7 +1,5 @@
 using System;
-using LansaNo.App.Data.Api;
 using LansaNo.App.Manager;
-using LansaNo.App.Task;
 using LansaNo.Utility;
 using UnityEngine;
 

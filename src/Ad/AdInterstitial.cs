@@ -1,4 +1,3 @@
-using LansaNo.App.Data.Api;
 using UnityEngine;
 
 namespace LansaNo.Ad

@@ -1,4 +1,3 @@
-using IronSourceJSON;
 using LansaNo.Utility;
 using UnityEngine;
 

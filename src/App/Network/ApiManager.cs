@@ -17,7 +17,7 @@ namespace LansaNo.App.Network
         /// Each public call here wraps one request on this serialized component and emits exactly
         /// one ApiResult, then completes, whether the request succeeded or failed.
         /// </summary>
-        [SerializeField] private Api _Api = null;
+        [SerializeField] private LansaNo.App.Network.Api.Api _Api = null;
 
 
         /// <summary>

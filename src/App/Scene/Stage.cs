@@ -11,7 +11,7 @@ namespace LansaNo.App.Scene
 	/// <summary>
 	/// ステージ
 	/// </summary>
-	public class Stage : Action.Base
+	public class Stage : Base
 	{
 		/// <summary>
 		/// ステージシーンプレフィックス

@@ -16,7 +16,7 @@ namespace LansaNo.App.Scene
 	/// <summary>
 	/// トップ
 	/// </summary>
-	public class Top : Action.Base
+	public class Top : Base
 	{
 		/// <summary>
 		/// トップボタン

@@ -1,0 +1,27 @@
+namespace LansaNo.App.Scene
+{
+    using Core;
+    using Network;
+    using System.Collections;
+    using UniRx;
+    using UnityEngine;
+
+    /// <summary>
+    /// コレクション. Each present from the server becomes an item under _Content.
+    /// </summary>
+    public class Collection : NetworkBase
+    {
+        [SerializeField]
+        private GameObject _PrefabItem;
+        [SerializeField]
+        private Transform _Content;
+
+        protected override IEnumerator StartScene()
+        {
+            yield return Singleton<ConnectionManager>.Instance.Connect(Singleton<ApiManager>.Instance.Collection(presents =>
+            {
+                presents.ForEach(x => Instantiate(_PrefabItem, _Content).GetComponent<LansaNo.App.Collection.CollectionItem>().Item = x);
+            })).Take(1).ToYieldInstruction().AddTo(this);
+        }
+    }
+}
