@@ -96,7 +96,13 @@ public static class Host
                 Add<Stage>("Stage");
                 break;
             case "Menu":
-                Add<Menu>("Menu");
+                Add<Menu>("Menu", null, menu =>
+                {
+                    foreach (var button in new[] { "_BtnGacha", "_BtnBonus", "_BtnPresent" })
+                    {
+                        Get<Button>(menu, button).gameObject.AddComponent<Animator>().enabled = false;
+                    }
+                });
                 break;
             case "Opening":
                 Add<Opening>("Opening", null, opening =>
@@ -136,6 +142,11 @@ public static class Host
         Set(managers.AddComponent<ApiManager>(), "_Api", api);
         managers.AddComponent<ConnectionManager>();
         managers.AddComponent<GameController>();
+        managers.AddComponent<LansaNo.Ad.IS.AdIronSource>();
+        managers.AddComponent<LansaNo.Ad.IS.AdBanner>();
+        managers.AddComponent<LansaNo.Ad.IS.AdRectangle>();
+        managers.AddComponent<LansaNo.Ad.IS.AdInterstitial>();
+        managers.AddComponent<LansaNo.Ad.IS.AdVideo>();
         var ui = managers.AddComponent<UIManager>();
         Wire(ui);
         foreach (var type in new[] { typeof(Connection), typeof(Error), typeof(MessagePopup), typeof(NotAcceptedPresenter),

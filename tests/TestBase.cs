@@ -2,6 +2,9 @@ using System;
 using System.IO;
 using IgaworksUnityAOS;
 using LansaNo.App;
+using LansaNo.App.Manager;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -23,5 +26,20 @@ public abstract class TestBase
         Host.Boot(SaveFolder);
     }
 
+    /// <summary>A later launch: one frame in, Top is loaded and its Start is next.</summary>
+    protected void BootTop()
+    {
+        Boot();
+        SaveManager.Instance.Config.IsOpning = true;
+        Host.Run(1);
+    }
+
     protected string SaveJson => File.ReadAllText(Path.Combine(SaveFolder, "save.json"));
+
+    protected static T Find<T>() where T : Component => UnityEngine.Object.FindObjectOfType<T>();
+
+    protected static T Popup<T>() where T : Component => UIManager.Instance.GetComponentInChildren<T>(true);
+
+    /// <summary>A tap on a serialized button of the component.</summary>
+    protected static void Click(Component component, string button) => Host.Get<Button>(component, button).onClick.Invoke();
 }

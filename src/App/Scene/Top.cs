@@ -101,6 +101,7 @@ namespace LansaNo.App.Scene
 	    protected override void Init()
 	    {
 	        base.Init();
+	        StartCoroutine(Run());
 	    }
 	
 		/// <summary>

@@ -95,7 +95,8 @@ namespace UnityEngine
             }
             var type = value.GetType();
             if (type.IsValueType || depth >= 10) return value;
-            var clone = RuntimeHelpers.GetUninitializedObject(type);
+            var clone = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null
+                ? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type);
             CopyFields(value, clone, type, map, depth + 1);
             return clone;
         }
