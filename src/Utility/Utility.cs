@@ -2,10 +2,7 @@ namespace LansaNo.Utility
 {
     public static class Utility
     {
-        /// <summary>
-        /// Fixed seed, so a run repeats.
-        /// </summary>
-        private static readonly System.Random _Random = new System.Random(0);
+        private static readonly System.Random _Random = new System.Random();
 
         /// <summary>
         /// 何もしない (a default for callbacks).
