@@ -38,11 +38,9 @@ public static class Host
         Log.Clear();
         OnBuilt = null;
         EngineLoop.DataPath = dataPath;
-        if (Server == null)
-        {
-            Server = new GameServer();
-            Server.Start();
-        }
+        Server?.Stop();
+        Server = new GameServer();
+        Server.Start();
         Stages = ScriptableObject.CreateInstance<DataStage>();
         for (var no = 1; no <= 12; no++)
         {

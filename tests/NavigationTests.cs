@@ -93,10 +93,10 @@ public class NavigationTests : TestBase
     [InlineData(2)]
     public void TopRun_VersionCheckActsOncePerRun(int action)
     {
+        BootTop();
         Host.Server.VersionAction = action;
         Host.Server.VersionMessage = "update";
         Host.Server.UrlAndroid = "market://app";
-        BootTop();
         Host.Run(5);
         var popup = Popup<MessagePopup>();
         Assert.Equal(action != 0, popup.gameObject.activeSelf);
@@ -116,7 +116,6 @@ public class NavigationTests : TestBase
         SceneManager.Instance.Change("Top");
         Host.Run(5);
         Assert.Equal(checks, Host.Server.Requests.Count(r => r == "version_checks"));
-        Host.Server.VersionAction = 0;
     }
 
     [Fact]

@@ -14,21 +14,8 @@ using UnityEngine.UI;
 using Xunit;
 using Status = LansaNo.App.Network.NetworkStatus.Status;
 
-public class ServerTests : TestBase, IDisposable
+public class ServerTests : TestBase
 {
-    /// <summary>The server is shared by the whole run: leave it as found.</summary>
-    public void Dispose()
-    {
-        if (Host.Server == null) return;
-        Host.Server.Maintenance = null;
-        Host.Server.CampaignId = 0;
-        Host.Server.Date = null;
-        Host.Server.ExchangeCount = 0;
-        Host.Server.Prizes.Clear();
-        Host.Server.LoginBonusNames.Clear();
-        Host.Server.Requests.Clear();
-    }
-
     private static LansaNo.App.Network.Api.Api Api => Host.Get<LansaNo.App.Network.Api.Api>(ApiManager.Instance, "_Api");
 
     /// <summary>The request runs inside the call; its one result.</summary>
@@ -114,7 +101,6 @@ public class ServerTests : TestBase, IDisposable
         Host.Server.VersionAction = 2;
         var version = default(LansaNo.App.Network.Api.VersionChecksItem);
         Assert.True(Call(api.VersionChecks(x => version = x)).IsFine);
-        Host.Server.VersionAction = 0;
         Assert.Equal(2, version.actions);
 
         var campaign = default(LansaNo.App.Network.Api.CampaignData);
