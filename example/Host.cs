@@ -145,6 +145,7 @@ public static class Host
         managers.AddComponent<LansaNo.Ad.IS.AdIronSource>();
         managers.AddComponent<LansaNo.Ad.IS.AdBanner>();
         managers.AddComponent<LansaNo.Ad.IS.AdRectangle>();
+        managers.AddComponent<LansaNo.Ad.Admob.AdRectanglePopup>();
         managers.AddComponent<LansaNo.Ad.IS.AdInterstitial>();
         managers.AddComponent<LansaNo.Ad.IS.AdVideo>();
         var ui = managers.AddComponent<UIManager>();
