@@ -132,6 +132,7 @@ public static class Host
         var sound = managers.AddComponent<SoundManager>();
         Set(sound, "_BgmSource", managers.AddComponent<AudioSource>());
         Set(sound, "_SeSource", managers.AddComponent<AudioSource>());
+        Get<AudioSource>(sound, "_BgmSource").loop = true;
         Set(sound, "_BgmClips", Clips(Enum.GetValues(typeof(SoundManager.Bgm)).Length));
         Set(sound, "_SeClips", Clips(Enum.GetValues(typeof(SoundManager.Se)).Length));
         managers.AddComponent<LansaNo.App.Manager.SceneManager>();

@@ -133,25 +133,28 @@ public class ServiceTests : TestBase
         var se = Source("_SeSource");
         var icon = mute.transform.Find("Image").GetComponent<Image>();
         Assert.Same(Host.Get<AudioClip[]>(SoundManager.Instance, "_BgmClips")[(int)SoundManager.Bgm.Top], bgm.clip);
-        Assert.True(bgm.isPlaying);
         Assert.Same(mute._Sprite[0], icon.sprite);
+        // The BGM goes on past the end of its clip (1 s).
+        Host.Run(90);
+        Assert.True(bgm.isPlaying);
 
         SoundManager.Instance.PlayBgm(SoundManager.Bgm.Menu);
         Assert.Same(Host.Get<AudioClip[]>(SoundManager.Instance, "_BgmClips")[(int)SoundManager.Bgm.Menu], bgm.clip);
         SoundManager.Instance.PlaySe(SoundManager.Se.Jump);
         Assert.True(se.isPlaying);
 
-        mute.GetComponent<Button>().onClick.Invoke();
-        Assert.True(SoundManager.Instance.Mute && bgm.mute && se.mute);
-        Assert.Same(mute._Sprite[1], icon.sprite);
-        // The voice keeps the BGM silent after the mute is lifted, until it ends.
+        // The voice silences the BGM only; the mute silences both until it is lifted.
         SoundManager.Instance.IsPlayingVoice = true;
+        Assert.True(bgm.mute);
+        Assert.False(se.mute);
+        mute.GetComponent<Button>().onClick.Invoke();
+        Assert.True(SoundManager.Instance.Mute && se.mute);
+        Assert.Same(mute._Sprite[1], icon.sprite);
+        SoundManager.Instance.IsPlayingVoice = false;
+        Assert.True(bgm.mute);
         mute.GetComponent<Button>().onClick.Invoke();
         Assert.Same(mute._Sprite[0], icon.sprite);
-        Assert.False(se.mute);
-        Assert.True(bgm.mute);
-        SoundManager.Instance.IsPlayingVoice = false;
-        Assert.False(bgm.mute);
+        Assert.False(bgm.mute || se.mute);
     }
 
     [Fact]
