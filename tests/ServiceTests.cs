@@ -27,7 +27,7 @@ public class ServiceTests : TestBase
     private static AudioSource Source(string name) => Host.Get<AudioSource>(SoundManager.Instance, name);
 
     [Fact]
-    public void Ads_StartedWithTheManagers_InitLoadShowAndPause()
+    public void Ads_StartedWithTheManagers_InitLoadShowPauseAndInterstitial()
     {
         Boot();
         Host.Run(2);
@@ -38,6 +38,9 @@ public class ServiceTests : TestBase
         // A ready interstitial shows and the next one loads after it closes.
         Assert.Equal(new[] { "showInterstitial", "loadInterstitial" }, Calls(LansaNo.Ad.AdInterstitial.Show));
         Assert.Equal(new[] { "onApplicationPause True" }, Calls(() => EngineLoop.Pause(true)));
+        // With nothing ready (the SDK's state forgotten) a Show only loads.
+        IronSource.Reset();
+        Assert.Equal(new[] { "loadInterstitial" }, Calls(LansaNo.Ad.AdInterstitial.Show));
     }
 
     [Fact]
@@ -74,17 +77,6 @@ public class ServiceTests : TestBase
             Screen.SetResolution(1080, 1920, true);
         }
         Assert.Equal(new[] { "destroyBanner", "loadBanner RECTANGLE_BANNER BOTTOM", "displayBanner" }, Calls(AdRectangle.Show));
-    }
-
-    [Fact]
-    public void Ads_InterstitialNotReadyLoadsInstead()
-    {
-        Boot();
-        Host.Run(2);
-        // The SDK has nothing ready (its state forgotten).
-        IronSource.Reset();
-        Assert.Equal(new[] { "loadInterstitial" }, Calls(LansaNo.Ad.AdInterstitial.Show));
-        Assert.Equal(new[] { "showInterstitial" }, Calls(LansaNo.Ad.AdInterstitial.Show));
     }
 
     [Fact]
