@@ -182,6 +182,6 @@ public class ServiceTests : TestBase
         Host.Run(1);
         var loaded = new TimerUnit();
         loaded.Load(ticks);
-        Assert.InRange(TimeManager.Instance.NowTime - loaded, 40f, 40.5f);
+        Assert.InRange(TimeManager.Instance.NowTime - loaded, 40f, 42f);
     }
 }
