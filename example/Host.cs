@@ -130,6 +130,7 @@ public static class Host
         var sound = managers.AddComponent<SoundManager>();
         Set(sound, "_BgmSource", managers.AddComponent<AudioSource>());
         Set(sound, "_SeSource", managers.AddComponent<AudioSource>());
+        Get<AudioSource>(sound, "_BgmSource").loop = true;
         Set(sound, "_BgmClips", Clips(Enum.GetValues(typeof(SoundManager.Bgm)).Length));
         Set(sound, "_SeClips", Clips(Enum.GetValues(typeof(SoundManager.Se)).Length));
         managers.AddComponent<LansaNo.App.Manager.SceneManager>();
@@ -143,6 +144,7 @@ public static class Host
         managers.AddComponent<LansaNo.Ad.IS.AdIronSource>();
         managers.AddComponent<LansaNo.Ad.IS.AdBanner>();
         managers.AddComponent<LansaNo.Ad.IS.AdRectangle>();
+        managers.AddComponent<LansaNo.Ad.Admob.AdRectanglePopup>();
         managers.AddComponent<LansaNo.Ad.IS.AdInterstitial>();
         managers.AddComponent<LansaNo.Ad.IS.AdVideo>();
         var ui = managers.AddComponent<UIManager>();
