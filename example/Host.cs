@@ -4,6 +4,8 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using LansaNo.App.Bonus;
+using LansaNo.App.Collection;
 using LansaNo.App.Gacha;
 using LansaNo.App.Manager;
 using LansaNo.App.Network;
@@ -111,6 +113,67 @@ public static class Host
                     Set(opening, "_DataStage", Stages);
                 });
                 break;
+            case "Gacha":
+                Add<Gacha>("Gacha", null, gacha =>
+                {
+                    Set(gacha, "_BtnLockedFirstVisited", new List<Button> { Add<Button>("BtnMedal", gacha.transform) });
+                    Set(gacha, "_VisibleFirstVisited", new List<GameObject> { Child("Guide", gacha.transform) });
+                    Set(gacha, "_InvisibleFirstVisted", new List<GameObject> { Child("Medal", gacha.transform) });
+                });
+                Add<GachaPresenter>("GachaPresenter").tag = "Gacha";
+                Add<Campaign>("Campaign").tag = "Campaign";
+                break;
+            case "Bonus":
+                Add<Bonus>("Bonus", null, bonus =>
+                {
+                    bonus.tag = "Bonus";
+                    var data = ScriptableObject.CreateInstance<DataBonus>();
+                    data.FirstSetNum = 3;
+                    data.IntervalGenerateSec = 60f;
+                    data.IntervalGenerateFeverSec = 20f;
+                    data.ExchangeNormalToGoldNum = 30;
+                    data.FeverSec = 300f;
+                    Set(bonus, "_DataBonus", data);
+                    Add<Vip>("Vip", bonus.transform, vip => vip.gameObject.AddComponent<UnityEngine.Purchasing.IAPListener>()).tag = "Vip";
+                    // The codeless store answers with the subscription product, unpaid.
+                    UnityEngine.Purchasing.CodelessIAPStoreListener.Instance.Initialize(new UnityEngine.Purchasing.Product(
+                        new UnityEngine.Purchasing.ProductDefinition("vip", "vip", UnityEngine.Purchasing.ProductType.Subscription)));
+                    Add<BonusTicketController>("Tickets", bonus.transform, tickets =>
+                    {
+                        Set(tickets, "_DataBonus", data);
+                        var system = ScriptableObject.CreateInstance<DataSystem>();
+                        system.AdInterstitialBonusCount = 5;
+                        Set(tickets, "_DataSystem", system);
+                        var move = Get<GameObject>(tickets, "_EffectMove");
+                        move.SetActive(false);
+                        var anim = move.AddComponent<Animator>();
+                        anim.defaultState = "Play";
+                        anim.AddBehaviour(ScriptableObject.CreateInstance<UniRx.Triggers.ObservableStateMachineTrigger>());
+                        Get<GameObject>(tickets, "_EffectExp").SetActive(false);
+                        for (var i = 0; i < 6; i++)
+                        {
+                            var ticket = Add<LansaNo.App.Bonus.BonusTicket>($"Ticket{i}", tickets.transform);
+                            ticket.gameObject.AddComponent<CanvasGroup>();
+                            Add<Button>("Button", ticket.transform);
+                            Add<LansaNo.Core.Effect.EffectParticle>("Effect", ticket.transform).gameObject.SetActive(false);
+                        }
+                    });
+                    Add<FeverPresenter>("Fever", bonus.transform, fever => Get<Button>(fever, "_Button").onClick.AddListener(bonus.Fever));
+                });
+                Add<Campaign>("Campaign").tag = "Campaign";
+                break;
+            case "Collection":
+                Add<Collection>("Collection", null, collection =>
+                {
+                    var prefabs = new GameObject("Prefabs");
+                    prefabs.SetActive(false);
+                    var item = Add<CollectionItem>("Item", prefabs.transform);
+                    Get<GameObject>(item, "_Unlock").AddComponent<Button>();
+                    Set(collection, "_PrefabItem", item.gameObject);
+                });
+                Add<LansaNo.Utility.Share>("Share").tag = "Share";
+                Add<Campaign>("Campaign").tag = "Campaign";
+                break;
             case "Ending":
                 Add<Ending>("Ending", null, ending =>
                 {
@@ -120,6 +183,13 @@ public static class Host
                 break;
         }
         OnBuilt?.Invoke(scene);
+    }
+
+    private static GameObject Child(string name, Transform parent)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        return go;
     }
 
     /// <summary>The persistent managers of the Init scene, with their popups.</summary>
@@ -151,7 +221,7 @@ public static class Host
         Wire(ui);
         foreach (var type in new[] { typeof(Connection), typeof(Error), typeof(MessagePopup), typeof(NotAcceptedPresenter),
             typeof(LoginBonusPresenter), typeof(Review), typeof(CampaignPresenter), typeof(GetGamePresenter),
-            typeof(FirstVisitedPresenter), typeof(GachaResultPopup) })
+            typeof(FirstVisitedPresenter), typeof(GachaResultPopup), typeof(CollectionPresenter) })
         {
             var go = new GameObject(type.Name);
             go.SetActive(false);

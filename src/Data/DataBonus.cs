@@ -17,5 +17,9 @@ namespace LansaNo.Data
         /// Normal tickets exchanged for one gold ticket.
         /// </summary>
         public int ExchangeNormalToGoldNum;
+        /// <summary>
+        /// Length of a fever started by a rewarded video.
+        /// </summary>
+        public float FeverSec;
     }
 }

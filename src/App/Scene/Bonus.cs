@@ -10,12 +10,12 @@ namespace LansaNo.App.Scene
 
     /// <summary>
     /// ボーナス. After the network start it signals the ticket board and keeps the fever state:
-    /// a fever runs _FeverSec from a rewarded video, saved as its end time.
+    /// a fever runs DataBonus.FeverSec from a rewarded video, saved as its end time.
     /// </summary>
     public class Bonus : NetworkBase
     {
         [SerializeField]
-        private float _FeverSec = 300f;
+        private LansaNo.Data.DataBonus _DataBonus;
         private Subject<Unit> _StreamPrepared = new Subject<Unit>();
         private ReactiveProperty<bool> _StreamFever = new ReactiveProperty<bool>(false);
         private TimerUnit _FeverEnd = new TimerUnit();
@@ -36,7 +36,7 @@ namespace LansaNo.App.Scene
         {
             AdVideo.Show(() =>
             {
-                _FeverEnd = new TimerUnit(TimeManager.Instance.NowTime + _FeverSec);
+                _FeverEnd = new TimerUnit(TimeManager.Instance.NowTime + _DataBonus.FeverSec);
                 SaveManager.Instance.Bonus.BonusTicks = _FeverEnd.Save();
                 SaveManager.Instance.Save();
             });
