@@ -118,4 +118,214 @@ public class SceneTests : TestBase
         Assert.Contains("\"NotAccepted\":[]", SaveJson);
         Addressables.Clear();
     }
+
+    [Fact]
+    public void Bonus_FirstVisitPlacesTickets_TapCountsAndSendsAtTen_LaterVisitRestores()
+    {
+        var user = Visit("Bonus", () => SaveManager.Instance.Gacha.TicketNormalAdd = 8);
+        Assert.True(Popup<FirstVisitedPresenter>().gameObject.activeSelf);
+        Click(Popup<FirstVisitedPresenter>(), "_BtnClose");
+        var board = Board();
+        Assert.Equal(3, board.Count(x => x));
+        Assert.Contains("\"IsBonusVisited\":true", SaveJson);
+        Assert.Equal(board, SaveManager.Instance.Bonus.IsBonusTickets);
+
+        var slots = Enumerable.Range(0, 6).Where(x => board[x]).ToArray();
+        Tap(slots[0]);
+        Assert.Equal(9, SaveManager.Instance.Gacha.TicketNormalAdd);
+        Assert.Equal(0, user.Normal);
+        Tap(slots[1]);
+        Host.Run(2);
+        Assert.Equal(10, user.Normal);
+        Assert.Equal(0, SaveManager.Instance.Gacha.TicketNormalAdd);
+        Assert.Contains("\"TicketNormalRaw\":10", SaveJson);
+        Host.Run(70);
+        Assert.Equal(1, Shown());
+
+        // Later visit: the saved slots come back, no guide, no new first set.
+        var saved = SaveManager.Instance.Bonus.IsBonusTickets.ToArray();
+        SceneManager.Instance.Change("Bonus");
+        Host.Run(5);
+        Assert.Equal(saved, Board());
+        Assert.False(Popup<FirstVisitedPresenter>().gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void Bonus_TicketsSpawnByIntervalWithCatchUp_FullBoardDropsTheRest()
+    {
+        Visit("Bonus");
+        Assert.Equal(3, Shown());
+        EngineLoop.Step(59f);
+        Assert.Equal(3, Shown());
+        // 150 s at 60 s: two tickets, the 30 s left still count.
+        EngineLoop.Step(91f);
+        Assert.Equal(5, Shown());
+        Assert.InRange(Unused(), 29.9, 30.1);
+        EngineLoop.Step(30f);
+        Assert.Equal(6, Shown());
+        // Six intervals fill the board; then the leftover time is dropped.
+        EngineLoop.Step(400f);
+        Assert.Equal(6, Shown());
+        Assert.InRange(Unused(), -0.1, 0.1);
+    }
+
+    [Fact]
+    public void Bonus_ExchangeAtThresholdThroughServer_InterstitialOnceNoTicketShows()
+    {
+        var user = Visit("Bonus", () =>
+        {
+            Host.Server.Users.Last().Normal = 28;
+            SaveManager.Instance.Gacha.TicketNormal = 28;
+        });
+        typeof(BonusTicketController).GetField("_AdTicketCount", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
+        var controller = Find<BonusTicketController>();
+        Host.Get<LansaNo.Data.DataSystem>(controller, "_DataSystem").AdInterstitialBonusCount = 2;
+        var calls = IronSource.Calls.Count;
+        var slots = Enumerable.Range(0, 6).Where(x => Board()[x]).ToArray();
+        Tap(slots[0]);
+        Host.Run(2);
+        Assert.Equal(28, user.Normal);
+        Tap(slots[1]);
+        Host.Run(2);
+        Assert.Equal((0, 1), (user.Normal, user.Gold));
+        Assert.Equal((0, 0, 1), (SaveManager.Instance.Gacha.TicketNormal, SaveManager.Instance.Gacha.TicketNormalAdd, SaveManager.Instance.Gacha.TicketGold));
+        Assert.DoesNotContain("showInterstitial", IronSource.Calls.Skip(calls));
+        Host.Run(70);
+        Assert.True(Host.Get<GameObject>(controller, "_EffectExp").activeSelf);
+        Assert.False(Host.Get<GameObject>(controller, "_EffectMove").activeSelf);
+
+        Tap(slots[2]);
+        Assert.Contains("showInterstitial", IronSource.Calls.Skip(calls));
+    }
+
+    [Fact]
+    public void Bonus_FeverByRewardedVideo_CountsDownSpawnsFasterThenEnds()
+    {
+        Visit("Bonus");
+        var fever = Find<FeverPresenter>();
+        Assert.True(Host.Get<GameObject>(fever, "_Disable").activeSelf);
+        Assert.True(Host.Get<Button>(fever, "_Button").interactable);
+        Click(fever, "_Button");
+        Host.Run(1);
+        Assert.Contains("showRewardedVideo", IronSource.Calls);
+        Assert.True(Host.Get<GameObject>(fever, "_ActiveInFever").activeSelf);
+        Assert.False(Host.Get<Button>(fever, "_Button").enabled);
+        Assert.Equal("04:59", Host.Get<Text>(fever, "_TextSec").text);
+        Assert.NotEqual(0, SaveManager.Instance.Bonus.BonusTicks);
+        EngineLoop.Step(20f);
+        Assert.Equal(4, Shown());
+        EngineLoop.Step(154f);
+        Assert.Equal("02:05", Host.Get<Text>(fever, "_TextSec").text);
+        EngineLoop.Step(126f);
+        Assert.True(Host.Get<GameObject>(fever, "_Disable").activeSelf);
+        Assert.False(Host.Get<GameObject>(fever, "_ActiveInFever").activeSelf);
+        Assert.True(Host.Get<Button>(fever, "_Button").enabled);
+    }
+
+    private static Product Subscription(double daysAgo, bool renewing)
+    {
+        var dev = JsonSerializer.Serialize(new { is_free_trial = false, has_introductory_price_trial = false });
+        var json = JsonSerializer.Serialize(new { productId = "vip", purchaseTime = DateTimeOffset.UtcNow.AddDays(-daysAgo).ToUnixTimeMilliseconds(), autoRenewing = renewing, developerPayload = dev });
+        var payload = JsonSerializer.Serialize(new { json, skuDetails = JsonSerializer.Serialize(new { subscriptionPeriod = "P1M" }) });
+        return new Product(new ProductDefinition("vip", "vip", ProductType.Subscription))
+        {
+            receipt = JsonSerializer.Serialize(new { Store = GooglePlay.Name, Payload = payload }),
+        };
+    }
+
+    [Fact]
+    public void Bonus_VipOnlyWithValidSubscriptionReceipt()
+    {
+        Visit("Bonus");
+        var fever = Find<FeverPresenter>();
+        var purchase = Find<Vip>().GetComponent<IAPListener>().onPurchaseComplete;
+        // The store answered unpaid; an expired subscription changes nothing.
+        purchase.Invoke(Subscription(40, false));
+        Host.Run(1);
+        Assert.False(Host.Get<GameObject>(fever, "_ActiveVip").activeSelf);
+        EngineLoop.Step(19f);
+        Assert.Equal(3, Shown());
+
+        purchase.Invoke(Subscription(1, true));
+        Host.Run(1);
+        Assert.True(Host.Get<GameObject>(fever, "_ActiveVip").activeSelf);
+        Assert.False(Host.Get<Button>(fever, "_Button").enabled);
+        EngineLoop.Step(1f);
+        Assert.Equal(4, Shown());
+    }
+
+    [Fact]
+    public void Collection_ItemPerPresent_PopupShowsDetailsVoiceAndShare()
+    {
+        Host.Server.Prizes.Clear();
+        Host.Server.Prizes.AddRange(new[]
+        {
+            new GameServer.Prize { Code = "goods_1", Name = "cap", Stock = 0 },
+            new GameServer.Prize { Code = "voiceimage_0001", Name = "hello" },
+            new GameServer.Prize { Code = "image_2", Name = "got" },
+            new GameServer.Prize { Code = "image_3", Name = "locked" },
+        });
+        Sprite sprite = null;
+        Visit("Collection", () =>
+        {
+            Asset("goods_1");
+            sprite = Asset("voiceimage_0001", 1f).GetComponent<PrefabCollectionItem>().Sprite;
+            Asset("image_2");
+            Host.Server.Users.Last().Got.Add("image_2");
+        });
+        var items = Host.Get<Transform>(Find<Collection>(), "_Content").GetComponentsInChildren<CollectionItem>();
+        string State(CollectionItem x) => string.Concat(new[] { "_Lock", "_Unlock", "_Empty" }.Select(f => Host.Get<GameObject>(x, f).activeSelf ? f[1] : '-'));
+        Assert.Equal(new[] { "-UE", "-U-", "-U-", "L--" }, items.Select(State));
+        Assert.Equal(new[] { "cap", "hello", "got", "locked" }, items.Select(x => x.Item.name));
+
+        Host.Get<GameObject>(items[1], "_Unlock").GetComponent<Button>().onClick.Invoke();
+        Host.Run(1);
+        var popup = Popup<CollectionPresenter>();
+        Assert.True(popup.gameObject.activeSelf);
+        Assert.Equal("hello", Host.Get<Text>(popup, "_TextName").text);
+        Assert.StartsWith("A voice for everyone", Host.Get<Text>(popup, "_TextDescription").text);
+        Assert.Same(sprite, Host.Get<Image>(popup, "_GoodsItem").sprite);
+        Assert.True(Host.Get<Button>(popup, "_BtnVoice").interactable);
+
+        Click(popup, "_BtnVoice");
+        Host.Run(30);
+        Assert.True(SoundManager.Instance.IsPlayingVoice);
+        Host.Run(40);
+        Assert.False(SoundManager.Instance.IsPlayingVoice);
+
+        Click(popup, "_BtnShare");
+        var share = Find<LansaNo.Utility.Share>();
+        Assert.Same(sprite, share.LastSprite);
+        Assert.False(share.LastIsGot);
+        Addressables.Clear();
+    }
+
+    [Fact]
+    public void Webview_FormsLoadUrlWithUserId_SuccessCallsBack_CloseHidesOnce()
+    {
+        BootTop();
+        SaveManager.Instance.Gacha.UserId = "42";
+        var view = Host.Add<Webview>("Webview").GetComponent<WebViewObject>();
+        Host.Run(1);
+        int success = 0, hide = 0;
+        Webview.ShowGoodsForm(7, () => success++, () => hide++);
+        Assert.Equal("content/?mode=application_delivery_for_goods&user_id=42&capsule_id=7", view.Urls.Last());
+        Assert.True(view.IsVisible);
+        Assert.Contains("javascript:void(giveMeResult());", view.Scripts);
+        view.CallFromJS("success");
+        Assert.Equal((1, 0), (success, hide));
+        view.CallFromJS("close");
+        view.CallFromJS("close");
+        Assert.False(view.IsVisible);
+        Assert.Equal("content/?mode=info&target=blank", view.Urls.Last());
+        Assert.Equal((1, 1), (success, hide));
+        view.CallFromJS("success");
+        Assert.Equal(1, success);
+
+        Webview.ShowSignForm(() => success++);
+        Webview.ShowInquiry();
+        Webview.ShowGameConsoleForm(null, null);
+        Assert.Equal(new[] { "application_raffle_for_sign&user_id=42", "inquiry&user_id=42", "application_delivery_for_console&user_id=42" },
+            view.Urls.Skip(view.Urls.Count - 3).Select(x => x.Substring("content/?mode=".Length)));
+    }
 }
