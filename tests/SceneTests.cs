@@ -42,6 +42,10 @@ public class SceneTests : TestBase
         return go;
     }
 
+    private static bool On(Component c, string field) => Host.Get<GameObject>(c, field).activeSelf;
+
+    private static string Text(Component c, string field) => Host.Get<Text>(c, field).text;
+
     private static bool[] Board() => Find<BonusTicketController>().GetComponentsInChildren<BonusTicket>().Select(x => x.IsEnable).ToArray();
 
     private static void Tap(int slot) => Find<BonusTicketController>().GetComponentsInChildren<BonusTicket>()[slot].GetComponentInChildren<Button>().onClick.Invoke();
@@ -69,7 +73,7 @@ public class SceneTests : TestBase
         Host.Run(3);
         var result = Popup<GachaResultPopup>();
         Assert.True(result.gameObject.activeSelf);
-        Assert.Equal("cap", Host.Get<Text>(result, "_TextName").text);
+        Assert.Equal("cap", Text(result, "_TextName"));
         Assert.Equal(0, user.Gold);
         Assert.False(SaveManager.Instance.Gacha.IsGachaVisited);
 
@@ -101,7 +105,7 @@ public class SceneTests : TestBase
         });
         var popup = Popup<GachaResultPopup>();
         Assert.True(popup.gameObject.activeSelf);
-        Assert.Equal("prize 2", Host.Get<Text>(popup, "_TextName").text);
+        Assert.Equal("prize 2", Text(popup, "_TextName"));
         Assert.Null(Host.Get<Image>(popup, "_Item").sprite);
         Assert.Equal(new[] { 2, 3 }, SaveManager.Instance.Gacha.NotAccepted.Select(x => x.Id));
         Assert.DoesNotContain("\"Id\":1,", SaveJson);
@@ -110,7 +114,7 @@ public class SceneTests : TestBase
         Click(popup, "_BtnClose");
         Host.Run(2);
         Assert.True(popup.gameObject.activeSelf);
-        Assert.Equal("prize 3", Host.Get<Text>(popup, "_TextName").text);
+        Assert.Equal("prize 3", Text(popup, "_TextName"));
         Assert.Same(sprite, Host.Get<Image>(popup, "_Item").sprite);
         Assert.Equal(new[] { 3 }, SaveManager.Instance.Gacha.NotAccepted.Select(x => x.Id));
         Click(popup, "_BtnClose");
@@ -191,8 +195,8 @@ public class SceneTests : TestBase
         Assert.Equal((0, 0, 1), (SaveManager.Instance.Gacha.TicketNormal, SaveManager.Instance.Gacha.TicketNormalAdd, SaveManager.Instance.Gacha.TicketGold));
         Assert.DoesNotContain("showInterstitial", IronSource.Calls.Skip(calls));
         Host.Run(70);
-        Assert.True(Host.Get<GameObject>(controller, "_EffectExp").activeSelf);
-        Assert.False(Host.Get<GameObject>(controller, "_EffectMove").activeSelf);
+        Assert.True(On(controller, "_EffectExp"));
+        Assert.False(On(controller, "_EffectMove"));
 
         Tap(slots[2]);
         Assert.Contains("showInterstitial", IronSource.Calls.Skip(calls));
@@ -203,22 +207,22 @@ public class SceneTests : TestBase
     {
         Visit("Bonus");
         var fever = Find<FeverPresenter>();
-        Assert.True(Host.Get<GameObject>(fever, "_Disable").activeSelf);
+        Assert.True(On(fever, "_Disable"));
         Assert.True(Host.Get<Button>(fever, "_Button").interactable);
         Click(fever, "_Button");
         Host.Run(1);
         Assert.Contains("showRewardedVideo", IronSource.Calls);
-        Assert.True(Host.Get<GameObject>(fever, "_ActiveInFever").activeSelf);
+        Assert.True(On(fever, "_ActiveInFever"));
         Assert.False(Host.Get<Button>(fever, "_Button").enabled);
-        Assert.Equal("04:59", Host.Get<Text>(fever, "_TextSec").text);
+        Assert.Equal("04:59", Text(fever, "_TextSec"));
         Assert.NotEqual(0, SaveManager.Instance.Bonus.BonusTicks);
         EngineLoop.Step(20f);
         Assert.Equal(4, Shown());
         EngineLoop.Step(154f);
-        Assert.Equal("02:05", Host.Get<Text>(fever, "_TextSec").text);
+        Assert.Equal("02:05", Text(fever, "_TextSec"));
         EngineLoop.Step(126f);
-        Assert.True(Host.Get<GameObject>(fever, "_Disable").activeSelf);
-        Assert.False(Host.Get<GameObject>(fever, "_ActiveInFever").activeSelf);
+        Assert.True(On(fever, "_Disable"));
+        Assert.False(On(fever, "_ActiveInFever"));
         Assert.True(Host.Get<Button>(fever, "_Button").enabled);
     }
 
@@ -242,13 +246,13 @@ public class SceneTests : TestBase
         // The store answered unpaid; an expired subscription changes nothing.
         purchase.Invoke(Subscription(40, false));
         Host.Run(1);
-        Assert.False(Host.Get<GameObject>(fever, "_ActiveVip").activeSelf);
+        Assert.False(On(fever, "_ActiveVip"));
         EngineLoop.Step(19f);
         Assert.Equal(3, Shown());
 
         purchase.Invoke(Subscription(1, true));
         Host.Run(1);
-        Assert.True(Host.Get<GameObject>(fever, "_ActiveVip").activeSelf);
+        Assert.True(On(fever, "_ActiveVip"));
         Assert.False(Host.Get<Button>(fever, "_Button").enabled);
         EngineLoop.Step(1f);
         Assert.Equal(4, Shown());
@@ -274,7 +278,7 @@ public class SceneTests : TestBase
             Host.Server.Users.Last().Got.Add("image_2");
         });
         var items = Host.Get<Transform>(Find<Collection>(), "_Content").GetComponentsInChildren<CollectionItem>();
-        string State(CollectionItem x) => string.Concat(new[] { "_Lock", "_Unlock", "_Empty" }.Select(f => Host.Get<GameObject>(x, f).activeSelf ? f[1] : '-'));
+        string State(CollectionItem x) => string.Concat(new[] { "_Lock", "_Unlock", "_Empty" }.Select(f => On(x, f) ? f[1] : '-'));
         Assert.Equal(new[] { "-UE", "-U-", "-U-", "L--" }, items.Select(State));
         Assert.Equal(new[] { "cap", "hello", "got", "locked" }, items.Select(x => x.Item.name));
 
@@ -282,8 +286,8 @@ public class SceneTests : TestBase
         Host.Run(1);
         var popup = Popup<CollectionPresenter>();
         Assert.True(popup.gameObject.activeSelf);
-        Assert.Equal("hello", Host.Get<Text>(popup, "_TextName").text);
-        Assert.StartsWith("A voice for everyone", Host.Get<Text>(popup, "_TextDescription").text);
+        Assert.Equal("hello", Text(popup, "_TextName"));
+        Assert.StartsWith("A voice for everyone", Text(popup, "_TextDescription"));
         Assert.Same(sprite, Host.Get<Image>(popup, "_GoodsItem").sprite);
         Assert.True(Host.Get<Button>(popup, "_BtnVoice").interactable);
 
@@ -322,10 +326,10 @@ public class SceneTests : TestBase
         view.CallFromJS("success");
         Assert.Equal(1, success);
 
-        Webview.ShowSignForm(() => success++);
+        Webview.ShowSignForm(null);
         Webview.ShowInquiry();
         Webview.ShowGameConsoleForm(null, null);
-        Assert.Equal(new[] { "application_raffle_for_sign&user_id=42", "inquiry&user_id=42", "application_delivery_for_console&user_id=42" },
-            view.Urls.Skip(view.Urls.Count - 3).Select(x => x.Substring("content/?mode=".Length)));
+        Assert.Equal(new[] { "application_raffle_for_sign", "inquiry", "application_delivery_for_console" }, view.Urls.TakeLast(3).Select(x => x[14..^11]));
+        Assert.All(view.Urls.TakeLast(3), x => Assert.EndsWith("&user_id=42", x));
     }
 }
