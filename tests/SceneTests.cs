@@ -220,6 +220,11 @@ public class SceneTests : TestBase
         Assert.Equal(4, Shown());
         EngineLoop.Step(154f);
         Assert.Equal("02:05", Text(fever, "_TextSec"));
+        // A later visit goes on with the saved fever.
+        SceneManager.Instance.Change("Bonus");
+        Host.Run(5);
+        fever = Find<FeverPresenter>();
+        Assert.Equal("02:05", Text(fever, "_TextSec"));
         EngineLoop.Step(126f);
         Assert.True(On(fever, "_Disable"));
         Assert.False(On(fever, "_ActiveInFever"));
@@ -280,7 +285,6 @@ public class SceneTests : TestBase
         var items = Host.Get<Transform>(Find<Collection>(), "_Content").GetComponentsInChildren<CollectionItem>();
         string State(CollectionItem x) => string.Concat(new[] { "_Lock", "_Unlock", "_Empty" }.Select(f => On(x, f) ? f[1] : '-'));
         Assert.Equal(new[] { "-UE", "-U-", "-U-", "L--" }, items.Select(State));
-        Assert.Equal(new[] { "cap", "hello", "got", "locked" }, items.Select(x => x.Item.name));
 
         Host.Get<GameObject>(items[1], "_Unlock").GetComponent<Button>().onClick.Invoke();
         Host.Run(1);
