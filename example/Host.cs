@@ -117,8 +117,8 @@ public static class Host
                 Add<Gacha>("Gacha", null, gacha =>
                 {
                     Set(gacha, "_BtnLockedFirstVisited", new List<Button> { Add<Button>("BtnMedal", gacha.transform) });
-                    Set(gacha, "_VisibleFirstVisited", new List<GameObject> { Child("Guide", gacha.transform) });
-                    Set(gacha, "_InvisibleFirstVisted", new List<GameObject> { Child("Medal", gacha.transform) });
+                    Set(gacha, "_VisibleFirstVisited", new List<GameObject> { Add<RectTransform>("Guide", gacha.transform).gameObject });
+                    Set(gacha, "_InvisibleFirstVisted", new List<GameObject> { Add<RectTransform>("Medal", gacha.transform).gameObject });
                 });
                 Add<GachaPresenter>("GachaPresenter").tag = "Gacha";
                 Add<Campaign>("Campaign").tag = "Campaign";
@@ -152,7 +152,7 @@ public static class Host
                         Get<GameObject>(tickets, "_EffectExp").SetActive(false);
                         for (var i = 0; i < 6; i++)
                         {
-                            var ticket = Add<LansaNo.App.Bonus.BonusTicket>($"Ticket{i}", tickets.transform);
+                            var ticket = Add<BonusTicket>($"Ticket{i}", tickets.transform);
                             ticket.gameObject.AddComponent<CanvasGroup>();
                             Add<Button>("Button", ticket.transform);
                             Add<LansaNo.Core.Effect.EffectParticle>("Effect", ticket.transform).gameObject.SetActive(false);
@@ -183,13 +183,6 @@ public static class Host
                 break;
         }
         OnBuilt?.Invoke(scene);
-    }
-
-    private static GameObject Child(string name, Transform parent)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go;
     }
 
     /// <summary>The persistent managers of the Init scene, with their popups.</summary>
