@@ -58,9 +58,11 @@ public class SceneTests : TestBase
     [Fact]
     public void Gacha_FirstVisit_GuideLocksButtonsFirstDrawSavesAndReloads()
     {
-        Host.Server.Prizes.Clear();
-        Host.Server.Prizes.Add(new GameServer.Prize { Code = "goods_1", Name = "cap" });
-        var user = Visit("Gacha", () => Host.Server.Users.Last().Gold = 1);
+        var user = Visit("Gacha", () =>
+        {
+            Host.Server.Prizes.Add(new GameServer.Prize { Code = "goods_1", Name = "cap" });
+            Host.Server.Users.Last().Gold = 1;
+        });
         var gacha = Find<Gacha>();
         Assert.True(Popup<FirstVisitedPresenter>().gameObject.activeSelf);
         Assert.False(Host.Get<List<Button>>(gacha, "_BtnLockedFirstVisited")[0].interactable);
@@ -266,17 +268,16 @@ public class SceneTests : TestBase
     [Fact]
     public void Collection_ItemPerPresent_PopupShowsDetailsVoiceAndShare()
     {
-        Host.Server.Prizes.Clear();
-        Host.Server.Prizes.AddRange(new[]
-        {
-            new GameServer.Prize { Code = "goods_1", Name = "cap", Stock = 0 },
-            new GameServer.Prize { Code = "voiceimage_0001", Name = "hello" },
-            new GameServer.Prize { Code = "image_2", Name = "got" },
-            new GameServer.Prize { Code = "image_3", Name = "locked" },
-        });
         Sprite sprite = null;
         Visit("Collection", () =>
         {
+            Host.Server.Prizes.AddRange(new[]
+            {
+                new GameServer.Prize { Code = "goods_1", Name = "cap", Stock = 0 },
+                new GameServer.Prize { Code = "voiceimage_0001", Name = "hello" },
+                new GameServer.Prize { Code = "image_2", Name = "got" },
+                new GameServer.Prize { Code = "image_3", Name = "locked" },
+            });
             Asset("goods_1");
             sprite = Asset("voiceimage_0001", 1f).GetComponent<PrefabCollectionItem>().Sprite;
             Asset("image_2");
