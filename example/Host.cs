@@ -4,9 +4,13 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using LansaNo.App;
+using LansaNo.App.Action.Player;
+using LansaNo.App.Event;
 using LansaNo.App.Gacha;
 using LansaNo.App.Manager;
 using LansaNo.App.Network;
+using LansaNo.App.Object;
 using LansaNo.App.Presenter;
 using LansaNo.App.Scene;
 using LansaNo.Core.UI;
@@ -93,7 +97,8 @@ public static class Host
                 });
                 break;
             case "Stage":
-                Add<Stage>("Stage");
+                Add<Stage>("Stage", null, stage => stage.tag = Tag.Stage);
+                BuildStage();
                 break;
             case "Menu":
                 Add<Menu>("Menu", null, menu =>
@@ -141,7 +146,6 @@ public static class Host
         api.Url = Server.Url;
         Set(managers.AddComponent<ApiManager>(), "_Api", api);
         managers.AddComponent<ConnectionManager>();
-        managers.AddComponent<GameController>();
         managers.AddComponent<LansaNo.Ad.IS.AdIronSource>();
         managers.AddComponent<LansaNo.Ad.IS.AdBanner>();
         managers.AddComponent<LansaNo.Ad.IS.AdRectangle>();
@@ -161,6 +165,48 @@ public static class Host
             popup.OnOpen().Subscribe(_ => Print($"popup: {type.Name}"));
         }
         managers.SetActive(true);
+    }
+
+    /// <summary>A stage's own objects: the player, the main camera, the game controller, the clear and game-over screens.</summary>
+    private static void BuildStage()
+    {
+        var prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        var go = new GameObject("Player");
+        go.SetActive(false);
+        go.tag = Tag.Player;
+        go.transform.position = new Vector3(0f, 1f, 0f);
+        var player = go.AddComponent<Player>();
+        Set(player, "_SpriteRenderer", go.AddComponent<SpriteRenderer>());
+        Set(player, "_Rigid", go.AddComponent<Rigidbody2D>());
+        go.GetComponent<Rigidbody2D>().gravityScale = 3f;
+        Set(player, "_Anim", go.AddComponent<Animator>());
+        Set(player, "_Coll", go.AddComponent<BoxCollider2D>());
+        go.AddComponent<Provider>();
+        foreach (var name in new[] { "_PrefabEffectClear", "_PrefabEffectDead" })
+        {
+            var effect = new GameObject(name.Substring(7));
+            effect.transform.SetParent(prefabs.transform, false);
+            Set(player, name, effect);
+        }
+        go.SetActive(true);
+        Add<CameraFollow>("Main Camera", null, camera =>
+        {
+            camera.tag = Tag.Camera;
+            camera.gameObject.AddComponent<Camera>();
+            camera.transform.position = new Vector3(0f, 0f, -10f);
+        });
+        Add<GameController>("GameController");
+        var system = ScriptableObject.CreateInstance<DataSystem>();
+        system.AdInterstitialInterval = 3;
+        Add<LansaNo.App.Presenter.AdInterstitial>("AdInterstitial", null, ad => Set(ad, "_DataSystem", system));
+        foreach (var tag in new[] { Tag.GameClear.Root, Tag.GameOver.Root })
+        {
+            var root = new GameObject(tag) { tag = tag };
+            var screen = new GameObject("Screen");
+            screen.SetActive(false);
+            screen.transform.SetParent(root.transform, false);
+        }
     }
 
     private static AudioClip[] Clips(int count)

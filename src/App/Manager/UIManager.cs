@@ -1,4 +1,5 @@
 using UnityEngine;
+using LansaNo.Core;
 using LansaNo.Core.UI;
 
 namespace LansaNo.App.Manager
@@ -8,11 +9,6 @@ namespace LansaNo.App.Manager
     /// </summary>
     public class UIManager : LansaNo.Core.Singleton<UIManager>
     {
-        [SerializeField]
-        private GameObject _GameClear;
-        [SerializeField]
-        private GameObject _GameOver;
-
         /// <summary>
         /// Opens the child popup whose type is named name (inactive ones too) with param, a new
         /// one when null; returns that param, so callbacks set on it later still run.
@@ -32,20 +28,20 @@ namespace LansaNo.App.Manager
         }
 
         /// <summary>
-        /// クリア画面.
+        /// クリア画面: shows the children of the object tagged GameClear/Root.
         /// </summary>
         public void ShowGameClear(LansaNo.App.Action.Player.Player player)
         {
-            _GameClear.SetActive(true);
+            GameObject.FindWithTag(Tag.GameClear.Root).SetActiveChild(true);
             GameController.Instance?.SetStatus(GameStatus.GameClear);
         }
 
         /// <summary>
-        /// ゲームオーバー画面.
+        /// ゲームオーバー画面: shows the children of the object tagged GameOver/Root.
         /// </summary>
         public void ShowGameOver(LansaNo.App.Action.Player.Player player)
         {
-            _GameOver.SetActive(true);
+            GameObject.FindWithTag(Tag.GameOver.Root).SetActiveChild(true);
             GameController.Instance?.SetStatus(GameStatus.GameOver);
         }
     }
