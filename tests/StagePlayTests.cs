@@ -2,8 +2,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using LansaNo.App;
+using LansaNo.App.Action;
+using LansaNo.App.Action.Event;
 using LansaNo.App.Action.Player;
 using LansaNo.App.Manager;
+using LansaNo.App.Object;
 using LansaNo.App.Scene;
 using UniRx;
 using UnityEngine;
@@ -195,5 +198,309 @@ public class StagePlayTests : TestBase
         Assert.False(Shown(Tag.GameOver.Root));
         Assert.Equal(1, clear);
         Assert.Equal(new[] { GameStatus.GameClear }, status);
+    }
+
+    [Fact]
+    public void Player_MushroomGrowsAndHideGoesBehindTheBush()
+    {
+        BootStage();
+        OnlySe(SoundManager.Se.GetMushroom);
+        EngineLoop.Trigger(_Coll, Thing(Tag.Mushroom, true), true);
+        Assert.True(SePlaying);
+        _Player.OnTapRight();
+        Host.Run(15);
+        Assert.Equal(0f, Velocity.x);
+        Host.Run(16);
+        Assert.Equal(new Vector3(2f, 2f, 2f), _Player.transform.localScale);
+        Assert.Equal(1.75f, _Player.transform.position.y, 3);
+        _Player.OnTapRight();
+        Host.Run(1);
+        Assert.Equal(4.5f, Velocity.x);
+
+        var bush = Thing(Tag.Hide, true);
+        var leaves = bush.gameObject.AddComponent<SpriteRenderer>();
+        leaves.sortingLayerName = Sorting.Front;
+        leaves.sortingOrder = 5;
+        var sprite = _Player.GetComponent<SpriteRenderer>();
+        EngineLoop.Trigger(_Coll, bush, true);
+        Assert.Equal(LayerMask.NameToLayer("Hidden"), _Player.gameObject.layer);
+        Assert.Equal((Sorting.Front, 4), (sprite.sortingLayerName, sprite.sortingOrder));
+        EngineLoop.Trigger(_Coll, bush, false);
+        Assert.Equal(0, _Player.gameObject.layer);
+        Assert.Equal((Sorting.Default, 0), (sprite.sortingLayerName, sprite.sortingOrder));
+    }
+
+    private static Collider2D Machine()
+    {
+        var machine = Thing(Tag.Machine, true);
+        machine.transform.position = new Vector3(5f, 2f, 0f);
+        machine.gameObject.AddComponent<SpriteRenderer>();
+        machine.gameObject.AddComponent<Rigidbody2D>();
+        new GameObject("Crash").transform.SetParent(machine.transform, false);
+        machine.transform.Find("Crash").gameObject.SetActive(false);
+        new GameObject("Plate").transform.SetParent(machine.transform, false);
+        return machine;
+    }
+
+    [Fact]
+    public void Player_RidesMachineHiddenAndCrashesItOnDeath()
+    {
+        BootStage();
+        var stage = Find<Stage>();
+        var sprite = _Player.GetComponent<SpriteRenderer>();
+        var machine = Machine();
+        EngineLoop.Trigger(_Coll, machine, true);
+        Assert.Same(machine.transform, _Player.transform.parent);
+        Assert.Equal(new Vector3(5f, 2f, 0f), _Player.transform.position);
+        Assert.False(sprite.enabled);
+        Assert.True(stage.IsDisableControl);
+        _Player.OnTapLeft();
+        Host.Run(1);
+        Assert.Equal(0f, Velocity.x);
+
+        // The machine's own event hands control back: the player moves without turning.
+        _Player.StartMachineAction();
+        _Player.OnTapLeft();
+        Host.Run(1);
+        Assert.Equal(-4.5f, Velocity.x);
+        Assert.False(sprite.flipX);
+        Assert.False(_Player.GetComponent<Animator>().enabled);
+
+        _Player.GetoffMachine();
+        Assert.Null(_Player.transform.parent);
+        Assert.True(sprite.enabled);
+        Assert.False(stage.IsDisableControl);
+
+        var other = Machine();
+        EngineLoop.Trigger(_Coll, other, true);
+        EngineLoop.Trigger(_Coll, Thing(Tag.Dead, true), true);
+        Assert.True(other.transform.Find("Crash").gameObject.activeSelf);
+        Assert.False(other.transform.Find("Plate").gameObject.activeSelf);
+        Assert.False(other.GetComponent<SpriteRenderer>().enabled);
+        Assert.Equal(RigidbodyType2D.Kinematic, other.GetComponent<Rigidbody2D>().bodyType);
+        Assert.True(machine.GetComponent<SpriteRenderer>().enabled);
+    }
+
+    [Fact]
+    public void Player_VehicleCarriesByItsVelocity()
+    {
+        BootStage();
+        var vehicle = Thing(Tag.Vehicle);
+        var body = vehicle.gameObject.AddComponent<Rigidbody2D>();
+        body.velocity = new Vector2(2f, -3f);
+        var rigid = _Player.GetComponent<Rigidbody2D>();
+
+        // From the side it does not carry.
+        EngineLoop.Collide(_Coll, vehicle, new Vector2(1f, 0f), EngineLoop.Contact.Enter);
+        Host.Run(1);
+        Assert.Equal(Vector2.zero, rigid.velocity);
+
+        // On top: its x on top of the run speed, its y when the same way and faster.
+        EngineLoop.Collide(_Coll, vehicle, new Vector2(0f, 1f), EngineLoop.Contact.Enter);
+        rigid.velocity = new Vector2(0f, -1f);
+        _Player.OnTapRight();
+        Host.Run(1);
+        Assert.Equal(new Vector2(6.5f, -3f), rigid.velocity);
+        rigid.velocity = new Vector2(0f, 2f);
+        Host.Run(1);
+        Assert.Equal(new Vector2(2f, 2f), rigid.velocity);
+        body.velocity = new Vector2(2f, 1f);
+        rigid.velocity = new Vector2(0f, 4f);
+        Host.Run(1);
+        Assert.Equal(new Vector2(2f, 4f), rigid.velocity);
+
+        EngineLoop.Collide(_Coll, vehicle, new Vector2(0f, 1f), EngineLoop.Contact.Exit);
+        Host.Run(1);
+        Assert.Equal(new Vector2(0f, 4f), rigid.velocity);
+    }
+
+    private static T Event<T>(Transform target, System.Action<T> setup = null) where T : Component => Host.Add<T>(typeof(T).Name, null, e =>
+    {
+        Host.Set(e, "_Trans", target);
+        setup?.Invoke(e);
+    });
+
+    [Fact]
+    public void Warp_FadesPansTeleportsAndFadesIn()
+    {
+        BootStage();
+        var camera = Find<CameraFollow>();
+        var sprite = _Player.GetComponent<SpriteRenderer>();
+        var rigid = _Player.GetComponent<Rigidbody2D>();
+        var target = new GameObject("Target").transform;
+        target.position = new Vector3(8f, 1f, 0f);
+        var warp = Event<EventWarp>(target);
+
+        warp.gameObject.SendEvent();
+        Assert.Equal(RigidbodyType2D.Kinematic, rigid.bodyType);
+        Host.Run(7);
+        Assert.Equal(0f, sprite.color.a);
+        Assert.True(camera.IsDisable);
+        Host.Run(24);
+        Assert.Equal(4f, camera.transform.position.x, 0);
+        Assert.Equal(0f, _Player.transform.position.x);
+        Host.Run(26);
+        Assert.False(camera.IsDisable);
+        Assert.Equal(new Vector3(8f, 1f, 0f), _Player.transform.position);
+        Host.Run(7);
+        Assert.Equal(1f, sprite.color.a);
+        Assert.Equal(RigidbodyType2D.Dynamic, rigid.bodyType);
+        Assert.Equal(8f, camera.transform.position.x);
+        _Player.OnTapRight();
+        Host.Run(1);
+        Assert.Equal(4.5f, Velocity.x);
+
+        // Dead: nothing happens.
+        _Player.SetActionDead();
+        target.position = new Vector3(-8f, 1f, 0f);
+        warp.gameObject.SendEvent();
+        _Player.GetComponent<Player>().SetWarp(target);
+        Host.Run(10);
+        Assert.Equal(1f, sprite.color.a);
+        Assert.Equal(8f, _Player.transform.position.x, 0);
+    }
+
+    [Fact]
+    public void WarpPipe_SlidesInHidesAndComesOutOfTheTarget()
+    {
+        BootStage();
+        OnlySe(SoundManager.Se.EnterPipe);
+        var camera = Find<CameraFollow>();
+        var sprite = _Player.GetComponent<SpriteRenderer>();
+        var target = new GameObject("Exit").transform;
+        target.position = new Vector3(6f, 2f, 0f);
+        target.localEulerAngles = new Vector3(0f, 0f, 90f);
+        var done = new GameObject("Done");
+        done.SetActive(false);
+        var pipe = Event<EventWarpPipe>(target, e =>
+        {
+            Host.Set(e, "_LayerNamer", Sorting.Bg);
+            Host.Set(e, "_Order", 3);
+            Host.Set(e, "_PipeFrom", PipeDir.Downward);
+            Host.Set(e, "_PipeTo", PipeDir.Upward);
+            Host.Set(e, "_Delay", 0.5f);
+            Host.Set(e, "_CompleteAct", new List<GameObject> { null, done });
+        });
+
+        pipe.gameObject.SendEvent();
+        Assert.True(SePlaying);
+        Assert.False(_Coll.enabled);
+        Assert.Equal((Sorting.Bg, 3), (sprite.sortingLayerName, sprite.sortingOrder));
+        Host.Run(61);
+        Assert.Equal(new Vector3(0f, -0.5f, 0f), _Player.transform.position);
+        Assert.False(sprite.enabled);
+        Host.Run(31);
+        Assert.True(sprite.enabled);
+        // Upward: 1.5 below the target in its own axes, turned 90 degrees: 1.5 to its right.
+        Assert.Equal(7.5f, _Player.transform.position.x, 3);
+        Assert.Equal(2f, _Player.transform.position.y, 3);
+        Assert.True(camera.IsDisable);
+        Host.Run(20);
+        Assert.Equal(6f, camera.transform.position.x, 3);
+        Host.Run(41);
+        Assert.Equal(new Vector3(6f, 2f, 0f), _Player.transform.position);
+        Assert.False(camera.IsDisable);
+        Assert.True(done.activeSelf);
+        Assert.True(_Coll.enabled);
+        Assert.Equal((Sorting.Default, 0), (sprite.sortingLayerName, sprite.sortingOrder));
+
+        _Player.SetActionDead();
+        _Player.SetWarpPipe(target, Sorting.Bg, 3, PipeDir.Downward, PipeDir.Upward, 0f, new List<GameObject>());
+        Assert.False(SePlaying);
+        Assert.True(_Coll.enabled);
+    }
+
+    [Fact]
+    public void Player_GroundsOnlyFromBelowOnGroundGimmickOrVehicle()
+    {
+        BootStage();
+        var ground = Thing(Tag.Ground);
+        var jumps = 0;
+        foreach (var (tag, normal, phase) in new[]
+        {
+            (Tag.Ground, new Vector2(1f, 0f), EngineLoop.Contact.Enter),
+            (Tag.Ground, new Vector2(0f, -1f), EngineLoop.Contact.Enter),
+            (Tag.Unknown, new Vector2(0f, 1f), EngineLoop.Contact.Enter),
+            (Tag.Gimmick, new Vector2(0.6f, 0.8f), EngineLoop.Contact.Enter),
+            (Tag.Vehicle, new Vector2(0f, 1f), EngineLoop.Contact.Enter),
+            (Tag.Ground, new Vector2(0f, 1f), EngineLoop.Contact.Stay),
+        })
+        {
+            _Player.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
+            var thing = Thing(tag);
+            thing.gameObject.AddComponent<Rigidbody2D>();
+            EngineLoop.Collide(_Coll, thing, normal, phase);
+            _Player.OnTapJump();
+            Host.Run(2);
+            jumps += Velocity.y > 0 ? 1 : 0;
+            _Player.OnTapJumpOff();
+            EngineLoop.Collide(_Coll, ground, normal, EngineLoop.Contact.Exit);
+            Host.Run(1);
+        }
+        Assert.Equal(3, jumps);
+
+        // Rising: a Stay contact does not ground; the first of two ground contacts ending ungrounds.
+        _Player.GetComponent<Rigidbody2D>().velocity = new Vector2(0f, 1f);
+        EngineLoop.Collide(_Coll, ground, new Vector2(0f, 1f), EngineLoop.Contact.Stay);
+        _Player.OnTapJump();
+        Host.Run(2);
+        Assert.Equal(1f, Velocity.y);
+        EngineLoop.Collide(_Coll, ground, new Vector2(0f, 1f), EngineLoop.Contact.Enter);
+        EngineLoop.Collide(_Coll, Thing(Tag.Ground), new Vector2(0f, 1f), EngineLoop.Contact.Enter);
+        EngineLoop.Collide(_Coll, ground, new Vector2(0f, 1f), EngineLoop.Contact.Exit);
+        Host.Run(2);
+        Assert.Equal(1f, Velocity.y);
+    }
+
+    [Fact]
+    public void Player_InvincibleIgnoresDeathAndSandwichKillsWhenAllTouch()
+    {
+        Collider2D top = null, bottom = null;
+        BootStage(scene =>
+        {
+            top = Thing(Tag.Gimmick, true);
+            bottom = Thing(Tag.Ground);
+            Host.Set(Host.Add<EventSandwichedPlayerDead>("Press"), "Targets", new List<Collider2D> { top, bottom });
+        });
+        Assert.False(top.isTrigger);
+        var anim = _Player.GetComponent<Animator>();
+        _Player.SetInvincible(true);
+        EngineLoop.Trigger(_Coll, Thing(Tag.Dead, true), true);
+        EngineLoop.ParticleCollision(Thing(Tag.Dead).gameObject, _Player.gameObject);
+        Assert.False(anim.GetBool("Dead"));
+        _Player.SetInvincible(false);
+
+        EngineLoop.Collide(_Coll, top, new Vector2(0f, -1f), EngineLoop.Contact.Enter);
+        EngineLoop.Collide(_Coll, top, new Vector2(0f, -1f), EngineLoop.Contact.Exit);
+        EngineLoop.Collide(_Coll, bottom, new Vector2(0f, 1f), EngineLoop.Contact.Enter);
+        Assert.False(anim.GetBool("Dead"));
+        EngineLoop.Collide(_Coll, top, new Vector2(0f, -1f), EngineLoop.Contact.Enter);
+        Assert.True(anim.GetBool("Dead"));
+        Assert.True(Shown(Tag.GameOver.Root));
+    }
+
+    [Fact]
+    public void Player_DisableAndGhostActions()
+    {
+        BootStage();
+        var anim = _Player.GetComponent<Animator>();
+        var sprite = _Player.GetComponent<SpriteRenderer>();
+        sprite.flipX = true;
+        _Player.StartDisableAction();
+        _Player.OnTapRight();
+        Host.Run(1);
+        Assert.Equal(0f, Velocity.x);
+        Assert.False(anim.enabled);
+        Assert.False(sprite.flipX);
+        Assert.Equal(RigidbodyType2D.Kinematic, _Player.GetComponent<Rigidbody2D>().bodyType);
+
+        // The ghost turns the player round and lets it move, still without animation.
+        _Player.StartGhostAction();
+        Assert.True(sprite.flipX);
+        _Player.OnTapLeft();
+        Host.Run(1);
+        Assert.Equal(-4.5f, Velocity.x);
+        Assert.True(sprite.flipX);
+        Assert.False(anim.enabled);
     }
 }
