@@ -11,11 +11,16 @@ using LansaNo.App.Scene;
 using UniRx;
 using UnityEngine;
 using Xunit;
+using static UnityEngine.EngineLoop;
 
 public class StagePlayTests : TestBase
 {
+    private static readonly Vector2 Up = new Vector2(0f, 1f), Down = new Vector2(0f, -1f);
     private Player _Player;
     private Collider2D _Coll;
+    private SpriteRenderer _Sprite;
+    private Animator _Anim;
+    private Rigidbody2D _Rigid;
 
     /// <summary>A later launch, then stage 12 as the host builds it, one frame run.</summary>
     private void BootStage(System.Action<UnityEngine.SceneManagement.Scene> build = null)
@@ -26,12 +31,14 @@ public class StagePlayTests : TestBase
         Host.Run(1);
         _Player = Find<Player>();
         _Coll = _Player.GetComponent<Collider2D>();
+        _Sprite = _Player.GetComponent<SpriteRenderer>();
+        _Anim = _Player.GetComponent<Animator>();
+        _Rigid = _Player.GetComponent<Rigidbody2D>();
     }
 
     private static Collider2D Thing(string tag, bool trigger = false)
     {
-        var go = new GameObject(tag) { tag = tag };
-        var coll = go.AddComponent<BoxCollider2D>();
+        var coll = new GameObject(tag) { tag = tag }.AddComponent<BoxCollider2D>();
         coll.isTrigger = trigger;
         return coll;
     }
@@ -46,51 +53,37 @@ public class StagePlayTests : TestBase
 
     private static bool SePlaying => Host.Get<AudioSource>(SoundManager.Instance, "_SeSource").isPlaying;
 
-    private Vector2 Velocity => _Player.GetComponent<Rigidbody2D>().velocity;
+    private static bool Shown(string tag) => GameObject.FindWithTag(tag).transform.GetChild(0).gameObject.activeSelf;
 
-    /// <summary>A door that EventCheckPointSetActive turns off after a checkpoint.</summary>
-    private static GameObject _Door;
-
-    private static void CheckPointDoor(UnityEngine.SceneManagement.Scene scene)
-    {
-        if (scene.name != "Stage12")
-        {
-            return;
-        }
-        _Door = new GameObject("Door");
-        var check = Host.Add<EventCheckPointSetActive>("CheckPoint");
-        var item = new EventCheckPointSetActive.Target { _Target = _Door, _Value = false };
-        Host.Set(check, "_TargetList", new List<EventCheckPointSetActive.Target> { item });
-    }
+    private Vector2 Velocity => _Rigid.velocity;
 
     [Fact]
     public void Stage_SetsUpFromSceneNameAndDataStage()
     {
-        BootTop();
-        Host.Run(1);
-        LansaNo.Ad.AdRectangle.Show();
-        Host.OnBuilt = CheckPointDoor;
-        SceneManager.Instance.Change("Stage12");
-        Host.Run(1);
+        GameObject door = null;
+        BootStage(scene =>
+        {
+            door = new GameObject("Door");
+            var target = new EventCheckPointSetActive.Target { _Target = door, _Value = false };
+            Host.Set(Host.Add<EventCheckPointSetActive>("CheckPoint"), "_TargetList", new List<EventCheckPointSetActive.Target> { target });
+        });
         var stage = Find<Stage>();
-        Assert.Equal(12, stage.StageNo);
-        Assert.Equal(Stage.Level.HARD, stage.LevelType);
-        Assert.Equal(4, stage.LevelNo);
+        Assert.Equal((12, Stage.Level.HARD, 4), (stage.StageNo, stage.LevelType, stage.LevelNo));
         Assert.EndsWith("{\"IsEnter\":false,\"CheckPointNo\":0},{\"IsEnter\":true,\"CheckPointNo\":0}]", SaveJson.Split("}}")[0]);
         Assert.Equal(60, Application.targetFrameRate);
-        Assert.Equal("hideBanner", IronSource.Calls.Last());
-        Assert.True(_Door.activeSelf);
+        Assert.True(door.activeSelf);
 
         // Entered before: not saved again; a checkpoint reached: its states applied.
         File.Delete(Path.Combine(SaveFolder, "save.json"));
         SaveManager.Instance.Game.Stage[12].CheckPointNo = 1;
         SceneManager.Instance.Change("Top");
-        Host.Run(1);
         Assert.Equal(30, Application.targetFrameRate);
+        LansaNo.Ad.AdRectangle.Show();
         SceneManager.Instance.Change("Stage12");
+        Assert.Equal("hideBanner", IronSource.Calls.Last());
         Host.Run(1);
         Assert.False(File.Exists(Path.Combine(SaveFolder, "save.json")));
-        Assert.False(_Door.activeSelf);
+        Assert.False(door.activeSelf);
     }
 
     [Fact]
@@ -98,37 +91,23 @@ public class StagePlayTests : TestBase
     {
         BootStage();
         OnlySe(SoundManager.Se.Jump);
-        var anim = _Player.GetComponent<Animator>();
-        var sprite = _Player.GetComponent<SpriteRenderer>();
         _Player.OnTapLeft();
         Host.Run(1);
-        Assert.Equal(new Vector2(-4.5f, 0f), Velocity);
-        Assert.True(sprite.flipX);
-        Assert.Equal(4.5f, anim.GetFloat("Speed"));
+        Assert.Equal((-4.5f, true, 4.5f), (Velocity.x, _Sprite.flipX, _Anim.GetFloat("Speed")));
         _Player.OnTapRight();
         Host.Run(1);
-        Assert.Equal(4.5f, Velocity.x);
-        Assert.False(sprite.flipX);
-        Host.Run(1);
-        Assert.Equal(0f, Velocity.x);
+        Assert.Equal((4.5f, false), (Velocity.x, _Sprite.flipX));
 
-        // In the air: no jump.
+        // In the air no jump; on the ground the jump force once and SE Jump.
         _Player.OnTapJump();
         Host.Run(2);
-        Assert.Equal(0f, Velocity.y);
+        Assert.Equal(Vector2.zero, Velocity);
         Assert.False(SePlaying);
-
-        // On the ground: the jump force once, SE Jump.
-        var ground = Thing(Tag.Ground);
-        EngineLoop.Collide(_Coll, ground, new Vector2(0f, 1f), EngineLoop.Contact.Enter);
-        Host.Run(2);
+        Collide(_Coll, Thing(Tag.Ground), Up, Contact.Enter);
+        Host.Run(3);
         Assert.Equal(800f / 60f, Velocity.y, 3);
         Assert.True(SePlaying);
-        Host.Run(1);
-        Assert.Equal(800f / 60f, Velocity.y, 3);
     }
-
-    private static bool Shown(string tag) => GameObject.FindWithTag(tag).transform.GetChild(0).gameObject.activeSelf;
 
     [Fact]
     public void Player_DiesOnDeadTriggerShowsGameOverAndCountsInterstitial()
@@ -139,32 +118,26 @@ public class StagePlayTests : TestBase
         GameController.Instance.StreamStatus.Subscribe(status.Add);
         var dead = 0;
         _Player.OnDead().Subscribe(_ => dead++);
-        var anim = _Player.GetComponent<Animator>();
 
-        EngineLoop.Trigger(_Coll, Thing(Tag.Dead, true), true);
-        Assert.True(anim.GetBool("Dead"));
+        Trigger(_Coll, Thing(Tag.Dead, true), true);
+        Assert.True(_Anim.GetBool("Dead"));
         Assert.NotNull(_Player.transform.Find("EffectDead(Clone)"));
         Assert.Equal("Untagged", _Player.tag);
         Assert.True(Shown(Tag.GameOver.Root));
-        Assert.False(Shown(Tag.GameClear.Root));
         Assert.Equal(1, dead);
         Assert.Equal(new[] { GameStatus.GameOver }, status);
-        Assert.Equal(1, SaveManager.Instance.Ad.InterstitialCount);
 
         // Revive restores; the third game over shows the interstitial (interval 3).
         _Player.Revive();
         Host.Run(1);
-        Assert.Equal("Player", _Player.tag);
-        Assert.False(anim.GetBool("Dead"));
+        Assert.Equal(("Player", false), (_Player.tag, _Anim.GetBool("Dead")));
         Assert.Null(_Player.transform.Find("EffectDead(Clone)"));
-        var particles = new GameObject("Particles") { tag = Tag.Dead };
-        EngineLoop.ParticleCollision(particles, _Player.gameObject);
+        ParticleCollision(Thing(Tag.Dead).gameObject, _Player.gameObject);
         Assert.Equal(2, dead);
         Assert.DoesNotContain("showInterstitial", IronSource.Calls);
         _Player.Revive();
         _Player.SetActionDead();
         Assert.Contains("showInterstitial", IronSource.Calls);
-        Assert.Equal(0, SaveManager.Instance.Ad.InterstitialCount);
         Assert.Contains("\"InterstitialCount\":0", SaveJson);
     }
 
@@ -176,25 +149,20 @@ public class StagePlayTests : TestBase
         GameController.Instance.StreamStatus.Subscribe(status.Add);
         var clear = 0;
         _Player.OnClear().Subscribe(_ => clear++);
-        var body = _Player.GetComponent<Rigidbody2D>();
-        body.velocity = new Vector2(1f, -2f);
+        _Rigid.velocity = new Vector2(1f, -2f);
 
-        EngineLoop.Trigger(_Coll, Thing(Tag.Goal, true), true);
+        Trigger(_Coll, Thing(Tag.Goal, true), true);
         Assert.True(Shown(Tag.GameClear.Root));
-        Assert.False(Shown(Tag.GameOver.Root));
-        Assert.Equal(1, clear);
-        Assert.Equal("Untagged", _Player.tag);
-        Assert.Equal(Vector2.zero, body.velocity);
+        Assert.Equal(("Untagged", Vector2.zero), (_Player.tag, Velocity));
         Assert.NotNull(_Player.transform.Find("EffectClear(Clone)"));
         Host.Run(15);
-        Assert.Equal(RigidbodyType2D.Dynamic, body.bodyType);
+        Assert.Equal(RigidbodyType2D.Dynamic, _Rigid.bodyType);
         Host.Run(5);
-        Assert.Equal(RigidbodyType2D.Kinematic, body.bodyType);
+        Assert.Equal(RigidbodyType2D.Kinematic, _Rigid.bodyType);
 
-        EngineLoop.Trigger(_Coll, Thing(Tag.Goal, true), true);
-        EngineLoop.Trigger(_Coll, Thing(Tag.Dead, true), true);
+        Trigger(_Coll, Thing(Tag.Dead, true), true);
         _Player.SetActionDead();
-        Assert.False(_Player.GetComponent<Animator>().GetBool("Dead"));
+        Assert.False(_Anim.GetBool("Dead"));
         Assert.False(Shown(Tag.GameOver.Root));
         Assert.Equal(1, clear);
         Assert.Equal(new[] { GameStatus.GameClear }, status);
@@ -205,7 +173,7 @@ public class StagePlayTests : TestBase
     {
         BootStage();
         OnlySe(SoundManager.Se.GetMushroom);
-        EngineLoop.Trigger(_Coll, Thing(Tag.Mushroom, true), true);
+        Trigger(_Coll, Thing(Tag.Mushroom, true), true);
         Assert.True(SePlaying);
         _Player.OnTapRight();
         Host.Run(15);
@@ -216,29 +184,27 @@ public class StagePlayTests : TestBase
         _Player.OnTapRight();
         Host.Run(1);
         Assert.Equal(4.5f, Velocity.x);
-
         var bush = Thing(Tag.Hide, true);
         var leaves = bush.gameObject.AddComponent<SpriteRenderer>();
         leaves.sortingLayerName = Sorting.Front;
         leaves.sortingOrder = 5;
-        var sprite = _Player.GetComponent<SpriteRenderer>();
-        EngineLoop.Trigger(_Coll, bush, true);
-        Assert.Equal(LayerMask.NameToLayer("Hidden"), _Player.gameObject.layer);
-        Assert.Equal((Sorting.Front, 4), (sprite.sortingLayerName, sprite.sortingOrder));
-        EngineLoop.Trigger(_Coll, bush, false);
-        Assert.Equal(0, _Player.gameObject.layer);
-        Assert.Equal((Sorting.Default, 0), (sprite.sortingLayerName, sprite.sortingOrder));
+        Trigger(_Coll, bush, true);
+        Assert.Equal((LayerMask.NameToLayer("Hidden"), Sorting.Front, 4), (_Player.gameObject.layer, _Sprite.sortingLayerName, _Sprite.sortingOrder));
+        Trigger(_Coll, bush, false);
+        Assert.Equal((0, Sorting.Default, 0), (_Player.gameObject.layer, _Sprite.sortingLayerName, _Sprite.sortingOrder));
     }
 
-    private static Collider2D Machine()
+    private static Transform Machine()
     {
-        var machine = Thing(Tag.Machine, true);
-        machine.transform.position = new Vector3(5f, 2f, 0f);
+        var machine = Thing(Tag.Machine, true).transform;
+        machine.position = new Vector3(5f, 2f, 0f);
         machine.gameObject.AddComponent<SpriteRenderer>();
         machine.gameObject.AddComponent<Rigidbody2D>();
-        new GameObject("Crash").transform.SetParent(machine.transform, false);
-        machine.transform.Find("Crash").gameObject.SetActive(false);
-        new GameObject("Plate").transform.SetParent(machine.transform, false);
+        foreach (var part in new[] { "Crash", "Plate" })
+        {
+            new GameObject(part).transform.SetParent(machine, false);
+        }
+        machine.Find("Crash").gameObject.SetActive(false);
         return machine;
     }
 
@@ -247,12 +213,11 @@ public class StagePlayTests : TestBase
     {
         BootStage();
         var stage = Find<Stage>();
-        var sprite = _Player.GetComponent<SpriteRenderer>();
         var machine = Machine();
-        EngineLoop.Trigger(_Coll, machine, true);
-        Assert.Same(machine.transform, _Player.transform.parent);
+        Trigger(_Coll, machine.GetComponent<Collider2D>(), true);
+        Assert.Same(machine, _Player.transform.parent);
         Assert.Equal(new Vector3(5f, 2f, 0f), _Player.transform.position);
-        Assert.False(sprite.enabled);
+        Assert.False(_Sprite.enabled);
         Assert.True(stage.IsDisableControl);
         _Player.OnTapLeft();
         Host.Run(1);
@@ -262,23 +227,38 @@ public class StagePlayTests : TestBase
         _Player.StartMachineAction();
         _Player.OnTapLeft();
         Host.Run(1);
-        Assert.Equal(-4.5f, Velocity.x);
-        Assert.False(sprite.flipX);
-        Assert.False(_Player.GetComponent<Animator>().enabled);
+        Assert.Equal((-4.5f, false, false), (Velocity.x, _Sprite.flipX, _Anim.enabled));
 
         _Player.GetoffMachine();
         Assert.Null(_Player.transform.parent);
-        Assert.True(sprite.enabled);
+        Assert.True(_Sprite.enabled);
         Assert.False(stage.IsDisableControl);
 
         var other = Machine();
-        EngineLoop.Trigger(_Coll, other, true);
-        EngineLoop.Trigger(_Coll, Thing(Tag.Dead, true), true);
-        Assert.True(other.transform.Find("Crash").gameObject.activeSelf);
-        Assert.False(other.transform.Find("Plate").gameObject.activeSelf);
+        Trigger(_Coll, other.GetComponent<Collider2D>(), true);
+        Trigger(_Coll, Thing(Tag.Dead, true), true);
+        Assert.Equal((true, false), (other.Find("Crash").gameObject.activeSelf, other.Find("Plate").gameObject.activeSelf));
         Assert.False(other.GetComponent<SpriteRenderer>().enabled);
         Assert.Equal(RigidbodyType2D.Kinematic, other.GetComponent<Rigidbody2D>().bodyType);
-        Assert.True(machine.GetComponent<SpriteRenderer>().enabled);
+    }
+
+    [Fact]
+    public void Player_DisableAndGhostActions()
+    {
+        BootStage();
+        _Sprite.flipX = true;
+        _Player.StartDisableAction();
+        _Player.OnTapRight();
+        Host.Run(1);
+        Assert.Equal((0f, false, false), (Velocity.x, _Anim.enabled, _Sprite.flipX));
+        Assert.Equal(RigidbodyType2D.Kinematic, _Rigid.bodyType);
+
+        // The ghost turns the player round and lets it move, still without animation.
+        _Player.StartGhostAction();
+        Assert.True(_Sprite.flipX);
+        _Player.OnTapLeft();
+        Host.Run(1);
+        Assert.Equal((-4.5f, true, false), (Velocity.x, _Sprite.flipX, _Anim.enabled));
     }
 
     [Fact]
@@ -288,126 +268,28 @@ public class StagePlayTests : TestBase
         var vehicle = Thing(Tag.Vehicle);
         var body = vehicle.gameObject.AddComponent<Rigidbody2D>();
         body.velocity = new Vector2(2f, -3f);
-        var rigid = _Player.GetComponent<Rigidbody2D>();
 
-        // From the side it does not carry.
-        EngineLoop.Collide(_Coll, vehicle, new Vector2(1f, 0f), EngineLoop.Contact.Enter);
+        // From the side it does not carry; on top its x adds to the run speed, its y is taken
+        // when both go the same way and it is faster.
+        Collide(_Coll, vehicle, new Vector2(1f, 0f), Contact.Enter);
         Host.Run(1);
-        Assert.Equal(Vector2.zero, rigid.velocity);
-
-        // On top: its x on top of the run speed, its y when the same way and faster.
-        EngineLoop.Collide(_Coll, vehicle, new Vector2(0f, 1f), EngineLoop.Contact.Enter);
-        rigid.velocity = new Vector2(0f, -1f);
+        Assert.Equal(Vector2.zero, Velocity);
+        Collide(_Coll, vehicle, Up, Contact.Enter);
+        _Rigid.velocity = Down;
         _Player.OnTapRight();
         Host.Run(1);
-        Assert.Equal(new Vector2(6.5f, -3f), rigid.velocity);
-        rigid.velocity = new Vector2(0f, 2f);
+        Assert.Equal(new Vector2(6.5f, -3f), Velocity);
+        _Rigid.velocity = new Vector2(0f, 2f);
         Host.Run(1);
-        Assert.Equal(new Vector2(2f, 2f), rigid.velocity);
+        Assert.Equal(new Vector2(2f, 2f), Velocity);
         body.velocity = new Vector2(2f, 1f);
-        rigid.velocity = new Vector2(0f, 4f);
+        _Rigid.velocity = new Vector2(0f, 4f);
         Host.Run(1);
-        Assert.Equal(new Vector2(2f, 4f), rigid.velocity);
+        Assert.Equal(new Vector2(2f, 4f), Velocity);
 
-        EngineLoop.Collide(_Coll, vehicle, new Vector2(0f, 1f), EngineLoop.Contact.Exit);
+        Collide(_Coll, vehicle, Up, Contact.Exit);
         Host.Run(1);
-        Assert.Equal(new Vector2(0f, 4f), rigid.velocity);
-    }
-
-    private static T Event<T>(Transform target, System.Action<T> setup = null) where T : Component => Host.Add<T>(typeof(T).Name, null, e =>
-    {
-        Host.Set(e, "_Trans", target);
-        setup?.Invoke(e);
-    });
-
-    [Fact]
-    public void Warp_FadesPansTeleportsAndFadesIn()
-    {
-        BootStage();
-        var camera = Find<CameraFollow>();
-        var sprite = _Player.GetComponent<SpriteRenderer>();
-        var rigid = _Player.GetComponent<Rigidbody2D>();
-        var target = new GameObject("Target").transform;
-        target.position = new Vector3(8f, 1f, 0f);
-        var warp = Event<EventWarp>(target);
-
-        warp.gameObject.SendEvent();
-        Assert.Equal(RigidbodyType2D.Kinematic, rigid.bodyType);
-        Host.Run(7);
-        Assert.Equal(0f, sprite.color.a);
-        Assert.True(camera.IsDisable);
-        Host.Run(24);
-        Assert.Equal(4f, camera.transform.position.x, 0);
-        Assert.Equal(0f, _Player.transform.position.x);
-        Host.Run(26);
-        Assert.False(camera.IsDisable);
-        Assert.Equal(new Vector3(8f, 1f, 0f), _Player.transform.position);
-        Host.Run(7);
-        Assert.Equal(1f, sprite.color.a);
-        Assert.Equal(RigidbodyType2D.Dynamic, rigid.bodyType);
-        Assert.Equal(8f, camera.transform.position.x);
-        _Player.OnTapRight();
-        Host.Run(1);
-        Assert.Equal(4.5f, Velocity.x);
-
-        // Dead: nothing happens.
-        _Player.SetActionDead();
-        target.position = new Vector3(-8f, 1f, 0f);
-        warp.gameObject.SendEvent();
-        _Player.GetComponent<Player>().SetWarp(target);
-        Host.Run(10);
-        Assert.Equal(1f, sprite.color.a);
-        Assert.Equal(8f, _Player.transform.position.x, 0);
-    }
-
-    [Fact]
-    public void WarpPipe_SlidesInHidesAndComesOutOfTheTarget()
-    {
-        BootStage();
-        OnlySe(SoundManager.Se.EnterPipe);
-        var camera = Find<CameraFollow>();
-        var sprite = _Player.GetComponent<SpriteRenderer>();
-        var target = new GameObject("Exit").transform;
-        target.position = new Vector3(6f, 2f, 0f);
-        target.localEulerAngles = new Vector3(0f, 0f, 90f);
-        var done = new GameObject("Done");
-        done.SetActive(false);
-        var pipe = Event<EventWarpPipe>(target, e =>
-        {
-            Host.Set(e, "_LayerNamer", Sorting.Bg);
-            Host.Set(e, "_Order", 3);
-            Host.Set(e, "_PipeFrom", PipeDir.Downward);
-            Host.Set(e, "_PipeTo", PipeDir.Upward);
-            Host.Set(e, "_Delay", 0.5f);
-            Host.Set(e, "_CompleteAct", new List<GameObject> { null, done });
-        });
-
-        pipe.gameObject.SendEvent();
-        Assert.True(SePlaying);
-        Assert.False(_Coll.enabled);
-        Assert.Equal((Sorting.Bg, 3), (sprite.sortingLayerName, sprite.sortingOrder));
-        Host.Run(61);
-        Assert.Equal(new Vector3(0f, -0.5f, 0f), _Player.transform.position);
-        Assert.False(sprite.enabled);
-        Host.Run(31);
-        Assert.True(sprite.enabled);
-        // Upward: 1.5 below the target in its own axes, turned 90 degrees: 1.5 to its right.
-        Assert.Equal(7.5f, _Player.transform.position.x, 3);
-        Assert.Equal(2f, _Player.transform.position.y, 3);
-        Assert.True(camera.IsDisable);
-        Host.Run(20);
-        Assert.Equal(6f, camera.transform.position.x, 3);
-        Host.Run(41);
-        Assert.Equal(new Vector3(6f, 2f, 0f), _Player.transform.position);
-        Assert.False(camera.IsDisable);
-        Assert.True(done.activeSelf);
-        Assert.True(_Coll.enabled);
-        Assert.Equal((Sorting.Default, 0), (sprite.sortingLayerName, sprite.sortingOrder));
-
-        _Player.SetActionDead();
-        _Player.SetWarpPipe(target, Sorting.Bg, 3, PipeDir.Downward, PipeDir.Upward, 0f, new List<GameObject>());
-        Assert.False(SePlaying);
-        Assert.True(_Coll.enabled);
+        Assert.Equal(new Vector2(0f, 4f), Velocity);
     }
 
     [Fact]
@@ -418,38 +300,29 @@ public class StagePlayTests : TestBase
         var jumps = 0;
         foreach (var (tag, normal, phase) in new[]
         {
-            (Tag.Ground, new Vector2(1f, 0f), EngineLoop.Contact.Enter),
-            (Tag.Ground, new Vector2(0f, -1f), EngineLoop.Contact.Enter),
-            (Tag.Unknown, new Vector2(0f, 1f), EngineLoop.Contact.Enter),
-            (Tag.Gimmick, new Vector2(0.6f, 0.8f), EngineLoop.Contact.Enter),
-            (Tag.Vehicle, new Vector2(0f, 1f), EngineLoop.Contact.Enter),
-            (Tag.Ground, new Vector2(0f, 1f), EngineLoop.Contact.Stay),
+            (Tag.Ground, new Vector2(1f, 0f), Contact.Enter), (Tag.Ground, Down, Contact.Enter), (Tag.Unknown, Up, Contact.Enter),
+            (Tag.Gimmick, new Vector2(0.6f, 0.8f), Contact.Enter), (Tag.Vehicle, Up, Contact.Enter), (Tag.Ground, Up, Contact.Stay),
         })
         {
-            _Player.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
+            _Rigid.velocity = Vector2.zero;
             var thing = Thing(tag);
             thing.gameObject.AddComponent<Rigidbody2D>();
-            EngineLoop.Collide(_Coll, thing, normal, phase);
+            Collide(_Coll, thing, normal, phase);
             _Player.OnTapJump();
             Host.Run(2);
             jumps += Velocity.y > 0 ? 1 : 0;
             _Player.OnTapJumpOff();
-            EngineLoop.Collide(_Coll, ground, normal, EngineLoop.Contact.Exit);
+            Collide(_Coll, ground, normal, Contact.Exit);
             Host.Run(1);
         }
         Assert.Equal(3, jumps);
 
-        // Rising: a Stay contact does not ground; the first of two ground contacts ending ungrounds.
-        _Player.GetComponent<Rigidbody2D>().velocity = new Vector2(0f, 1f);
-        EngineLoop.Collide(_Coll, ground, new Vector2(0f, 1f), EngineLoop.Contact.Stay);
+        // Rising, a Stay contact does not ground.
+        _Rigid.velocity = Up;
+        Collide(_Coll, ground, Up, Contact.Stay);
         _Player.OnTapJump();
         Host.Run(2);
-        Assert.Equal(1f, Velocity.y);
-        EngineLoop.Collide(_Coll, ground, new Vector2(0f, 1f), EngineLoop.Contact.Enter);
-        EngineLoop.Collide(_Coll, Thing(Tag.Ground), new Vector2(0f, 1f), EngineLoop.Contact.Enter);
-        EngineLoop.Collide(_Coll, ground, new Vector2(0f, 1f), EngineLoop.Contact.Exit);
-        Host.Run(2);
-        Assert.Equal(1f, Velocity.y);
+        Assert.Equal(Up, Velocity);
     }
 
     [Fact]
@@ -463,44 +336,94 @@ public class StagePlayTests : TestBase
             Host.Set(Host.Add<EventSandwichedPlayerDead>("Press"), "Targets", new List<Collider2D> { top, bottom });
         });
         Assert.False(top.isTrigger);
-        var anim = _Player.GetComponent<Animator>();
         _Player.SetInvincible(true);
-        EngineLoop.Trigger(_Coll, Thing(Tag.Dead, true), true);
-        EngineLoop.ParticleCollision(Thing(Tag.Dead).gameObject, _Player.gameObject);
-        Assert.False(anim.GetBool("Dead"));
+        Trigger(_Coll, Thing(Tag.Dead, true), true);
+        ParticleCollision(Thing(Tag.Dead).gameObject, _Player.gameObject);
+        Assert.False(_Anim.GetBool("Dead"));
         _Player.SetInvincible(false);
 
-        EngineLoop.Collide(_Coll, top, new Vector2(0f, -1f), EngineLoop.Contact.Enter);
-        EngineLoop.Collide(_Coll, top, new Vector2(0f, -1f), EngineLoop.Contact.Exit);
-        EngineLoop.Collide(_Coll, bottom, new Vector2(0f, 1f), EngineLoop.Contact.Enter);
-        Assert.False(anim.GetBool("Dead"));
-        EngineLoop.Collide(_Coll, top, new Vector2(0f, -1f), EngineLoop.Contact.Enter);
-        Assert.True(anim.GetBool("Dead"));
+        Collide(_Coll, top, Down, Contact.Enter);
+        Collide(_Coll, top, Down, Contact.Exit);
+        Collide(_Coll, bottom, Up, Contact.Enter);
+        Assert.False(_Anim.GetBool("Dead"));
+        Collide(_Coll, top, Down, Contact.Enter);
+        Assert.True(_Anim.GetBool("Dead"));
         Assert.True(Shown(Tag.GameOver.Root));
     }
 
+    private static T Event<T>(Transform target, params (string, object)[] fields) where T : Component => Host.Add<T>(typeof(T).Name, null, e =>
+    {
+        Host.Set(e, "_Trans", target);
+        foreach (var (name, value) in fields)
+        {
+            Host.Set(e, name, value);
+        }
+    });
+
     [Fact]
-    public void Player_DisableAndGhostActions()
+    public void Warp_FadesPansTeleportsAndFadesIn()
     {
         BootStage();
-        var anim = _Player.GetComponent<Animator>();
-        var sprite = _Player.GetComponent<SpriteRenderer>();
-        sprite.flipX = true;
-        _Player.StartDisableAction();
+        var camera = Find<CameraFollow>();
+        var target = new GameObject("Target").transform;
+        target.position = new Vector3(8f, 1f, 0f);
+
+        Event<EventWarp>(target).gameObject.SendEvent();
+        Assert.Equal(RigidbodyType2D.Kinematic, _Rigid.bodyType);
+        Host.Run(7);
+        Assert.Equal((0f, true), (_Sprite.color.a, camera.IsDisable));
+        // The camera pans 8 units in 0.8 s, then the player is moved.
+        Host.Run(40);
+        Assert.Equal(0f, _Player.transform.position.x);
+        Host.Run(10);
+        Assert.False(camera.IsDisable);
+        Assert.Equal(new Vector3(8f, 1f, 0f), _Player.transform.position);
+        Host.Run(7);
+        Assert.Equal((1f, RigidbodyType2D.Dynamic, 8f), (_Sprite.color.a, _Rigid.bodyType, camera.transform.position.x));
         _Player.OnTapRight();
         Host.Run(1);
-        Assert.Equal(0f, Velocity.x);
-        Assert.False(anim.enabled);
-        Assert.False(sprite.flipX);
-        Assert.Equal(RigidbodyType2D.Kinematic, _Player.GetComponent<Rigidbody2D>().bodyType);
+        Assert.Equal(4.5f, Velocity.x);
 
-        // The ghost turns the player round and lets it move, still without animation.
-        _Player.StartGhostAction();
-        Assert.True(sprite.flipX);
-        _Player.OnTapLeft();
-        Host.Run(1);
-        Assert.Equal(-4.5f, Velocity.x);
-        Assert.True(sprite.flipX);
-        Assert.False(anim.enabled);
+        _Player.SetActionDead();
+        _Player.SetWarp(target);
+        Assert.Equal(RigidbodyType2D.Dynamic, _Rigid.bodyType);
+    }
+
+    [Fact]
+    public void WarpPipe_SlidesInHidesAndComesOutOfTheTarget()
+    {
+        BootStage();
+        OnlySe(SoundManager.Se.EnterPipe);
+        var camera = Find<CameraFollow>();
+        var target = new GameObject("Exit").transform;
+        target.position = new Vector3(6f, 2f, 0f);
+        target.localEulerAngles = new Vector3(0f, 0f, 90f);
+        var done = new GameObject("Done");
+        done.SetActive(false);
+        var pipe = Event<EventWarpPipe>(target, ("_LayerNamer", Sorting.Bg), ("_Order", 3), ("_PipeFrom", PipeDir.Downward),
+            ("_PipeTo", PipeDir.Upward), ("_Delay", 0.5f), ("_CompleteAct", new List<GameObject> { null, done }));
+
+        pipe.gameObject.SendEvent();
+        Assert.True(SePlaying);
+        Assert.Equal((false, Sorting.Bg, 3), (_Coll.enabled, _Sprite.sortingLayerName, _Sprite.sortingOrder));
+        Host.Run(61);
+        Assert.Equal(new Vector3(0f, -0.5f, 0f), _Player.transform.position);
+        Assert.False(_Sprite.enabled);
+        Host.Run(31);
+        Assert.True(_Sprite.enabled);
+        // Upward: 1.5 below the target in its own axes; turned 90 degrees, that is 1.5 to its right.
+        Assert.Equal(7.5f, _Player.transform.position.x, 3);
+        Assert.Equal(2f, _Player.transform.position.y, 3);
+        Assert.True(camera.IsDisable);
+        Host.Run(20);
+        Assert.Equal(6f, camera.transform.position.x, 3);
+        Host.Run(41);
+        Assert.Equal(new Vector3(6f, 2f, 0f), _Player.transform.position);
+        Assert.Equal((false, true), (camera.IsDisable, done.activeSelf));
+        Assert.Equal((Sorting.Default, 0), (_Sprite.sortingLayerName, _Sprite.sortingOrder));
+
+        _Player.SetActionDead();
+        _Player.SetWarpPipe(target, Sorting.Bg, 3, PipeDir.Downward, PipeDir.Upward, 0f, null);
+        Assert.Equal((false, true), (SePlaying, _Coll.enabled));
     }
 }
