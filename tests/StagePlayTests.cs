@@ -27,6 +27,11 @@ public class StagePlayTests : TestBase
     {
         BootTop();
         Host.OnBuilt = build;
+        Enter();
+    }
+
+    private void Enter()
+    {
         SceneManager.Instance.Change("Stage12");
         Host.Run(1);
         _Player = Find<Player>();
@@ -127,11 +132,13 @@ public class StagePlayTests : TestBase
         Assert.Equal(1, dead);
         Assert.Equal(new[] { GameStatus.GameOver }, status);
 
-        // Revive restores; the third game over shows the interstitial (interval 3).
+        // Revive restores; after a retry of the stage, the third game over shows the interstitial (interval 3).
         _Player.Revive();
         Host.Run(1);
         Assert.Equal(("Player", false), (_Player.tag, _Anim.GetBool("Dead")));
         Assert.Null(_Player.transform.Find("EffectDead(Clone)"));
+        Enter();
+        _Player.OnDead().Subscribe(_ => dead++);
         ParticleCollision(Thing(Tag.Dead).gameObject, _Player.gameObject);
         Assert.Equal(2, dead);
         Assert.DoesNotContain("showInterstitial", IronSource.Calls);
