@@ -43,6 +43,14 @@ public class StageEventTests : TestBase
         return c;
     }
 
+    /// <summary>Counts the events it receives.</summary>
+    private class Count : MonoBehaviour, IReceiveMessage
+    {
+        public int N;
+
+        public void OnReceive() => N++;
+    }
+
     private static List<GameObject> L(params GameObject[] gos) => gos.ToList();
 
     private static BoxCollider2D Player()
@@ -109,5 +117,66 @@ public class StageEventTests : TestBase
         EngineLoop.Trigger(exitColl, player, false);
         EngineLoop.Collide(hitColl, player, new Vector2(0, 1), EngineLoop.Contact.Enter);
         Assert.True(exits.activeSelf && hits.activeSelf);
+    }
+
+    [Fact]
+    public void PhysicsActions_SetBodiesCollidersPositionsAndStopAtPoint()
+    {
+        EngineLoop.Reset();
+        var act = Go("Act");
+        var coll = Go("Coll").AddComponent<BoxCollider2D>();
+        On<EventColliderActivate>(act, "_Target", new List<EventColliderActivate.Data> { new EventColliderActivate.Data { _Coll = coll, _Value = true } });
+        On<EventColliderChangeOffset>(act, "_Target", new List<EventColliderChangeOffset.Data> { new EventColliderChangeOffset.Data { _Coll = coll, _Offset = new Vector2(1, 2) } });
+        var bodies = Go("Bodies");
+        var child = Go("Child", true, bodies).AddComponent<Rigidbody2D>();
+        var listed = Go("Listed").AddComponent<Rigidbody2D>();
+        On<EventRigidBodyType>(act, "_Rigids", new List<Rigidbody2D>(), "_GameObjects", L(bodies), "_RigidbodyType2D", RigidbodyType2D.Static);
+        On<EventRigidLinearDrag>(act, "_Rigids", new List<Rigidbody2D> { listed }, "_GameObjects", L(bodies), "_Amount", 3f);
+        On<EventRigidMass>(act, "_Rigids", new List<Rigidbody2D> { listed }, "_GameObjects", L(), "_Mass", 5f);
+        var marker = Go("Marker");
+        marker.transform.position = new Vector3(7, 8, 9);
+        var moved = Go("Moved");
+        On<EventTeleportation>(act, "_Target", moved, "_Transform", marker.transform);
+        var synced = Go("Synced");
+        On<EventSetPosition>(act, "_Move", synced.transform, "_Target", marker.transform);
+        var axis = Go("Axis");
+        axis.transform.position = new Vector3(1, 1, 1);
+        On<EventSetPositionAxis>(act, "_Move", axis.transform, "_Target", marker.transform, "_X", true);
+        var front = Go("Front").AddComponent<SpriteRenderer>();
+        front.sortingLayerName = "Fore";
+        front.sortingOrder = 5;
+        var back = Go("Back").AddComponent<SpriteRenderer>();
+        On<EventReverseSprite>(act, "_Front", front, "_Back", back);
+        var initial = Go("Initial");
+        initial.transform.position = new Vector3(1, 1, 1);
+        On<EventInitialPosition>(initial, "IsRelative", true, "_Position", new Vector2(2, 3));
+        Assert.Equal(new Vector3(3, 4, 1), initial.transform.position);
+        Host.Run(1);
+        Assert.False(coll.enabled);
+
+        act.SendEvent();
+        Assert.True(coll.enabled);
+        Assert.Equal(new Vector2(1, 2), coll.offset);
+        Assert.Equal(RigidbodyType2D.Static, child.bodyType);
+        Assert.Equal((3f, 3f, 5f, 1f), (child.drag, listed.drag, listed.mass, child.mass));
+        Assert.Equal(new Vector3(7, 8, 9), moved.transform.position);
+        Assert.Equal(new Vector3(7, 8, 0), synced.transform.position);
+        Assert.Equal(new Vector3(7, 1, 1), axis.transform.position);
+        Assert.Equal(("Fore", 4), (back.sortingLayerName, back.sortingOrder));
+        act.SendEvent();
+        Assert.Equal(("Default", 0), (back.sortingLayerName, back.sortingOrder));
+
+        // The body moves at its velocity up to the stop point, snaps there and sends on once.
+        var body = Go("Body").AddComponent<Rigidbody2D>();
+        var done = Go("Done", false).AddComponent<Count>();
+        var velocity = On<EventRigidVelocity>(Go("Velocity"), "_Rigid", body, "_Velocity", new Vector2(6, 0), "_StopPos", new Vector2(3, 0), "IsStop", true, "_CompleteAct", L(done.gameObject));
+        velocity.OnReceive();
+        Host.Run(20);
+        Assert.InRange(body.transform.position.x, 1.5f, 2.9f);
+        Assert.Equal(0, done.N);
+        Host.Run(20);
+        Assert.Equal(new Vector3(3, 0, 0), body.transform.position);
+        Assert.Equal(Vector2.zero, body.velocity);
+        Assert.Equal(1, done.N);
     }
 }
