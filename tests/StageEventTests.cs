@@ -51,6 +51,14 @@ public class StageEventTests : TestBase
         public void OnReceive() => N++;
     }
 
+    private class Approx : IEqualityComparer<Vector3>, IEqualityComparer<(float, float)>
+    {
+        public bool Equals(Vector3 a, Vector3 b) => (a - b).magnitude < 1e-3f;
+        public bool Equals((float, float) a, (float, float) b) => Mathf.Abs(a.Item1 - b.Item1) + Mathf.Abs(a.Item2 - b.Item2) < 1e-3f;
+        public int GetHashCode(Vector3 v) => 0;
+        public int GetHashCode((float, float) v) => 0;
+    }
+
     private static List<GameObject> L(params GameObject[] gos) => gos.ToList();
 
     private static BoxCollider2D Player()
@@ -178,5 +186,92 @@ public class StageEventTests : TestBase
         Assert.Equal(new Vector3(3, 0, 0), body.transform.position);
         Assert.Equal(Vector2.zero, body.velocity);
         Assert.Equal(1, done.N);
+    }
+
+    [Fact]
+    public void TweenedActions_EndWhereTheirCodeSaysAfterTheirTime()
+    {
+        EngineLoop.Reset();
+        var act = Go("Act");
+        var started = Go("Started", false).AddComponent<Count>();
+        var completed = Go("Completed", false).AddComponent<Count>();
+        var ends = new object[] { "StartAct", L(started.gameObject), "CompleteAct", L(completed.gameObject), "Sec", 0.5f, "Delay", 0.25f };
+        var box = Go("Box").AddComponent<BoxCollider2D>();
+        On<EventTweenBoxColliderSize>(act, ends.Concat(new object[] { "_BoxCollider", box, "Amount", 2f }).ToArray());
+        var faded = Go("Faded");
+        var sprites = new[] { faded.AddComponent<SpriteRenderer>(), Go("Sprite", true, faded).AddComponent<SpriteRenderer>() };
+        On<EventTweenFade>(act, ends.Concat(new object[] { "_GameObjects", new List<EventTweenFade.Data> { new EventTweenFade.Data { _GameObject = faded, _Alpha = 0.25f } } }).ToArray());
+        var mover = Go("Mover");
+        var shifted = Go("Shifted");
+        shifted.transform.position = new Vector3(1, 2, 0);
+        On<EventTweenMovePos>(act, ends.Concat(new object[] { "_GameObjects", new List<EventTweenMovePos.Data> {
+            new EventTweenMovePos.Data { _GameObject = mover, MovePos = new Vector2(4, 5) },
+            new EventTweenMovePos.Data { _GameObject = shifted, MovePos = new Vector2(0, 3), IsRelative = true } } }).ToArray());
+        var sized = Go("Sized").AddComponent<SpriteRenderer>();
+        On<EventTweenSpriteSize>(act, ends.Concat(new object[] { "_SpriteRenderer", sized, "_Size", new Vector2(2, 6) }).ToArray());
+        var vine = Go("Vine");
+        var vineSprite = vine.AddComponent<SpriteRenderer>();
+        var vineColl = vine.AddComponent<BoxCollider2D>();
+        On<GimmickVine>(vine, "_Size", new Vector2(1, 4), "_Sec", 0.5f);
+        var turned = Go("Turned");
+        On<EventRotateAdd>(act, "_GameObjects", L(turned), "_Amount", 90f, "_Sec", 0.5f, "_IsDirAdjust", false);
+        var scaled = Go("Scaled");
+        On<EventScaling>(act, "_GameObjects", L(scaled), "_Amount", new Vector2(2, 3), "_Sec", 0.5f);
+        var shaken = Go("Shaken");
+        shaken.transform.position = new Vector3(1, 1, 0);
+        On<EventShake>(act, "_GameObjects", L(shaken), "_Range", new Vector2(1, 0), "_Sec", 0.25f);
+        var camera = Go("Camera");
+        camera.tag = Tag.Camera;
+        camera.AddComponent<Camera>();
+        act.AddComponent<EventShakeCamera>();
+        var character = Go("Character").AddComponent<LansaNo.App.Timeline.CharacterAnimation>();
+        var target = Go("Target");
+        target.transform.localScale = new Vector3(2, 2, 1);
+        var frame = On<EventFrameAnimation1>(Go("Frame"), "_Target", target, "_StartTrans", camera.transform, "_MoveTrans", shifted.transform,
+            "ShowStartAct", L(), "ShowCompleteAct", L(completed.gameObject), "HideStartAct", L(started.gameObject), "HideCompleteAct", L());
+        Assert.False(target.activeSelf);
+        Host.Run(1);
+        Assert.False(vineColl.enabled);
+
+        act.SendEvent();
+        vine.SendEvent();
+        Host.Run(6);
+        Assert.True(vineColl.enabled);
+        Assert.InRange(shaken.transform.position.x, 1.5f, 2f);
+        Assert.NotEqual(Vector3.zero, camera.transform.position);
+        Host.Run(10);
+        Assert.Equal((4, 0), (started.N, completed.N));
+        // The character bounces after its delay: up and big, back, and again after the delay.
+        Host.Run(26);
+        Assert.Equal((0.1f, 1.1f), (character.transform.localPosition.y, character.transform.localScale.x), new Approx());
+        Host.Run(4);
+        Assert.Equal((4, 4), (started.N, completed.N));
+        Assert.Equal((new Vector2(1, 3), new Vector2(0, 1.5f)), (box.size, box.offset));
+        Assert.All(sprites, x => Assert.Equal(0.25f, x.color.a));
+        Assert.Equal(new Vector3(4, 5, 0), mover.transform.position);
+        Assert.Equal(new Vector3(1, 5, 0), shifted.transform.position);
+        Assert.Equal(new Vector2(2, 6), sized.size);
+        Assert.Equal((new Vector2(1, 4), new Vector2(1, 4), new Vector2(0, 2)), (vineSprite.size, vineColl.size, vineColl.offset));
+        Assert.Equal(90f, turned.transform.eulerAngles.z, 3);
+        Assert.Equal(new Vector3(2, 3, 0), scaled.transform.localScale);
+        Assert.Equal(new Vector3(1, 1, 0), shaken.transform.position, new Approx());
+        Assert.Equal(Vector3.zero, camera.transform.position, new Approx());
+        Host.Run(8);
+        Assert.Equal((0f, 1f), (character.transform.localPosition.y, character.transform.localScale.x), new Approx());
+        Host.Run(30);
+        Assert.Equal(1f, character.transform.localScale.x);
+        Host.Run(12);
+        Assert.InRange(character.transform.localScale.x, 1.05f, 1.1f);
+
+        frame.OnReceive();
+        Assert.True(target.activeSelf);
+        Host.Run(13);
+        Assert.Equal(new Vector3(1, 2, 0), target.transform.position);
+        Assert.Equal(new Vector3(2, 2, 1), target.transform.localScale);
+        Assert.Equal(5, completed.N);
+        frame.OnReceive();
+        Host.Run(13);
+        Assert.Equal(Vector3.zero, target.transform.position);
+        Assert.Equal(5, started.N);
     }
 }
