@@ -5,7 +5,9 @@ using LansaNo.App.Action;
 using LansaNo.App.Action.Event;
 using LansaNo.App.Action.Gimmick;
 using LansaNo.App.Scene;
+using LansaNo.App.Timeline;
 using UnityEngine;
+using UnityEngine.Playables;
 using Xunit;
 
 /// <summary>Stage event chains and gimmicks, built as a stage's designer wires them.</summary>
@@ -35,6 +37,7 @@ public class StageEventTests : TestBase
         var active = go.activeSelf;
         go.SetActive(false);
         var c = go.AddComponent<T>();
+        fields = fields.SelectMany(x => x as object[] ?? new[] { x }).ToArray();
         for (var i = 0; i < fields.Length; i += 2)
         {
             Host.Set(c, (string)fields[i], fields[i + 1]);
@@ -51,15 +54,9 @@ public class StageEventTests : TestBase
         public void OnReceive() => N++;
     }
 
-    private class Approx : IEqualityComparer<Vector3>, IEqualityComparer<(float, float)>
-    {
-        public bool Equals(Vector3 a, Vector3 b) => (a - b).magnitude < 1e-3f;
-        public bool Equals((float, float) a, (float, float) b) => Mathf.Abs(a.Item1 - b.Item1) + Mathf.Abs(a.Item2 - b.Item2) < 1e-3f;
-        public int GetHashCode(Vector3 v) => 0;
-        public int GetHashCode((float, float) v) => 0;
-    }
+    private static List<T> L<T>(params T[] items) => items.ToList();
 
-    private static List<GameObject> L(params GameObject[] gos) => gos.ToList();
+    private static string S(params float[] values) => string.Join(" ", values.Select(x => x.ToString("F2")));
 
     private static BoxCollider2D Player()
     {
@@ -84,8 +81,8 @@ public class StageEventTests : TestBase
         // No handler on the parent: its children are activated and called.
         var parent = Go("Parent", false);
         On<EventTag>(Go("Tag", false, parent), "_GameObjects", L(tagged));
-        var boolean = On<EventTransitionVariableBoolean>(Go("Bool", false), "_Variable", vars, "_True", L(parent, moveFloat.gameObject), "_False", L());
-        var integer = On<EventTransitionVariableInteger>(Go("Int", false), "_Variable", vars, "_Type", 2, "_Value", 2, "_True", L(boolean.gameObject), "_False", L());
+        var boolean = On<EventTransitionVariableBoolean>(Go("Bool", false), "_Variable", vars, "_True", L(parent, moveFloat.gameObject), "_False", L<GameObject>());
+        var integer = On<EventTransitionVariableInteger>(Go("Int", false), "_Variable", vars, "_Type", 2, "_Value", 2, "_True", L(boolean.gameObject), "_False", L<GameObject>());
         var set = Go("Set", false);
         On<EventVariableInteger>(set, "_Variable", vars, "_Value", 3);
         On<EventVariableBoolean>(set, "_Variable", vars, "_Value", true);
@@ -133,14 +130,14 @@ public class StageEventTests : TestBase
         EngineLoop.Reset();
         var act = Go("Act");
         var coll = Go("Coll").AddComponent<BoxCollider2D>();
-        On<EventColliderActivate>(act, "_Target", new List<EventColliderActivate.Data> { new EventColliderActivate.Data { _Coll = coll, _Value = true } });
-        On<EventColliderChangeOffset>(act, "_Target", new List<EventColliderChangeOffset.Data> { new EventColliderChangeOffset.Data { _Coll = coll, _Offset = new Vector2(1, 2) } });
+        On<EventColliderActivate>(act, "_Target", L(new EventColliderActivate.Data { _Coll = coll, _Value = true }));
+        On<EventColliderChangeOffset>(act, "_Target", L(new EventColliderChangeOffset.Data { _Coll = coll, _Offset = new Vector2(1, 2) }));
         var bodies = Go("Bodies");
         var child = Go("Child", true, bodies).AddComponent<Rigidbody2D>();
         var listed = Go("Listed").AddComponent<Rigidbody2D>();
-        On<EventRigidBodyType>(act, "_Rigids", new List<Rigidbody2D>(), "_GameObjects", L(bodies), "_RigidbodyType2D", RigidbodyType2D.Static);
-        On<EventRigidLinearDrag>(act, "_Rigids", new List<Rigidbody2D> { listed }, "_GameObjects", L(bodies), "_Amount", 3f);
-        On<EventRigidMass>(act, "_Rigids", new List<Rigidbody2D> { listed }, "_GameObjects", L(), "_Mass", 5f);
+        On<EventRigidBodyType>(act, "_Rigids", L<Rigidbody2D>(), "_GameObjects", L(bodies), "_RigidbodyType2D", RigidbodyType2D.Static);
+        On<EventRigidLinearDrag>(act, "_Rigids", L(listed), "_GameObjects", L(bodies), "_Amount", 3f);
+        On<EventRigidMass>(act, "_Rigids", L(listed), "_GameObjects", L<GameObject>(), "_Mass", 5f);
         var marker = Go("Marker");
         marker.transform.position = new Vector3(7, 8, 9);
         var moved = Go("Moved");
@@ -197,18 +194,17 @@ public class StageEventTests : TestBase
         var completed = Go("Completed", false).AddComponent<Count>();
         var ends = new object[] { "StartAct", L(started.gameObject), "CompleteAct", L(completed.gameObject), "Sec", 0.5f, "Delay", 0.25f };
         var box = Go("Box").AddComponent<BoxCollider2D>();
-        On<EventTweenBoxColliderSize>(act, ends.Concat(new object[] { "_BoxCollider", box, "Amount", 2f }).ToArray());
+        On<EventTweenBoxColliderSize>(act, ends, "_BoxCollider", box, "Amount", 2f);
         var faded = Go("Faded");
         var sprites = new[] { faded.AddComponent<SpriteRenderer>(), Go("Sprite", true, faded).AddComponent<SpriteRenderer>() };
-        On<EventTweenFade>(act, ends.Concat(new object[] { "_GameObjects", new List<EventTweenFade.Data> { new EventTweenFade.Data { _GameObject = faded, _Alpha = 0.25f } } }).ToArray());
+        On<EventTweenFade>(act, ends, "_GameObjects", L(new EventTweenFade.Data { _GameObject = faded, _Alpha = 0.25f }));
         var mover = Go("Mover");
         var shifted = Go("Shifted");
         shifted.transform.position = new Vector3(1, 2, 0);
-        On<EventTweenMovePos>(act, ends.Concat(new object[] { "_GameObjects", new List<EventTweenMovePos.Data> {
-            new EventTweenMovePos.Data { _GameObject = mover, MovePos = new Vector2(4, 5) },
-            new EventTweenMovePos.Data { _GameObject = shifted, MovePos = new Vector2(0, 3), IsRelative = true } } }).ToArray());
+        On<EventTweenMovePos>(act, ends, "_GameObjects", L(new EventTweenMovePos.Data { _GameObject = mover, MovePos = new Vector2(4, 5) },
+            new EventTweenMovePos.Data { _GameObject = shifted, MovePos = new Vector2(0, 3), IsRelative = true }));
         var sized = Go("Sized").AddComponent<SpriteRenderer>();
-        On<EventTweenSpriteSize>(act, ends.Concat(new object[] { "_SpriteRenderer", sized, "_Size", new Vector2(2, 6) }).ToArray());
+        On<EventTweenSpriteSize>(act, ends, "_SpriteRenderer", sized, "_Size", new Vector2(2, 6));
         var vine = Go("Vine");
         var vineSprite = vine.AddComponent<SpriteRenderer>();
         var vineColl = vine.AddComponent<BoxCollider2D>();
@@ -228,7 +224,7 @@ public class StageEventTests : TestBase
         var target = Go("Target");
         target.transform.localScale = new Vector3(2, 2, 1);
         var frame = On<EventFrameAnimation1>(Go("Frame"), "_Target", target, "_StartTrans", camera.transform, "_MoveTrans", shifted.transform,
-            "ShowStartAct", L(), "ShowCompleteAct", L(completed.gameObject), "HideStartAct", L(started.gameObject), "HideCompleteAct", L());
+            "ShowStartAct", L<GameObject>(), "ShowCompleteAct", L(completed.gameObject), "HideStartAct", L(started.gameObject), "HideCompleteAct", L<GameObject>());
         Assert.False(target.activeSelf);
         Host.Run(1);
         Assert.False(vineColl.enabled);
@@ -243,7 +239,7 @@ public class StageEventTests : TestBase
         Assert.Equal((4, 0), (started.N, completed.N));
         // The character bounces after its delay: up and big, back, and again after the delay.
         Host.Run(26);
-        Assert.Equal((0.1f, 1.1f), (character.transform.localPosition.y, character.transform.localScale.x), new Approx());
+        Assert.Equal("0.10 1.10", S(character.transform.localPosition.y, character.transform.localScale.x));
         Host.Run(4);
         Assert.Equal((4, 4), (started.N, completed.N));
         Assert.Equal((new Vector2(1, 3), new Vector2(0, 1.5f)), (box.size, box.offset));
@@ -254,10 +250,10 @@ public class StageEventTests : TestBase
         Assert.Equal((new Vector2(1, 4), new Vector2(1, 4), new Vector2(0, 2)), (vineSprite.size, vineColl.size, vineColl.offset));
         Assert.Equal(90f, turned.transform.eulerAngles.z, 3);
         Assert.Equal(new Vector3(2, 3, 0), scaled.transform.localScale);
-        Assert.Equal(new Vector3(1, 1, 0), shaken.transform.position, new Approx());
-        Assert.Equal(Vector3.zero, camera.transform.position, new Approx());
+        Assert.Equal("(1.00, 1.00, 0.00)", shaken.transform.position.ToString());
+        Assert.Equal("(0.00, 0.00, 0.00)", camera.transform.position.ToString());
         Host.Run(8);
-        Assert.Equal((0f, 1f), (character.transform.localPosition.y, character.transform.localScale.x), new Approx());
+        Assert.Equal("0.00 1.00", S(character.transform.localPosition.y, character.transform.localScale.x));
         Host.Run(30);
         Assert.Equal(1f, character.transform.localScale.x);
         Host.Run(12);
@@ -273,5 +269,86 @@ public class StageEventTests : TestBase
         Host.Run(13);
         Assert.Equal(Vector3.zero, target.transform.position);
         Assert.Equal(5, started.N);
+    }
+
+    private class TextClip : PlayableAsset
+    {
+        public GameObject Event;
+        public string TextId;
+        public StopType Stop;
+
+        public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
+        {
+            var playable = ScriptPlayable<EventText>.Create(graph);
+            var text = playable.GetBehaviour();
+            (text.Director, text.Event, text.TextId, text.StopType, text.Speed) = (owner.GetComponent<PlayableDirector>(), Event, TextId, Stop, 60f);
+            return playable;
+        }
+    }
+
+    private static void Tap()
+    {
+        EngineLoop.MouseUp();
+        Host.Run(1);
+    }
+
+    [Fact]
+    public void Text_RevealsLetterByLetterThenTapsSendOnAndTimelineWaits()
+    {
+        StageScene();
+        var next = Go("Next", false).AddComponent<Count>();
+        var go = Go("Text");
+        var tm = go.AddComponent<TextMesh>();
+        tm.text = "a<b>c</b>\nあd";
+        var text = On<LansaNo.App.Action.Event.EventTextAnimation>(go, "_GameObject", next.gameObject, "_Speed", 60f);
+        var auto = Go("Auto", false, go);
+        auto.AddComponent<TextMesh>().text = "xy";
+        On<LansaNo.App.Action.Event.EventTextAnimation>(auto, "_GameObject", next.gameObject, "_Speed", 60f, "_IsAuto", true);
+        Host.Run(1);
+        Assert.Equal("", tm.text);
+
+        go.SendEvent();
+        Host.Run(1);
+        Assert.Equal("a        \n　 ", tm.text);
+        Host.Run(1);
+        Assert.Equal("a<b>c</b>\n　 ", tm.text);
+        Tap();
+        Assert.Equal(("a<b>c</b>\nあd", 0), (tm.text, next.N));
+        // The child ran by itself and sends on with no tap; the text sends on at the next tap.
+        Host.Run(1);
+        Assert.Equal(1, next.N);
+        Tap();
+        Assert.Equal(2, next.N);
+
+        // Timeline: waits on its first clip until the text is read, on its second's end likewise.
+        var director = Go("Director", false).AddComponent<PlayableDirector>();
+        director.duration = 1;
+        var clips = new[] { "Error4", "Error2" }.Select(id => Go(id).AddComponent<LansaNo.App.Timeline.EventTextAnimation>()).ToArray();
+        foreach (var clip in clips)
+        {
+            clip.gameObject.AddComponent<TextMesh>();
+            Host.Set(clip, "_Arrow", Go("Arrow", true, clip.gameObject));
+        }
+        director.AddClip(new TextClip { Event = clips[0].gameObject, TextId = "Error4", Stop = StopType.Start }, 0, 0.1);
+        director.AddClip(new TextClip { Event = clips[1].gameObject, TextId = "Error2", Stop = StopType.End }, 0.2, 0.2);
+        var send = ScriptableObject.CreateInstance<EventSendAsset>();
+        Host.Set(send, "_Event", new ExposedReference<GameObject> { defaultValue = next.gameObject });
+        director.AddClip(send, 0.5, 0.1);
+        director.gameObject.SetActive(true);
+        Host.Run(20);
+        Assert.Equal((PlayState.Paused, "Maintenance"), (director.state, clips[0].GetComponent<TextMesh>().text));
+        Assert.True(clips[0].transform.GetChild(0).gameObject.activeSelf);
+        Tap();
+        Host.Run(30);
+        Assert.Equal(PlayState.Paused, director.state);
+        Assert.InRange(director.time, 0.4, 0.45);
+        Host.Run(50);
+        Tap();
+        Assert.Equal(PlayState.Playing, director.state);
+        Host.Run(8);
+        director.Pause();
+        director.Resume();
+        Host.Run(30);
+        Assert.Equal(3, next.N);
     }
 }
