@@ -351,4 +351,73 @@ public class StageEventTests : TestBase
         Host.Run(30);
         Assert.Equal(3, next.N);
     }
+
+    private class Box : GimmickBoxBase
+    {
+        public int Ends;
+
+        public void Act() => StartBoxAction();
+
+        protected override void EndBoxAction() => Ends++;
+    }
+
+    [Fact]
+    public void Gimmicks_GrowTurnAnimateHideAndScroll()
+    {
+        EngineLoop.Reset();
+        var beams = new[] { Go("Beam"), Go("Beam") }.Select(x => { x.AddComponent<BoxCollider2D>(); return x.AddComponent<SpriteRenderer>(); }).ToArray();
+        beams.ToList().ForEach(x => x.gameObject.AddComponent<GimmickBeam>());
+        var ground = Go("Ground");
+        ground.tag = Tag.Ground;
+        var ring = Go("Ring");
+        var coll = ring.AddComponent<CircleCollider2D>();
+        var members = new[] { Go("A", true, ring), Go("B", true, ring) };
+        members.ToList().ForEach(x => x.AddComponent<SpriteRenderer>());
+        ring.AddComponent<EnemyActRotation>();
+        var box = Go("Gimmick");
+        var anim = Go("Box", true, box).AddComponent<Animator>();
+        var boxes = box.AddComponent<Box>();
+        var mover = Go("Mover");
+        var body = mover.AddComponent<Rigidbody2D>();
+        var moverColl = mover.AddComponent<BoxCollider2D>();
+        var wall = Go("Wall").AddComponent<BoxCollider2D>();
+        On<GimmickMoveVelocity>(mover, "_Velocity", new Vector2(3, 0));
+        On<GimmickTurnBackMoveVelocity>(mover, "_Colls", L<Collider2D>(wall));
+        var scrolls = new[] { Go("Uv"), Go("Texture") }.Select(x => { x.transform.localScale = new Vector3(2, 3, 1); x.AddComponent<MeshFilter>(); return x.AddComponent<MeshRenderer>(); }).ToArray();
+        On<UVScrollRepeat>(scrolls[0].gameObject, "_Speed", new Vector2(1, 2));
+        On<TextureAnimation>(scrolls[1].gameObject, "_Speed", new Vector2(1, 2));
+        var player = Player().gameObject;
+        var playerSprite = Go("Sprite", true, player).AddComponent<SpriteRenderer>();
+        player.AddComponent<LansaNo.App.Action.Player.Player>().enabled = false;
+        var grass = Go("Grass");
+        var grassSprite = Go("Sprite", true, grass).AddComponent<SpriteRenderer>();
+        (grassSprite.sortingLayerName, grassSprite.sortingOrder) = ("Grass", 3);
+        var grassColl = grassSprite.gameObject.AddComponent<CircleCollider2D>();
+        grass.AddComponent<GimmickHiddenGrass>();
+        Host.Run(1);
+
+        boxes.Act();
+        Assert.True(anim.GetBool(AnimationKey.IsAction));
+        anim.Play("Action");
+        Host.Run(9);
+        EngineLoop.Trigger(beams[1].GetComponent<BoxCollider2D>(), ground.AddComponent<BoxCollider2D>(), true);
+        EngineLoop.Trigger(moverColl, ring.AddComponent<BoxCollider2D>(), true);
+        Assert.Equal(3f / 6, mover.transform.position.x, 3);
+        EngineLoop.Trigger(moverColl, wall, true);
+        EngineLoop.Trigger(grassColl, player.GetComponent<BoxCollider2D>(), true);
+        Assert.Equal(("Grass", 2), (playerSprite.sortingLayerName, playerSprite.sortingOrder));
+        Host.Run(20);
+        Assert.Equal(-0.5f, mover.transform.position.x, 3);
+        Assert.Equal(0, boxes.Ends);
+        EngineLoop.Trigger(grassColl, player.GetComponent<BoxCollider2D>(), false);
+        Assert.Equal(("Default", 0), (playerSprite.sortingLayerName, playerSprite.sortingOrder));
+        Host.Run(20);
+        // 49 updates: radius 2.45 turned by 147 degrees, the two members opposite, the collider 0.7 wider.
+        Assert.Equal("(-1.33, -2.05, 0.00) (1.33, 2.05, 0.00) 3.15", $"{members[0].transform.localPosition} {members[1].transform.localPosition} {coll.radius:F2}");
+        Assert.Equal(1, boxes.Ends);
+        Assert.Equal("(0.82, 1.63) (0.83, 1.67)", string.Join(" ", scrolls.Select(x => x.material.GetTextureOffset("_MainTex"))));
+        Assert.All(scrolls, x => Assert.Equal("(0.00, 0.00) (2.00, 3.00) (2.00, 0.00) (0.00, 3.00)", string.Join(" ", x.GetComponent<MeshFilter>().mesh.uv)));
+        Host.Run(20);
+        Assert.Equal("8.50 30.17", S(beams[1].size.y, beams[0].size.y));
+    }
 }
