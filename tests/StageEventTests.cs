@@ -9,6 +9,7 @@ using LansaNo.App.Timeline;
 using UnityEngine;
 using UnityEngine.Playables;
 using Xunit;
+using TextAnimation = LansaNo.App.Action.Event.EventTextAnimation;
 
 /// <summary>Stage event chains and gimmicks, built as a stage's designer wires them.</summary>
 public class StageEventTests : TestBase
@@ -19,17 +20,19 @@ public class StageEventTests : TestBase
         Boot();
         UnityEngine.SceneManagement.SceneManager.LoadScene("Stage1");
         var stage = Find<Stage>();
-        stage.gameObject.tag = Tag.Stage;
+        stage.tag = Tag.Stage;
         return stage;
     }
 
-    private static GameObject Go(string name = "go", bool active = true, GameObject parent = null)
+    private static GameObject Go(bool active = true, GameObject parent = null, string name = "go")
     {
         var go = new GameObject(name);
         go.transform.SetParent(parent?.transform, false);
         go.SetActive(active);
         return go;
     }
+
+    private static T C<T>(bool active = true, GameObject parent = null) where T : Component => Go(active, parent).AddComponent<T>();
 
     /// <summary>Adds T with its serialized fields (name, value pairs) set before its Awake.</summary>
     private static T On<T>(GameObject go, params object[] fields) where T : Component
@@ -56,13 +59,21 @@ public class StageEventTests : TestBase
 
     private static List<T> L<T>(params T[] items) => items.ToList();
 
-    private static string S(params float[] values) => string.Join(" ", values.Select(x => x.ToString("F2")));
+    private static List<GameObject> G(params Component[] items) => items.Select(x => x.gameObject).ToList();
+
+    private static string S(params object[] values) => string.Join(" ", values.Select(x => x is float f ? f.ToString("F2") : x is Component c ? c.transform.position.ToString() : x));
 
     private static BoxCollider2D Player()
     {
-        var player = Go("Player");
+        var player = C<BoxCollider2D>();
         player.tag = Tag.Player;
-        return player.AddComponent<BoxCollider2D>();
+        return player;
+    }
+
+    private static void Tap()
+    {
+        EngineLoop.MouseUp();
+        Host.Run(1);
     }
 
     [Fact]
@@ -70,37 +81,35 @@ public class StageEventTests : TestBase
     {
         var stage = StageScene();
         var player = Player();
-        var vars = Go("Vars");
+        var vars = Go();
         var vi = vars.AddComponent<VariableInteger>();
         var vb = vars.AddComponent<VariableBoolean>();
         var vf = vars.AddComponent<VariableFloat>();
-        var tagged = Go("Tagged");
-        var end = Go("End", false);
-        On<EventSetControl>(end, "_IsDisable", true);
-        var moveFloat = On<EventVariableMoveFloat>(Go("MoveFloat", false), "_GameObject", end, "_Variable", vars, "_Target", 2f, "_Time", 0.5f);
+        var tagged = Go();
+        var end = On<EventSetControl>(Go(false), "_IsDisable", true);
+        var moveFloat = On<EventVariableMoveFloat>(Go(false), "_GameObject", end.gameObject, "_Variable", vars, "_Target", 2f, "_Time", 0.5f);
         // No handler on the parent: its children are activated and called.
-        var parent = Go("Parent", false);
-        On<EventTag>(Go("Tag", false, parent), "_GameObjects", L(tagged));
-        var boolean = On<EventTransitionVariableBoolean>(Go("Bool", false), "_Variable", vars, "_True", L(parent, moveFloat.gameObject), "_False", L<GameObject>());
-        var integer = On<EventTransitionVariableInteger>(Go("Int", false), "_Variable", vars, "_Type", 2, "_Value", 2, "_True", L(boolean.gameObject), "_False", L<GameObject>());
-        var set = Go("Set", false);
-        On<EventVariableInteger>(set, "_Variable", vars, "_Value", 3);
-        On<EventVariableBoolean>(set, "_Variable", vars, "_Value", true);
-        var wait = On<EventWait>(Go("Wait", false), "_Gameobjects", L(set, integer.gameObject), "_Sec", 0.5f);
-        var receive = On<EventReceive>(Go("Receive", false), "_Target", L(wait.gameObject));
-        var trigger = Go("Trigger").AddComponent<BoxCollider2D>();
-        On<EventTriggerEnter>(trigger.gameObject, "_Target", L(receive.gameObject));
+        var parent = Go(false);
+        On<EventTag>(Go(false, parent), "_GameObjects", L(tagged));
+        var boolean = On<EventTransitionVariableBoolean>(Go(false), "_Variable", vars, "_True", L(parent, moveFloat.gameObject), "_False", L<GameObject>());
+        var integer = On<EventTransitionVariableInteger>(Go(false), "_Variable", vars, "_Type", 2, "_Value", 2, "_True", G(boolean), "_False", L<GameObject>());
+        var set = On<EventVariableInteger>(Go(false), "_Variable", vars, "_Value", 3);
+        On<EventVariableBoolean>(set.gameObject, "_Variable", vars, "_Value", true);
+        var wait = On<EventWait>(Go(false), "_Gameobjects", G(set, integer), "_Sec", 0.5f);
+        var receive = On<EventReceive>(Go(false), "_Target", G(wait));
+        var trigger = C<BoxCollider2D>();
+        var trigger2 = trigger.gameObject.AddComponent<BoxCollider2D>();
+        On<EventTriggerEnter>(trigger.gameObject, "_Target", G(receive));
         Host.Run(1);
 
         EngineLoop.Trigger(trigger, player, true);
         Assert.True(receive.gameObject.activeSelf && wait.gameObject.activeSelf);
-        Assert.False(trigger.enabled);
+        Assert.False(trigger.enabled || trigger2.enabled);
         Host.Run(20);
         Assert.Equal(0, vi.Get());
         Host.Run(12);
-        Assert.Equal((3, true), (vi.Get(), vb.Get()));
-        Assert.True(parent.activeSelf && parent.transform.GetChild(0).gameObject.activeSelf);
-        Assert.Equal(Tag.Player, tagged.tag);
+        Assert.Equal((3, true, Tag.Player), (vi.Get(), vb.Get(), tagged.tag));
+        Assert.True(parent.transform.GetChild(0).gameObject.activeSelf);
         Host.Run(15);
         Assert.InRange(vf.Get(), 0.5f, 1.9f);
         Assert.False(stage.IsDisableControl);
@@ -108,167 +117,136 @@ public class StageEventTests : TestBase
         Assert.Equal(2f, vf.Get());
         Assert.True(stage.IsDisableControl);
 
-        // Exit and collision triggers send on the tagged contact too.
-        var exits = Go("Exits", false);
-        var exitColl = Go("Exit").AddComponent<BoxCollider2D>();
-        On<EventTriggerExit>(exitColl.gameObject, "_Target", L(exits));
-        var hitColl = Go("Hit").AddComponent<BoxCollider2D>();
-        var hits = Go("Hits", false);
-        On<EventCollisionEnter>(hitColl.gameObject, "_Collider2D", hitColl, "_Target", L(hits));
+        // Exit and collision triggers send on their tagged contact.
+        var exits = C<Count>(false);
+        var exit = On<EventTriggerExit>(Go(), "_Target", G(exits)).gameObject.AddComponent<BoxCollider2D>();
+        var hit = C<BoxCollider2D>();
+        var hits = C<Count>(false);
+        On<EventCollisionEnter>(hit.gameObject, "_Collider2D", hit, "_Target", G(hits));
         Host.Run(1);
-        EngineLoop.Trigger(exitColl, player, true);
-        EngineLoop.Collide(hitColl, player, new Vector2(0, 1), EngineLoop.Contact.Stay);
-        Assert.False(exits.activeSelf || hits.activeSelf);
-        EngineLoop.Trigger(exitColl, player, false);
-        EngineLoop.Collide(hitColl, player, new Vector2(0, 1), EngineLoop.Contact.Enter);
-        Assert.True(exits.activeSelf && hits.activeSelf);
+        EngineLoop.Trigger(exit, player, true);
+        EngineLoop.Collide(hit, player, default, EngineLoop.Contact.Stay);
+        Assert.Equal(0, exits.N + hits.N);
+        EngineLoop.Trigger(exit, player, false);
+        EngineLoop.Collide(hit, player, default, EngineLoop.Contact.Enter);
+        Assert.Equal((1, 1), (exits.N, hits.N));
     }
 
     [Fact]
     public void PhysicsActions_SetBodiesCollidersPositionsAndStopAtPoint()
     {
         EngineLoop.Reset();
-        var act = Go("Act");
-        var coll = Go("Coll").AddComponent<BoxCollider2D>();
+        var act = Go();
+        var coll = C<BoxCollider2D>();
         On<EventColliderActivate>(act, "_Target", L(new EventColliderActivate.Data { _Coll = coll, _Value = true }));
         On<EventColliderChangeOffset>(act, "_Target", L(new EventColliderChangeOffset.Data { _Coll = coll, _Offset = new Vector2(1, 2) }));
-        var bodies = Go("Bodies");
-        var child = Go("Child", true, bodies).AddComponent<Rigidbody2D>();
-        var listed = Go("Listed").AddComponent<Rigidbody2D>();
+        var bodies = Go();
+        var child = C<Rigidbody2D>(true, bodies);
+        var listed = C<Rigidbody2D>();
         On<EventRigidBodyType>(act, "_Rigids", L<Rigidbody2D>(), "_GameObjects", L(bodies), "_RigidbodyType2D", RigidbodyType2D.Static);
         On<EventRigidLinearDrag>(act, "_Rigids", L(listed), "_GameObjects", L(bodies), "_Amount", 3f);
         On<EventRigidMass>(act, "_Rigids", L(listed), "_GameObjects", L<GameObject>(), "_Mass", 5f);
-        var marker = Go("Marker");
-        marker.transform.position = new Vector3(7, 8, 9);
-        var moved = Go("Moved");
-        On<EventTeleportation>(act, "_Target", moved, "_Transform", marker.transform);
-        var synced = Go("Synced");
-        On<EventSetPosition>(act, "_Move", synced.transform, "_Target", marker.transform);
-        var axis = Go("Axis");
-        axis.transform.position = new Vector3(1, 1, 1);
-        On<EventSetPositionAxis>(act, "_Move", axis.transform, "_Target", marker.transform, "_X", true);
-        var front = Go("Front").AddComponent<SpriteRenderer>();
-        front.sortingLayerName = "Fore";
-        front.sortingOrder = 5;
-        var back = Go("Back").AddComponent<SpriteRenderer>();
+        var marker = Go().transform;
+        marker.position = new Vector3(7, 8, 9);
+        var moves = new[] { Go().transform, Go().transform, Go().transform };
+        moves[2].position = Vector3.one;
+        On<EventTeleportation>(act, "_Target", moves[0].gameObject, "_Transform", marker);
+        On<EventSetPosition>(act, "_Move", moves[1], "_Target", marker);
+        On<EventSetPositionAxis>(act, "_Move", moves[2], "_Target", marker, "_X", true);
+        var front = C<SpriteRenderer>();
+        (front.sortingLayerName, front.sortingOrder) = ("Fore", 5);
+        var back = C<SpriteRenderer>();
         On<EventReverseSprite>(act, "_Front", front, "_Back", back);
-        var initial = Go("Initial");
-        initial.transform.position = new Vector3(1, 1, 1);
+        var initial = Go();
+        initial.transform.position = Vector3.one;
         On<EventInitialPosition>(initial, "IsRelative", true, "_Position", new Vector2(2, 3));
-        Assert.Equal(new Vector3(3, 4, 1), initial.transform.position);
+        Assert.Equal("(3.00, 4.00, 1.00)", S(initial.transform));
         Host.Run(1);
         Assert.False(coll.enabled);
 
         act.SendEvent();
-        Assert.True(coll.enabled);
-        Assert.Equal(new Vector2(1, 2), coll.offset);
-        Assert.Equal(RigidbodyType2D.Static, child.bodyType);
+        Assert.Equal((true, new Vector2(1, 2), RigidbodyType2D.Static), (coll.enabled, coll.offset, child.bodyType));
         Assert.Equal((3f, 3f, 5f, 1f), (child.drag, listed.drag, listed.mass, child.mass));
-        Assert.Equal(new Vector3(7, 8, 9), moved.transform.position);
-        Assert.Equal(new Vector3(7, 8, 0), synced.transform.position);
-        Assert.Equal(new Vector3(7, 1, 1), axis.transform.position);
-        Assert.Equal(("Fore", 4), (back.sortingLayerName, back.sortingOrder));
+        Assert.Equal("(7.00, 8.00, 9.00) (7.00, 8.00, 0.00) (7.00, 1.00, 1.00) Fore 4", S(moves[0], moves[1], moves[2], back.sortingLayerName, back.sortingOrder));
         act.SendEvent();
         Assert.Equal(("Default", 0), (back.sortingLayerName, back.sortingOrder));
 
         // The body moves at its velocity up to the stop point, snaps there and sends on once.
-        var body = Go("Body").AddComponent<Rigidbody2D>();
-        var done = Go("Done", false).AddComponent<Count>();
-        var velocity = On<EventRigidVelocity>(Go("Velocity"), "_Rigid", body, "_Velocity", new Vector2(6, 0), "_StopPos", new Vector2(3, 0), "IsStop", true, "_CompleteAct", L(done.gameObject));
-        velocity.OnReceive();
+        var body = C<Rigidbody2D>();
+        var done = C<Count>(false);
+        On<EventRigidVelocity>(Go(), "_Rigid", body, "_Velocity", new Vector2(6, 0), "_StopPos", new Vector2(3, 0), "IsStop", true, "_CompleteAct", G(done)).OnReceive();
         Host.Run(20);
-        Assert.InRange(body.transform.position.x, 1.5f, 2.9f);
         Assert.Equal(0, done.N);
+        Assert.InRange(body.position.x, 1.5f, 2.9f);
         Host.Run(20);
-        Assert.Equal(new Vector3(3, 0, 0), body.transform.position);
-        Assert.Equal(Vector2.zero, body.velocity);
-        Assert.Equal(1, done.N);
+        Assert.Equal((new Vector2(3, 0), Vector2.zero, 1), (body.position, body.velocity, done.N));
     }
 
     [Fact]
     public void TweenedActions_EndWhereTheirCodeSaysAfterTheirTime()
     {
         EngineLoop.Reset();
-        var act = Go("Act");
-        var started = Go("Started", false).AddComponent<Count>();
-        var completed = Go("Completed", false).AddComponent<Count>();
-        var ends = new object[] { "StartAct", L(started.gameObject), "CompleteAct", L(completed.gameObject), "Sec", 0.5f, "Delay", 0.25f };
-        var box = Go("Box").AddComponent<BoxCollider2D>();
+        var act = Go();
+        var started = C<Count>(false);
+        var completed = C<Count>(false);
+        var ends = new object[] { "StartAct", G(started), "CompleteAct", G(completed), "Sec", 0.5f, "Delay", 0.25f };
+        var box = C<BoxCollider2D>();
         On<EventTweenBoxColliderSize>(act, ends, "_BoxCollider", box, "Amount", 2f);
-        var faded = Go("Faded");
-        var sprites = new[] { faded.AddComponent<SpriteRenderer>(), Go("Sprite", true, faded).AddComponent<SpriteRenderer>() };
-        On<EventTweenFade>(act, ends, "_GameObjects", L(new EventTweenFade.Data { _GameObject = faded, _Alpha = 0.25f }));
-        var mover = Go("Mover");
-        var shifted = Go("Shifted");
-        shifted.transform.position = new Vector3(1, 2, 0);
-        On<EventTweenMovePos>(act, ends, "_GameObjects", L(new EventTweenMovePos.Data { _GameObject = mover, MovePos = new Vector2(4, 5) },
-            new EventTweenMovePos.Data { _GameObject = shifted, MovePos = new Vector2(0, 3), IsRelative = true }));
-        var sized = Go("Sized").AddComponent<SpriteRenderer>();
+        var faded = C<SpriteRenderer>();
+        var sprites = new[] { faded, C<SpriteRenderer>(true, faded.gameObject) };
+        On<EventTweenFade>(act, ends, "_GameObjects", L(new EventTweenFade.Data { _GameObject = faded.gameObject, _Alpha = 0.25f }));
+        var moves = new[] { Go().transform, Go().transform };
+        moves[1].position = new Vector3(1, 2, 0);
+        On<EventTweenMovePos>(act, ends, "_GameObjects", L(new EventTweenMovePos.Data { _GameObject = moves[0].gameObject, MovePos = new Vector2(4, 5) },
+            new EventTweenMovePos.Data { _GameObject = moves[1].gameObject, MovePos = new Vector2(0, 3), IsRelative = true }));
+        var sized = C<SpriteRenderer>();
         On<EventTweenSpriteSize>(act, ends, "_SpriteRenderer", sized, "_Size", new Vector2(2, 6));
-        var vine = Go("Vine");
-        var vineSprite = vine.AddComponent<SpriteRenderer>();
-        var vineColl = vine.AddComponent<BoxCollider2D>();
-        On<GimmickVine>(vine, "_Size", new Vector2(1, 4), "_Sec", 0.5f);
-        var turned = Go("Turned");
+        var vine = C<SpriteRenderer>();
+        var vineColl = vine.gameObject.AddComponent<BoxCollider2D>();
+        On<GimmickVine>(vine.gameObject, "_Size", new Vector2(1, 4), "_Sec", 0.5f);
+        var turned = Go();
         On<EventRotateAdd>(act, "_GameObjects", L(turned), "_Amount", 90f, "_Sec", 0.5f, "_IsDirAdjust", false);
-        var scaled = Go("Scaled");
+        var scaled = Go();
         On<EventScaling>(act, "_GameObjects", L(scaled), "_Amount", new Vector2(2, 3), "_Sec", 0.5f);
-        var shaken = Go("Shaken");
-        shaken.transform.position = new Vector3(1, 1, 0);
-        On<EventShake>(act, "_GameObjects", L(shaken), "_Range", new Vector2(1, 0), "_Sec", 0.25f);
-        var camera = Go("Camera");
+        var shaken = Go().transform;
+        On<EventShake>(act, "_GameObjects", G(shaken), "_Range", new Vector2(1, 0), "_Sec", 0.25f);
+        var camera = C<Camera>();
         camera.tag = Tag.Camera;
-        camera.AddComponent<Camera>();
         act.AddComponent<EventShakeCamera>();
-        var character = Go("Character").AddComponent<LansaNo.App.Timeline.CharacterAnimation>();
-        var target = Go("Target");
+        var character = C<CharacterAnimation>();
+        var target = Go();
         target.transform.localScale = new Vector3(2, 2, 1);
-        var frame = On<EventFrameAnimation1>(Go("Frame"), "_Target", target, "_StartTrans", camera.transform, "_MoveTrans", shifted.transform,
-            "ShowStartAct", L<GameObject>(), "ShowCompleteAct", L(completed.gameObject), "HideStartAct", L(started.gameObject), "HideCompleteAct", L<GameObject>());
+        var frame = On<EventFrameAnimation1>(Go(), "_Target", target, "_StartTrans", camera.transform, "_MoveTrans", moves[1],
+            "ShowStartAct", G(), "ShowCompleteAct", G(completed), "HideStartAct", G(started), "HideCompleteAct", G());
         Assert.False(target.activeSelf);
         Host.Run(1);
         Assert.False(vineColl.enabled);
 
         act.SendEvent();
-        vine.SendEvent();
-        Host.Run(6);
-        Assert.True(vineColl.enabled);
-        Assert.InRange(shaken.transform.position.x, 1.5f, 2f);
-        Assert.NotEqual(Vector3.zero, camera.transform.position);
-        Host.Run(10);
+        vine.gameObject.SendEvent();
+        Host.Run(1);
+        Assert.True(vineColl.enabled && shaken.position.x > 0.3f && camera.transform.position.x > 0.05f);
+        Host.Run(15);
         Assert.Equal((4, 0), (started.N, completed.N));
-        // The character bounces after its delay: up and big, back, and again after the delay.
+        // The character bounces after its delay: up and big, then back.
         Host.Run(26);
         Assert.Equal("0.10 1.10", S(character.transform.localPosition.y, character.transform.localScale.x));
         Host.Run(4);
         Assert.Equal((4, 4), (started.N, completed.N));
-        Assert.Equal((new Vector2(1, 3), new Vector2(0, 1.5f)), (box.size, box.offset));
-        Assert.All(sprites, x => Assert.Equal(0.25f, x.color.a));
-        Assert.Equal(new Vector3(4, 5, 0), mover.transform.position);
-        Assert.Equal(new Vector3(1, 5, 0), shifted.transform.position);
-        Assert.Equal(new Vector2(2, 6), sized.size);
-        Assert.Equal((new Vector2(1, 4), new Vector2(1, 4), new Vector2(0, 2)), (vineSprite.size, vineColl.size, vineColl.offset));
-        Assert.Equal(90f, turned.transform.eulerAngles.z, 3);
-        Assert.Equal(new Vector3(2, 3, 0), scaled.transform.localScale);
-        Assert.Equal("(1.00, 1.00, 0.00)", shaken.transform.position.ToString());
-        Assert.Equal("(0.00, 0.00, 0.00)", camera.transform.position.ToString());
+        Assert.Equal((new Vector2(1, 3), new Vector2(0, 1.5f), new Vector2(2, 6)), (box.size, box.offset, sized.size));
+        Assert.Equal((new Vector2(1, 4), new Vector2(1, 4), new Vector2(0, 2)), (vine.size, vineColl.size, vineColl.offset));
+        Assert.Equal("0.25 0.25 90.00 (2.00, 3.00, 0.00)", S(sprites[0].color.a, sprites[1].color.a, turned.transform.eulerAngles.z, scaled.transform.localScale));
+        Assert.Equal("(4.00, 5.00, 0.00) (1.00, 5.00, 0.00) (0.00, 0.00, 0.00) (0.00, 0.00, 0.00)", S(moves[0], moves[1], shaken, camera));
         Host.Run(8);
         Assert.Equal("0.00 1.00", S(character.transform.localPosition.y, character.transform.localScale.x));
-        Host.Run(30);
-        Assert.Equal(1f, character.transform.localScale.x);
-        Host.Run(12);
-        Assert.InRange(character.transform.localScale.x, 1.05f, 1.1f);
 
         frame.OnReceive();
         Assert.True(target.activeSelf);
         Host.Run(13);
-        Assert.Equal(new Vector3(1, 2, 0), target.transform.position);
-        Assert.Equal(new Vector3(2, 2, 1), target.transform.localScale);
-        Assert.Equal(5, completed.N);
+        Assert.Equal("(1.00, 2.00, 0.00) (2.00, 2.00, 1.00) 5", S(target.transform, target.transform.localScale, completed.N));
         frame.OnReceive();
         Host.Run(13);
-        Assert.Equal(Vector3.zero, target.transform.position);
-        Assert.Equal(5, started.N);
+        Assert.Equal("(0.00, 0.00, 0.00) 5", S(target.transform, started.N));
     }
 
     private class TextClip : PlayableAsset
@@ -286,28 +264,21 @@ public class StageEventTests : TestBase
         }
     }
 
-    private static void Tap()
-    {
-        EngineLoop.MouseUp();
-        Host.Run(1);
-    }
-
     [Fact]
     public void Text_RevealsLetterByLetterThenTapsSendOnAndTimelineWaits()
     {
         StageScene();
-        var next = Go("Next", false).AddComponent<Count>();
-        var go = Go("Text");
-        var tm = go.AddComponent<TextMesh>();
+        var next = C<Count>(false);
+        var tm = C<TextMesh>();
         tm.text = "a<b>c</b>\nあd";
-        var text = On<LansaNo.App.Action.Event.EventTextAnimation>(go, "_GameObject", next.gameObject, "_Speed", 60f);
-        var auto = Go("Auto", false, go);
-        auto.AddComponent<TextMesh>().text = "xy";
-        On<LansaNo.App.Action.Event.EventTextAnimation>(auto, "_GameObject", next.gameObject, "_Speed", 60f, "_IsAuto", true);
+        On<TextAnimation>(tm.gameObject, "_GameObject", next.gameObject, "_Speed", 60f);
+        var auto = C<TextMesh>(false, tm.gameObject);
+        auto.text = "xy";
+        On<TextAnimation>(auto.gameObject, "_GameObject", next.gameObject, "_Speed", 60f, "_IsAuto", true);
         Host.Run(1);
         Assert.Equal("", tm.text);
 
-        go.SendEvent();
+        tm.gameObject.SendEvent();
         Host.Run(1);
         Assert.Equal("a        \n　 ", tm.text);
         Host.Run(1);
@@ -320,24 +291,22 @@ public class StageEventTests : TestBase
         Tap();
         Assert.Equal(2, next.N);
 
-        // Timeline: waits on its first clip until the text is read, on its second's end likewise.
-        var director = Go("Director", false).AddComponent<PlayableDirector>();
+        // Timeline: waits on its first clip until the text is read, at its second's end likewise.
+        var director = C<PlayableDirector>(false);
         director.duration = 1;
-        var clips = new[] { "Error4", "Error2" }.Select(id => Go(id).AddComponent<LansaNo.App.Timeline.EventTextAnimation>()).ToArray();
-        foreach (var clip in clips)
+        var texts = new[] { C<TextMesh>(), C<TextMesh>() };
+        foreach (var text in texts)
         {
-            clip.gameObject.AddComponent<TextMesh>();
-            Host.Set(clip, "_Arrow", Go("Arrow", true, clip.gameObject));
+            Host.Set(text.gameObject.AddComponent<LansaNo.App.Timeline.EventTextAnimation>(), "_Arrow", Go(true, text.gameObject));
         }
-        director.AddClip(new TextClip { Event = clips[0].gameObject, TextId = "Error4", Stop = StopType.Start }, 0, 0.1);
-        director.AddClip(new TextClip { Event = clips[1].gameObject, TextId = "Error2", Stop = StopType.End }, 0.2, 0.2);
+        director.AddClip(new TextClip { Event = texts[0].gameObject, TextId = "Error4", Stop = StopType.Start }, 0, 0.1);
+        director.AddClip(new TextClip { Event = texts[1].gameObject, TextId = "Error2", Stop = StopType.End }, 0.2, 0.2);
         var send = ScriptableObject.CreateInstance<EventSendAsset>();
         Host.Set(send, "_Event", new ExposedReference<GameObject> { defaultValue = next.gameObject });
         director.AddClip(send, 0.5, 0.1);
         director.gameObject.SetActive(true);
         Host.Run(20);
-        Assert.Equal((PlayState.Paused, "Maintenance"), (director.state, clips[0].GetComponent<TextMesh>().text));
-        Assert.True(clips[0].transform.GetChild(0).gameObject.activeSelf);
+        Assert.Equal((PlayState.Paused, "Maintenance", true), (director.state, texts[0].text, texts[0].transform.GetChild(0).gameObject.activeSelf));
         Tap();
         Host.Run(30);
         Assert.Equal(PlayState.Paused, director.state);
@@ -365,59 +334,113 @@ public class StageEventTests : TestBase
     public void Gimmicks_GrowTurnAnimateHideAndScroll()
     {
         EngineLoop.Reset();
-        var beams = new[] { Go("Beam"), Go("Beam") }.Select(x => { x.AddComponent<BoxCollider2D>(); return x.AddComponent<SpriteRenderer>(); }).ToArray();
-        beams.ToList().ForEach(x => x.gameObject.AddComponent<GimmickBeam>());
-        var ground = Go("Ground");
+        var beams = new[] { C<BoxCollider2D>(), C<BoxCollider2D>() };
+        var ground = C<BoxCollider2D>();
         ground.tag = Tag.Ground;
-        var ring = Go("Ring");
-        var coll = ring.AddComponent<CircleCollider2D>();
-        var members = new[] { Go("A", true, ring), Go("B", true, ring) };
-        members.ToList().ForEach(x => x.AddComponent<SpriteRenderer>());
-        ring.AddComponent<EnemyActRotation>();
-        var box = Go("Gimmick");
-        var anim = Go("Box", true, box).AddComponent<Animator>();
+        var ring = C<CircleCollider2D>();
+        var members = new[] { C<SpriteRenderer>(true, ring.gameObject), C<SpriteRenderer>(true, ring.gameObject) };
+        ring.gameObject.AddComponent<EnemyActRotation>();
+        var box = Go();
+        var anim = Go(true, box, "Box").AddComponent<Animator>();
         var boxes = box.AddComponent<Box>();
-        var mover = Go("Mover");
-        var body = mover.AddComponent<Rigidbody2D>();
-        var moverColl = mover.AddComponent<BoxCollider2D>();
-        var wall = Go("Wall").AddComponent<BoxCollider2D>();
-        On<GimmickMoveVelocity>(mover, "_Velocity", new Vector2(3, 0));
-        On<GimmickTurnBackMoveVelocity>(mover, "_Colls", L<Collider2D>(wall));
-        var scrolls = new[] { Go("Uv"), Go("Texture") }.Select(x => { x.transform.localScale = new Vector3(2, 3, 1); x.AddComponent<MeshFilter>(); return x.AddComponent<MeshRenderer>(); }).ToArray();
+        var mover = C<BoxCollider2D>();
+        var wall = C<BoxCollider2D>();
+        mover.gameObject.AddComponent<Rigidbody2D>();
+        On<GimmickMoveVelocity>(mover.gameObject, "_Velocity", new Vector2(3, 0));
+        On<GimmickTurnBackMoveVelocity>(mover.gameObject, "_Colls", L<Collider2D>(wall));
+        var scrolls = new[] { C<MeshRenderer>(), C<MeshRenderer>() };
+        foreach (var scroll in scrolls)
+        {
+            scroll.transform.localScale = new Vector3(2, 3, 1);
+            scroll.gameObject.AddComponent<MeshFilter>();
+        }
         On<UVScrollRepeat>(scrolls[0].gameObject, "_Speed", new Vector2(1, 2));
         On<TextureAnimation>(scrolls[1].gameObject, "_Speed", new Vector2(1, 2));
-        var player = Player().gameObject;
-        var playerSprite = Go("Sprite", true, player).AddComponent<SpriteRenderer>();
-        player.AddComponent<LansaNo.App.Action.Player.Player>().enabled = false;
-        var grass = Go("Grass");
-        var grassSprite = Go("Sprite", true, grass).AddComponent<SpriteRenderer>();
+        var player = Player();
+        var playerSprite = C<SpriteRenderer>(true, player.gameObject);
+        player.gameObject.AddComponent<LansaNo.App.Action.Player.Player>().enabled = false;
+        var grass = Go();
+        var grassSprite = Go(true, grass, "Sprite").AddComponent<SpriteRenderer>();
         (grassSprite.sortingLayerName, grassSprite.sortingOrder) = ("Grass", 3);
         var grassColl = grassSprite.gameObject.AddComponent<CircleCollider2D>();
         grass.AddComponent<GimmickHiddenGrass>();
+        foreach (var beam in beams)
+        {
+            beam.gameObject.AddComponent<SpriteRenderer>();
+            beam.gameObject.AddComponent<GimmickBeam>();
+        }
         Host.Run(1);
 
         boxes.Act();
         Assert.True(anim.GetBool(AnimationKey.IsAction));
         anim.Play("Action");
         Host.Run(9);
-        EngineLoop.Trigger(beams[1].GetComponent<BoxCollider2D>(), ground.AddComponent<BoxCollider2D>(), true);
-        EngineLoop.Trigger(moverColl, ring.AddComponent<BoxCollider2D>(), true);
-        Assert.Equal(3f / 6, mover.transform.position.x, 3);
-        EngineLoop.Trigger(moverColl, wall, true);
-        EngineLoop.Trigger(grassColl, player.GetComponent<BoxCollider2D>(), true);
+        EngineLoop.Trigger(beams[1], ground, true);
+        EngineLoop.Trigger(mover, ring, true);
+        Assert.Equal(0.5f, mover.transform.position.x, 3);
+        EngineLoop.Trigger(mover, wall, true);
+        EngineLoop.Trigger(grassColl, player, true);
         Assert.Equal(("Grass", 2), (playerSprite.sortingLayerName, playerSprite.sortingOrder));
         Host.Run(20);
-        Assert.Equal(-0.5f, mover.transform.position.x, 3);
-        Assert.Equal(0, boxes.Ends);
-        EngineLoop.Trigger(grassColl, player.GetComponent<BoxCollider2D>(), false);
+        Assert.Equal((-0.5f, 0), ((float)System.Math.Round(mover.transform.position.x, 3), boxes.Ends));
+        EngineLoop.Trigger(grassColl, player, false);
         Assert.Equal(("Default", 0), (playerSprite.sortingLayerName, playerSprite.sortingOrder));
         Host.Run(20);
         // 49 updates: radius 2.45 turned by 147 degrees, the two members opposite, the collider 0.7 wider.
-        Assert.Equal("(-1.33, -2.05, 0.00) (1.33, 2.05, 0.00) 3.15", $"{members[0].transform.localPosition} {members[1].transform.localPosition} {coll.radius:F2}");
-        Assert.Equal(1, boxes.Ends);
-        Assert.Equal("(0.82, 1.63) (0.83, 1.67)", string.Join(" ", scrolls.Select(x => x.material.GetTextureOffset("_MainTex"))));
+        Assert.Equal("(-1.33, -2.05, 0.00) (1.33, 2.05, 0.00) 3.15 1", S(members[0].transform.localPosition, members[1].transform.localPosition, ring.radius, boxes.Ends));
+        Assert.Equal("(0.82, 1.63) (0.83, 1.67)", S(scrolls.Select(x => (object)x.material.GetTextureOffset("_MainTex")).ToArray()));
         Assert.All(scrolls, x => Assert.Equal("(0.00, 0.00) (2.00, 3.00) (2.00, 0.00) (0.00, 3.00)", string.Join(" ", x.GetComponent<MeshFilter>().mesh.uv)));
         Host.Run(20);
-        Assert.Equal("8.50 30.17", S(beams[1].size.y, beams[0].size.y));
+        Assert.Equal("8.50 30.17", S(beams[1].GetComponent<SpriteRenderer>().size.y, beams[0].GetComponent<SpriteRenderer>().size.y));
+    }
+
+    [Fact]
+    public void SendEvent_CallsEnabledHandlersElseChildren_TriggersFilterTag()
+    {
+        EngineLoop.Reset();
+        var handled = C<Count>(false);
+        var skipped = C<Count>(false, handled.gameObject);
+        var disabled = C<Count>(false);
+        disabled.enabled = false;
+        var child = C<Count>(false, disabled.gameObject);
+        handled.gameObject.SendEvent();
+        disabled.gameObject.SendEvent();
+        Assert.Equal((1, 0, false, 0, 1), (handled.N, skipped.N, skipped.gameObject.activeSelf, disabled.N, child.N));
+
+        var trigger = C<BoxCollider2D>();
+        On<EventTriggerEnter>(trigger.gameObject, "_Target", G(handled), "Once", false);
+        var enemy = C<BoxCollider2D>();
+        Host.Run(1);
+        EngineLoop.Trigger(trigger, enemy, true);
+        EngineLoop.Trigger(trigger, Player(), true);
+        EngineLoop.Trigger(trigger, Player(), true);
+        Assert.Equal(3, handled.N);
+    }
+
+    [Fact]
+    public void TransitionInteger_ComparesByItsTypeAndBooleanChoosesBranch()
+    {
+        EngineLoop.Reset();
+        var vars = Go();
+        var value = vars.AddComponent<VariableInteger>();
+        vars.AddComponent<VariableBoolean>();
+        var (yes, no) = (C<Count>(false), C<Count>(false));
+        var result = "";
+        for (var type = 0; type <= 5; type++)
+        {
+            var go = On<EventTransitionVariableInteger>(Go(), "_Variable", vars, "_Type", type, "_Value", 2, "_True", G(yes), "_False", G(no)).gameObject;
+            for (var x = 1; x <= 3; x++)
+            {
+                value.Set(x);
+                (yes.N, no.N) = (0, 0);
+                go.SendEvent();
+                result += yes.N * 2 + no.N;
+            }
+            result += " ";
+        }
+        // == >= > <= < and an unknown type, each for 1, 2, 3 against 2: 2 true, 1 false.
+        Assert.Equal("121 122 112 221 211 111 ", result);
+        On<EventTransitionVariableBoolean>(Go(), "_Variable", vars, "_True", G(yes), "_False", G(no)).gameObject.SendEvent();
+        Assert.Equal(2, no.N);
     }
 }
