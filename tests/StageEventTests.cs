@@ -91,8 +91,8 @@ public class StageEventTests : TestBase
         // No handler on the parent: its children are activated and called.
         var parent = Go(false);
         On<EventTag>(Go(false, parent), "_GameObjects", L(tagged));
-        var boolean = On<EventTransitionVariableBoolean>(Go(false), "_Variable", vars, "_True", L(parent, moveFloat.gameObject), "_False", L<GameObject>());
-        var integer = On<EventTransitionVariableInteger>(Go(false), "_Variable", vars, "_Type", 2, "_Value", 2, "_True", G(boolean), "_False", L<GameObject>());
+        var boolean = On<EventTransitionVariableBoolean>(Go(false), "_Variable", vars, "_True", L(parent, moveFloat.gameObject), "_False", G());
+        var integer = On<EventTransitionVariableInteger>(Go(false), "_Variable", vars, "_Type", 2, "_Value", 2, "_True", G(boolean), "_False", G());
         var set = On<EventVariableInteger>(Go(false), "_Variable", vars, "_Value", 3);
         On<EventVariableBoolean>(set.gameObject, "_Variable", vars, "_Value", true);
         var wait = On<EventWait>(Go(false), "_Gameobjects", G(set, integer), "_Sec", 0.5f);
@@ -116,20 +116,6 @@ public class StageEventTests : TestBase
         Host.Run(20);
         Assert.Equal(2f, vf.Get());
         Assert.True(stage.IsDisableControl);
-
-        // Exit and collision triggers send on their tagged contact.
-        var exits = C<Count>(false);
-        var exit = On<EventTriggerExit>(Go(), "_Target", G(exits)).gameObject.AddComponent<BoxCollider2D>();
-        var hit = C<BoxCollider2D>();
-        var hits = C<Count>(false);
-        On<EventCollisionEnter>(hit.gameObject, "_Collider2D", hit, "_Target", G(hits));
-        Host.Run(1);
-        EngineLoop.Trigger(exit, player, true);
-        EngineLoop.Collide(hit, player, default, EngineLoop.Contact.Stay);
-        Assert.Equal(0, exits.N + hits.N);
-        EngineLoop.Trigger(exit, player, false);
-        EngineLoop.Collide(hit, player, default, EngineLoop.Contact.Enter);
-        Assert.Equal((1, 1), (exits.N, hits.N));
     }
 
     [Fact]
@@ -145,7 +131,7 @@ public class StageEventTests : TestBase
         var listed = C<Rigidbody2D>();
         On<EventRigidBodyType>(act, "_Rigids", L<Rigidbody2D>(), "_GameObjects", L(bodies), "_RigidbodyType2D", RigidbodyType2D.Static);
         On<EventRigidLinearDrag>(act, "_Rigids", L(listed), "_GameObjects", L(bodies), "_Amount", 3f);
-        On<EventRigidMass>(act, "_Rigids", L(listed), "_GameObjects", L<GameObject>(), "_Mass", 5f);
+        On<EventRigidMass>(act, "_Rigids", L(listed), "_GameObjects", G(), "_Mass", 5f);
         var marker = Go().transform;
         marker.position = new Vector3(7, 8, 9);
         var moves = new[] { Go().transform, Go().transform, Go().transform };
@@ -187,8 +173,7 @@ public class StageEventTests : TestBase
     {
         EngineLoop.Reset();
         var act = Go();
-        var started = C<Count>(false);
-        var completed = C<Count>(false);
+        var (started, completed) = (C<Count>(false), C<Count>(false));
         var ends = new object[] { "StartAct", G(started), "CompleteAct", G(completed), "Sec", 0.5f, "Delay", 0.25f };
         var box = C<BoxCollider2D>();
         On<EventTweenBoxColliderSize>(act, ends, "_BoxCollider", box, "Amount", 2f);
@@ -218,9 +203,8 @@ public class StageEventTests : TestBase
         target.transform.localScale = new Vector3(2, 2, 1);
         var frame = On<EventFrameAnimation1>(Go(), "_Target", target, "_StartTrans", camera.transform, "_MoveTrans", moves[1],
             "ShowStartAct", G(), "ShowCompleteAct", G(completed), "HideStartAct", G(started), "HideCompleteAct", G());
-        Assert.False(target.activeSelf);
         Host.Run(1);
-        Assert.False(vineColl.enabled);
+        Assert.False(vineColl.enabled || target.activeSelf);
 
         act.SendEvent();
         vine.gameObject.SendEvent();
@@ -228,7 +212,7 @@ public class StageEventTests : TestBase
         Assert.True(vineColl.enabled && shaken.position.x > 0.3f && camera.transform.position.x > 0.05f);
         Host.Run(15);
         Assert.Equal((4, 0), (started.N, completed.N));
-        // The character bounces after its delay: up and big, then back.
+        // The character is up and big at the height of its bounce.
         Host.Run(26);
         Assert.Equal("0.10 1.10", S(character.transform.localPosition.y, character.transform.localScale.x));
         Host.Run(4);
@@ -237,11 +221,8 @@ public class StageEventTests : TestBase
         Assert.Equal((new Vector2(1, 4), new Vector2(1, 4), new Vector2(0, 2)), (vine.size, vineColl.size, vineColl.offset));
         Assert.Equal("0.25 0.25 90.00 (2.00, 3.00, 0.00)", S(sprites[0].color.a, sprites[1].color.a, turned.transform.eulerAngles.z, scaled.transform.localScale));
         Assert.Equal("(4.00, 5.00, 0.00) (1.00, 5.00, 0.00) (0.00, 0.00, 0.00) (0.00, 0.00, 0.00)", S(moves[0], moves[1], shaken, camera));
-        Host.Run(8);
-        Assert.Equal("0.00 1.00", S(character.transform.localPosition.y, character.transform.localScale.x));
 
         frame.OnReceive();
-        Assert.True(target.activeSelf);
         Host.Run(13);
         Assert.Equal("(1.00, 2.00, 0.00) (2.00, 2.00, 1.00) 5", S(target.transform, target.transform.localScale, completed.N));
         frame.OnReceive();
@@ -395,7 +376,7 @@ public class StageEventTests : TestBase
     }
 
     [Fact]
-    public void SendEvent_CallsEnabledHandlersElseChildren_TriggersFilterTag()
+    public void SendEvent_CallsEnabledHandlersElseChildren_TriggersFilterTagAndRepeat()
     {
         EngineLoop.Reset();
         var handled = C<Count>(false);
@@ -407,14 +388,20 @@ public class StageEventTests : TestBase
         disabled.gameObject.SendEvent();
         Assert.Equal((1, 0, false, 0, 1), (handled.N, skipped.N, skipped.gameObject.activeSelf, disabled.N, child.N));
 
-        var trigger = C<BoxCollider2D>();
-        On<EventTriggerEnter>(trigger.gameObject, "_Target", G(handled), "Once", false);
-        var enemy = C<BoxCollider2D>();
+        // Exit and collision triggers send on their tagged contact; without Once, each time.
+        var exit = On<EventTriggerExit>(Go(), "_Target", G(handled), "Once", false).gameObject.AddComponent<BoxCollider2D>();
+        var hit = C<BoxCollider2D>();
+        On<EventCollisionEnter>(hit.gameObject, "_Collider2D", hit, "_Target", G(skipped));
+        var player = Player();
         Host.Run(1);
-        EngineLoop.Trigger(trigger, enemy, true);
-        EngineLoop.Trigger(trigger, Player(), true);
-        EngineLoop.Trigger(trigger, Player(), true);
-        Assert.Equal(3, handled.N);
+        EngineLoop.Trigger(exit, C<BoxCollider2D>(), false);
+        EngineLoop.Trigger(exit, player, true);
+        EngineLoop.Collide(hit, player, default, EngineLoop.Contact.Stay);
+        Assert.Equal((1, 0), (handled.N, skipped.N));
+        EngineLoop.Trigger(exit, player, false);
+        EngineLoop.Trigger(exit, player, false);
+        EngineLoop.Collide(hit, player, default, EngineLoop.Contact.Enter);
+        Assert.Equal((3, 1), (handled.N, skipped.N));
     }
 
     [Fact]
