@@ -235,12 +235,13 @@ public class StageEventTests : TestBase
         public GameObject Event;
         public string TextId;
         public StopType Stop;
+        public float Speed;
 
         public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
         {
             var playable = ScriptPlayable<EventText>.Create(graph);
             var text = playable.GetBehaviour();
-            (text.Director, text.Event, text.TextId, text.StopType, text.Speed) = (owner.GetComponent<PlayableDirector>(), Event, TextId, Stop, 60f);
+            (text.Director, text.Event, text.TextId, text.StopType, text.Speed) = (owner.GetComponent<PlayableDirector>(), Event, TextId, Stop, Speed);
             return playable;
         }
     }
@@ -280,14 +281,14 @@ public class StageEventTests : TestBase
         {
             Host.Set(text.gameObject.AddComponent<LansaNo.App.Timeline.EventTextAnimation>(), "_Arrow", Go(true, text.gameObject));
         }
-        director.AddClip(new TextClip { Event = texts[0].gameObject, TextId = "Error4", Stop = StopType.Start }, 0, 0.1);
-        director.AddClip(new TextClip { Event = texts[1].gameObject, TextId = "Error2", Stop = StopType.End }, 0.2, 0.2);
+        director.AddClip(new TextClip { Event = texts[0].gameObject, TextId = "Error4", Stop = StopType.Start, Speed = 60 }, 0, 0.1);
+        director.AddClip(new TextClip { Event = texts[1].gameObject, TextId = "Error4", Stop = StopType.End, Speed = 10 }, 0.2, 0.2);
         var send = ScriptableObject.CreateInstance<EventSendAsset>();
         Host.Set(send, "_Event", new ExposedReference<GameObject> { defaultValue = next.gameObject });
         director.AddClip(send, 0.5, 0.1);
         director.gameObject.SetActive(true);
         Host.Run(20);
-        Assert.Equal((PlayState.Paused, "Maintenance", true), (director.state, texts[0].text, texts[0].transform.GetChild(0).gameObject.activeSelf));
+        Assert.Equal((PlayState.Paused, LansaNo.Utility.TextData.Get("Error4"), true), (director.state, texts[0].text, texts[0].transform.GetChild(0).gameObject.activeSelf));
         Tap();
         Host.Run(30);
         Assert.Equal(PlayState.Paused, director.state);
