@@ -234,20 +234,14 @@ public class StageEventTests : TestBase
         Assert.Equal("(0.00, 0.00, 0.00) 5", S(target.transform, started.N));
     }
 
-    private class TextClip : PlayableAsset
+    private static EventTextAsset TextClip(GameObject target, StopType stop, float speed)
     {
-        public GameObject Event;
-        public string TextId;
-        public StopType Stop;
-        public float Speed;
-
-        public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
-        {
-            var playable = ScriptPlayable<EventText>.Create(graph);
-            var text = playable.GetBehaviour();
-            (text.Director, text.Event, text.TextId, text.StopType, text.Speed) = (owner.GetComponent<PlayableDirector>(), Event, TextId, Stop, Speed);
-            return playable;
-        }
+        var clip = ScriptableObject.CreateInstance<EventTextAsset>();
+        Host.Set(clip, "_Event", new ExposedReference<GameObject> { defaultValue = target });
+        Host.Set(clip, "_TextId", "Error4");
+        Host.Set(clip, "_StopType", stop);
+        Host.Set(clip, "_Speed", speed);
+        return clip;
     }
 
     [Fact]
@@ -285,8 +279,8 @@ public class StageEventTests : TestBase
         {
             Host.Set(text.gameObject.AddComponent<LansaNo.App.Timeline.EventTextAnimation>(), "_Arrow", Go(true, text.gameObject));
         }
-        director.AddClip(new TextClip { Event = texts[0].gameObject, TextId = "Error4", Stop = StopType.Start, Speed = 60 }, 0, 0.1);
-        director.AddClip(new TextClip { Event = texts[1].gameObject, TextId = "Error4", Stop = StopType.End, Speed = 10 }, 0.2, 0.2);
+        director.AddClip(TextClip(texts[0].gameObject, StopType.Start, 60), 0, 0.1);
+        director.AddClip(TextClip(texts[1].gameObject, StopType.End, 10), 0.2, 0.2);
         var send = ScriptableObject.CreateInstance<EventSendAsset>();
         Host.Set(send, "_Event", new ExposedReference<GameObject> { defaultValue = next.gameObject });
         director.AddClip(send, 0.5, 0.1);
