@@ -88,9 +88,7 @@ public static class Host
             case "Select":
                 Add<Select>("Select", null, select =>
                 {
-                    var prefabs = new GameObject("Prefabs");
-                    prefabs.SetActive(false);
-                    var item = Add<StageSelectItem>("Item", prefabs.transform);
+                    var item = Add<StageSelectItem>("Item", Prefabs());
                     item.gameObject.AddComponent<RectTransform>().sizeDelta = new Vector2(200f, 200f);
                     Set(select, "_PrefabItem", item.gameObject);
                     Get<Image>(select, "_ComingImage").rectTransform.sizeDelta = new Vector2(600f, 100f);
@@ -168,9 +166,7 @@ public static class Host
             case "Collection":
                 Add<Collection>("Collection", null, collection =>
                 {
-                    var prefabs = new GameObject("Prefabs");
-                    prefabs.SetActive(false);
-                    var item = Add<CollectionItem>("Item", prefabs.transform);
+                    var item = Add<CollectionItem>("Item", Prefabs());
                     Get<GameObject>(item, "_Unlock").AddComponent<Button>();
                     Set(collection, "_PrefabItem", item.gameObject);
                 });
@@ -233,8 +229,7 @@ public static class Host
     /// <summary>A stage's own objects: the player, the main camera, the game controller, the clear and game-over screens.</summary>
     private static void BuildStage()
     {
-        var prefabs = new GameObject("Prefabs");
-        prefabs.SetActive(false);
+        var prefabs = Prefabs();
         var go = new GameObject("Player");
         go.SetActive(false);
         go.tag = Tag.Player;
@@ -249,7 +244,7 @@ public static class Host
         foreach (var name in new[] { "_PrefabEffectClear", "_PrefabEffectDead" })
         {
             var effect = new GameObject(name.Substring(7));
-            effect.transform.SetParent(prefabs.transform, false);
+            effect.transform.SetParent(prefabs, false);
             Set(player, name, effect);
         }
         go.SetActive(true);
@@ -270,6 +265,14 @@ public static class Host
             screen.SetActive(false);
             screen.transform.SetParent(root.transform, false);
         }
+    }
+
+    /// <summary>An inactive holder, so the prefabs under it never run themselves.</summary>
+    private static Transform Prefabs()
+    {
+        var prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        return prefabs.transform;
     }
 
     private static AudioClip[] Clips(int count)

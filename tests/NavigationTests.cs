@@ -59,11 +59,6 @@ public class NavigationTests : TestBase
         Assert.Equal("Select", Host.Scene);
     }
 
-    private static SaveManager.NotAcceptedData Prize(int id, double days) => new SaveManager.NotAcceptedData
-    {
-        Id = id, Code = $"goods_{id}", Name = $"prize {id}", LimitTicks = DateTime.Now.AddDays(days).Ticks,
-    };
-
     [Fact]
     public void TopRun_ExpiredPrizesAreCancelledThenInTimeOnesLeadToGacha()
     {

@@ -90,11 +90,6 @@ public class SceneTests : TestBase
         Assert.Contains("\"RaphaelMedal\":7", SaveJson);
     }
 
-    private static SaveManager.NotAcceptedData Prize(int id, double days) => new SaveManager.NotAcceptedData
-    {
-        Id = id, Code = $"goods_{id}", Name = $"prize {id}", LimitTicks = DateTime.Now.AddDays(days).Ticks,
-    };
-
     [Fact]
     public void Gacha_NotAccepted_ExpiredDroppedAndSavedRestShownOneByOneThenRegistered()
     {

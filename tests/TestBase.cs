@@ -40,6 +40,12 @@ public abstract class TestBase
 
     protected static T Popup<T>() where T : Component => UIManager.Instance.GetComponentInChildren<T>(true);
 
+    /// <summary>A prize drawn but not yet accepted, its deadline days from now.</summary>
+    protected static SaveManager.NotAcceptedData Prize(int id, double days) => new SaveManager.NotAcceptedData
+    {
+        Id = id, Code = $"goods_{id}", Name = $"prize {id}", LimitTicks = DateTime.Now.AddDays(days).Ticks,
+    };
+
     /// <summary>A tap on a serialized button of the component.</summary>
     protected static void Click(Component component, string button) => Host.Get<Button>(component, button).onClick.Invoke();
 }
