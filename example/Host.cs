@@ -80,6 +80,7 @@ public static class Host
         {
             case "Init":
                 BuildManagers();
+                Add<Webview>("Webview");
                 Add<Init>("Init");
                 break;
             case "Top":

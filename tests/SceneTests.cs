@@ -309,8 +309,7 @@ public class SceneTests : TestBase
     {
         BootTop();
         SaveManager.Instance.Gacha.UserId = "42";
-        var view = Host.Add<Webview>("Webview").GetComponent<WebViewObject>();
-        Host.Run(1);
+        var view = Find<Webview>().GetComponent<WebViewObject>();
         int success = 0, hide = 0;
         Webview.ShowGoodsForm(7, () => success++, () => hide++);
         Assert.Equal("content/?mode=application_delivery_for_goods&user_id=42&capsule_id=7", view.Urls.Last());

@@ -205,8 +205,10 @@ public class StageEventTests : TestBase
         var character = C<CharacterAnimation>();
         var target = Go();
         target.transform.localScale = new Vector3(2, 2, 1);
+        var turn = new[] { C<Count>(false), C<Count>(false), C<Count>(false), C<Count>(false) };
         var frame = On<EventFrameAnimation1>(Go(), "_Target", target, "_StartTrans", camera.transform, "_MoveTrans", moves[1],
-            "ShowStartAct", G(), "ShowCompleteAct", G(completed), "HideStartAct", G(started), "HideCompleteAct", G());
+            "ShowStartAct", G(turn[0]), "ShowCompleteAct", G(turn[1]), "HideStartAct", G(turn[2]), "HideCompleteAct", G(turn[3]));
+        string Turns() => string.Join(",", turn.Select(x => x.N));
         Host.Run(1);
         Assert.False(vineColl.enabled || target.activeSelf);
 
@@ -226,12 +228,16 @@ public class StageEventTests : TestBase
         Assert.Equal("0.25 0.25 90.00 (2.00, 3.00, 0.00)", S(sprites[0].color.a, sprites[1].color.a, turned.transform.eulerAngles.z, scaled.transform.localScale));
         Assert.Equal("(4.00, 5.00, 0.00) (1.00, 5.00, 0.00) (0.00, 0.00, 0.00) (0.00, 0.00, 0.00)", S(moves[0], moves[1], shaken, camera));
 
+        // Show, hide, show again: each list is sent once per turn.
         frame.OnReceive();
         Host.Run(13);
-        Assert.Equal("(1.00, 2.00, 0.00) (2.00, 2.00, 1.00) 5", S(target.transform, target.transform.localScale, completed.N));
+        Assert.Equal("(1.00, 2.00, 0.00) (2.00, 2.00, 1.00) 1,1,0,0", S(target.transform, target.transform.localScale, Turns()));
         frame.OnReceive();
         Host.Run(13);
-        Assert.Equal("(0.00, 0.00, 0.00) 5", S(target.transform, started.N));
+        Assert.Equal("(0.00, 0.00, 0.00) (0.10, 0.10, 0.00) False 1,1,1,1", S(target.transform, target.transform.localScale, target.activeSelf, Turns()));
+        frame.OnReceive();
+        Host.Run(13);
+        Assert.Equal("(1.00, 2.00, 0.00) True 2,2,1,1", S(target.transform, target.activeSelf, Turns()));
     }
 
     private static EventTextAsset TextClip(GameObject target, StopType stop, float speed)

@@ -95,9 +95,17 @@ namespace LansaNo.App.Action.Event
                     x?.SendEvent();
                 });
                 
-                // The hide branch moves back but never clears IsPlaying, so later calls return
-                // early.
                 _Target.transform.DOMove(_StartPos, MoveSec).SetEase(Ease.Linear);
+                _Target.transform.DOScale(new Vector2(ScaleMin, ScaleMin), MoveSec).SetEase(Ease.Linear);
+
+                DOVirtual.DelayedCall(MoveSec, () => {
+                    HideCompleteAct.ForEach(x => {
+                        x?.SendEvent();
+                    });
+                    _Target.SetActive(false);
+                    IsPlaying = false;
+                    IsShow = false;
+                });
             }
         }
 
