@@ -160,7 +160,8 @@ public class NavigationTests : TestBase
     public void Menu_ProcessRevealsButtons(SaveManager.MenuProcessType process, bool gacha, bool bonus, SaveManager.MenuProcessType after)
     {
         BootTop();
-        SaveManager.Instance.Config.MenuProcess = process;
+        // A fresh save starts at UnLockedGacha.
+        if (process != SaveManager.MenuProcessType.UnLockedGacha) SaveManager.Instance.Config.MenuProcess = process;
         SceneManager.Instance.Change("Menu");
         var menu = Find<Menu>();
         Host.Run(1);

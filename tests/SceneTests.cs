@@ -56,12 +56,15 @@ public class SceneTests : TestBase
     private static double Unused() => (TimeManager.Instance.NowDateTime - new DateTime(SaveManager.Instance.Bonus.GenerationTicks)).TotalSeconds;
 
     [Fact]
-    public void Gacha_FirstVisit_GuideLocksButtonsFirstDrawSavesAndReloads()
+    public void Gacha_FirstVisit_GuideLocksButtonsFirstDrawLogsInSavesAndReloads()
     {
         var user = Visit("Gacha", () =>
         {
             Host.Server.Prizes.Add(new GameServer.Prize { Code = "goods_1", Name = "cap" });
+            // A new game: no user id saved yet; its guid has one gold ticket on the server.
             Host.Server.Users.Last().Gold = 1;
+            Host.Server.Users.Last().Guid = SaveManager.Instance.Gacha.Guid;
+            SaveManager.Instance.Gacha.UserId = null;
         });
         var gacha = Find<Gacha>();
         Assert.True(Popup<FirstVisitedPresenter>().gameObject.activeSelf);
@@ -88,6 +91,47 @@ public class SceneTests : TestBase
         // The reloaded scene takes the network path: the medals are fetched.
         Assert.False(Popup<FirstVisitedPresenter>().gameObject.activeSelf);
         Assert.Contains("\"RaphaelMedal\":7", SaveJson);
+        // The next Menu reveals Bonus and Present.
+        SceneManager.Instance.Change("Menu");
+        Host.Run(1);
+        Assert.True(Host.Get<Button>(Find<Menu>(), "_BtnPresent").GetComponent<Animator>().enabled);
+    }
+
+    [Fact]
+    public void Gacha_DrawLeftMidResultsShownNextVisit_OnePastItsDeadlineCancelledByTop()
+    {
+        var user = Visit("Gacha", () =>
+        {
+            Host.Server.Prizes.Add(new GameServer.Prize { Code = "goods_1", Name = "cap" });
+            Host.Server.Users.Last().Gold = 2;
+            SaveManager.Instance.Gacha.IsGachaVisited = true;
+        });
+        Click(Find<GachaPresenter>(), "_BtnGacha");
+        Host.Run(3);
+        var saved = SaveManager.Instance.Gacha.NotAccepted.Single();
+        Assert.Equal((1, "goods_1", "cap"), (saved.Id, saved.Code, saved.Name));
+        Assert.InRange((new DateTime(saved.LimitTicks) - DateTime.Now).TotalDays, 6.99, 7);
+        Assert.Contains("\"Name\":\"cap\"", SaveJson);
+
+        // Left while the result is open: the next visit shows it again, and its close accepts it.
+        SceneManager.Instance.Change("Menu");
+        Host.Run(2);
+        var opens = Host.Log.Count(x => x == "popup: GachaResultPopup");
+        SceneManager.Instance.Change("Gacha");
+        Host.Run(5);
+        Assert.Equal(opens + 1, Host.Log.Count(x => x == "popup: GachaResultPopup"));
+        Click(Popup<GachaResultPopup>(), "_BtnClose");
+        Host.Run(2);
+        Assert.Contains("\"NotAccepted\":[]", SaveJson);
+
+        // A prize past its deadline, left pending, is cancelled on the server by Top.
+        Host.Server.CapsuleLimitDays = -1;
+        Click(Find<GachaPresenter>(), "_BtnGacha");
+        Host.Run(3);
+        SceneManager.Instance.Change("Top");
+        Host.Run(5);
+        Assert.Equal(new[] { 1 }, user.Capsules.Keys);
+        Assert.Empty(SaveManager.Instance.Gacha.NotAccepted);
     }
 
     [Fact]

@@ -240,7 +240,7 @@ public class ServerTests : TestBase
         var bonus = Popup<LoginBonusPresenter>();
         Assert.True(bonus.gameObject.activeSelf);
         Assert.Equal("1", Host.Get<Text>(bonus, "_TextCount").text);
-        Assert.Equal("day one", ((PopupParam)typeof(UIBase).GetField("_PopupParam", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(bonus)).GetParam<LoginBonusPresenter.Data>().ItemList.Single().name);
+        Assert.Equal("1: day one", Host.Get<Text>(bonus, "_TextList").text);
         Assert.Equal("login_bonus/list", Host.Server.Requests.Last());
         Assert.False(scene.Prepared);
         Click(bonus, "_BtnClose");

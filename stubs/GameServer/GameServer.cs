@@ -50,6 +50,8 @@ public class GameServer : IDisposable
     public int CampaignId { get; set; }
     public int ExchangeCount { get; set; }
     public string ExchangeLimitDate { get; set; } = "";
+    /// <summary>Days a drawn prize may be accepted in: each capsule's limit_date.</summary>
+    public double CapsuleLimitDays { get; set; } = 7;
     public int VersionAction { get; set; }
     public string VersionMessage { get; set; } = "";
     public string UrlAndroid { get; set; } = "";
@@ -167,7 +169,7 @@ public class GameServer : IDisposable
             case "presents":
                 return (200, new { presents = Prizes.Select(p => new { code = p.Code, name = p.Name, got_it = user.Got.Contains(p.Code), empty = p.Stock == 0 }) });
             case "gacha":
-                return Draw(user, int.Parse(args["times"]));
+                return Draw(user, int.Parse(args["times"]), now);
             case "presents/cancel":
                 if (!user.Capsules.Remove(int.Parse(args["capsule_id"]), out var prize)) return (400, new { });
                 if (prize.Stock >= 0) prize.Stock++;
@@ -187,7 +189,7 @@ public class GameServer : IDisposable
     }
 
     /// <summary>Each draw costs one gold ticket and gives the next prize in turn that is not empty.</summary>
-    (int, object) Draw(User user, int times)
+    (int, object) Draw(User user, int times, DateTime now)
     {
         var open = Prizes.Where(p => p.Stock != 0).ToList();
         if (times < 1 || user.Gold < times || open.Count == 0) return (400, new { });
@@ -199,7 +201,8 @@ public class GameServer : IDisposable
             if (prize.Stock > 0) prize.Stock--;
             user.Got.Add(prize.Code);
             user.Capsules[_NextCapsule] = prize;
-            capsules.Add(new { id = _NextCapsule++, code = prize.Code, name = prize.Name });
+            var limit_date = now.ToLocalTime().AddDays(CapsuleLimitDays).ToString("yyyy-MM-dd HH:mm:ss");
+            capsules.Add(new { id = _NextCapsule++, code = prize.Code, name = prize.Name, limit_date });
         }
         return (200, Tickets(user, capsules));
     }

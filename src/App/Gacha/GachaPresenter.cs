@@ -43,8 +43,19 @@ namespace LansaNo.App.Gacha
             _IsDraw = true;
             List<CapsuleItem> capsules = null;
             Singleton<ConnectionManager>.Instance.BeginConnect();
+            // 初回訪問はシーンのログインを通らないので, ここでログインする.
+            yield return Singleton<ConnectionManager>.Instance.Connect(Singleton<ApiManager>.Instance.Login()).Take(1).ToYieldInstruction().AddTo(this);
             yield return Singleton<ConnectionManager>.Instance.Connect(Singleton<ApiManager>.Instance.Gacha(1, x => capsules = x)).Take(1).ToYieldInstruction().AddTo(this);
             Singleton<ConnectionManager>.Instance.EndConnect();
+
+            // 結果を閉じる前に離れても次回表示できるよう, 未受け取りとして保存する.
+            foreach (var capsule in capsules)
+            {
+                DateTime limitDate;
+                DateTime.TryParse(capsule.limit_date, out limitDate);
+                SaveManager.Instance.Gacha.NotAccepted.Add(new SaveManager.NotAcceptedData { Id = capsule.id, Code = capsule.code, Name = capsule.name, LimitTicks = limitDate.Ticks });
+            }
+            SaveManager.Instance.Save();
 
             // 結果を1つずつ表示し, 閉じたら受け取り済みにする.
             foreach (var capsule in capsules)

@@ -19,7 +19,6 @@ namespace LansaNo.App.Manager
         /// </summary>
         public enum MenuProcessType
         {
-            Locked,
             UnLockedGacha,
             UnLockedBonus,
             UnLockedAll,

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using LansaNo.Core.UI;
@@ -21,6 +22,9 @@ namespace LansaNo.App.Presenter
 
         //  ログイン日数.
         [SerializeField] private Text _TextCount = null;
+
+        //  ボーナス一覧 (日数と景品名).
+        [SerializeField] private Text _TextList = null;
         [SerializeField] private Button _BtnClose = null;
 
         void Start ()
@@ -29,6 +33,7 @@ namespace LansaNo.App.Presenter
                 Subscribe(_ =>
             {
                 _TextCount.text = $"{_PopupParam.GetParam<Data>().Count}";
+                _TextList.text = string.Join("\n", _PopupParam.GetParam<Data>().ItemList.Select(x => $"{x.day}: {x.name}"));
             });
 
             _BtnClose.OnClickAsObservable().Subscribe(_ => Close());

@@ -37,8 +37,8 @@ namespace LansaNo.App.Scene
 
         protected override void Init()
         {
-            // The first visit skips base.Init, so login, bonuses and campaigns do not run until
-            // the reload at the end of FirstVisited.
+            // The first visit skips base.Init, so bonuses and campaigns do not run until the
+            // reload at the end of FirstVisited; GachaPresenter logs in before its draw.
             if (SaveManager.Instance.Gacha.IsGachaVisited)
             {
                 base.Init();

@@ -52,6 +52,9 @@ namespace LansaNo.App.Network.Api
         public string code;
         public string name;
 
+        //  受け取り期限.
+        public string limit_date;
+
         //  読み込んだ景品.
         public LansaNo.App.Collection.PrefabCollectionItem Item { get; set; }
     }
