@@ -7,7 +7,6 @@ using LansaNo.App.Manager;
 using LansaNo.App.Network;
 using LansaNo.App.Presenter;
 using LansaNo.App.Scene;
-using LansaNo.Core.UI;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
