@@ -25,7 +25,7 @@ using UnityEngine.UI;
 
 public static class Host
 {
-    /// <summary>The game-server stand-in, started once per process.</summary>
+    /// <summary>The game-server stand-in, started anew at each Boot.</summary>
     public static GameServer Server { get; private set; }
 
     /// <summary>Printed lines: scene changes and popups.</summary>
@@ -336,7 +336,7 @@ public static class Host
         throw new ArgumentException(name);
     }
 
-    /// <summary>Reads a private field.</summary>
+    /// <summary>Reads a serialized or public field.</summary>
     public static T Get<T>(object target, string name)
     {
         foreach (var field in Fields(target.GetType()))

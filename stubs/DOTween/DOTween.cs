@@ -11,7 +11,7 @@ namespace DG.Tweening
     public delegate void TweenCallback();
 
     /// <summary>Unset (a serialized field's default) means DOTween.defaultEaseType.</summary>
-    public enum Ease { Unset, Linear, InQuad, OutQuad, InOutQuad, OutBack }
+    public enum Ease { Unset, Linear, OutQuad }
 
     public class Tween
     {
@@ -55,10 +55,7 @@ namespace DG.Tweening
         {
             switch (ease)
             {
-                case Ease.InQuad: return t * t;
                 case Ease.OutQuad: return t * (2f - t);
-                case Ease.InOutQuad: return t < 0.5f ? 2f * t * t : -1f + (4f - 2f * t) * t;
-                case Ease.OutBack: { const float s = 1.70158f; t -= 1f; return t * t * ((s + 1f) * t + s) + 1f; }
                 default: return t;
             }
         }

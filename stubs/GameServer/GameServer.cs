@@ -13,7 +13,7 @@ using System.Text.Json;
 using System.Threading;
 using System.Web;
 
-public class GameServer : IDisposable
+public class GameServer
 {
     public class User
     {
@@ -84,8 +84,6 @@ public class GameServer : IDisposable
         _Listener.Close();
         _Thread.Join();
     }
-
-    public void Dispose() => Stop();
 
     public User AddUser(string guid)
     {

@@ -10,15 +10,10 @@ namespace LansaNo.App.Presenter
     /// </summary>
     public class Review : UIBase
     {
-        //  ストアのURL.
-        [SerializeField] private string _Url = null;
-        [SerializeField] private Button _BtnReview = null;
         [SerializeField] private Button _BtnClose = null;
 
         void Start ()
         {
-            _BtnReview.OnClickAsObservable().Subscribe(_ => Application.OpenURL(_Url));
-
             _BtnClose.OnClickAsObservable().Subscribe(_ => Close());
         }
     }

@@ -49,14 +49,6 @@ namespace UnityEngine
             return co;
         }
 
-        public void StopCoroutine(Coroutine routine) { if (routine != null && routine._owner == this) routine._done = true; }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var co in EngineLoop.Routines)
-                if (co._owner == this && co._stack.Count > 0 && co._stack.ToArray()[co._stack.Count - 1] == routine) co._done = true;
-        }
-
         public void StopAllCoroutines()
         {
             foreach (var co in EngineLoop.Routines) if (co._owner == this) co._done = true;

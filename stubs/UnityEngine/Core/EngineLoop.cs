@@ -103,8 +103,8 @@ namespace UnityEngine
         {
             if (!Touching(a, b)) return;
             var msg = "OnCollision" + phase + "2D";
-            SendAll(a._gameObject, msg, new Collision2D(b, a, normalOnA));
-            SendAll(b._gameObject, msg, new Collision2D(a, b, -normalOnA));
+            SendAll(a._gameObject, msg, new Collision2D(b, normalOnA));
+            SendAll(b._gameObject, msg, new Collision2D(a, -normalOnA));
         }
 
         /// <summary>OnParticleCollision(GameObject) to both objects, each getting the other.</summary>

@@ -54,9 +54,9 @@ namespace UnityEngine
 
     public class Resources
     {
-        static readonly string[] _extensions = { "", ".txt", ".json", ".csv", ".bytes", ".xml" };
+        static readonly string[] _extensions = { "", ".txt" };
 
-        /// <summary>A TextAsset read from Resources/&lt;path&gt;.(txt|json|csv|bytes|xml) beside the program; null when absent.</summary>
+        /// <summary>A TextAsset read from Resources/&lt;path&gt;.txt beside the program; null when absent.</summary>
         public static T Load<T>(string path) where T : Object
         {
             if (!typeof(T).IsAssignableFrom(typeof(TextAsset))) return null;
@@ -109,10 +109,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
+        public Type m_Type0;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
     }
 }
 

@@ -59,14 +59,12 @@ namespace UnityEngine
     /// <summary>What one side of a collision receives: the other object, its collider, and the contact normal.</summary>
     public class Collision2D
     {
-        internal Collision2D(Collider2D other, Collider2D own, Vector2 normal)
+        internal Collision2D(Collider2D other, Vector2 normal)
         {
             collider = other;
-            otherCollider = own;
             contacts = new[] { new ContactPoint2D { normal = normal } };
         }
         public Collider2D collider { get; }
-        public Collider2D otherCollider { get; }
         public GameObject gameObject => collider.gameObject;
         public Transform transform => collider.transform;
         public ContactPoint2D[] contacts { get; }

@@ -48,13 +48,10 @@ namespace UnityEngine
         public float speed = 1f;
 
         public void SetTrigger(string name) => _Params[name] = true;
-        public void ResetTrigger(string name) => _Params[name] = false;
         public bool GetBool(string name) => _Params.TryGetValue(name, out var v) && v is bool b && b;
         public void SetBool(string name, bool value) => _Params[name] = value;
         public float GetFloat(string name) => _Params.TryGetValue(name, out var v) && v is float f ? f : 0f;
         public void SetFloat(string name, float value) => _Params[name] = value;
-        public int GetInteger(string name) => _Params.TryGetValue(name, out var v) && v is int i ? i : 0;
-        public void SetInteger(string name, int value) => _Params[name] = value;
 
         public void Play(string stateName, int layer = -1, float normalizedTime = 0f)
         {

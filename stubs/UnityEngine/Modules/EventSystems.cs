@@ -8,18 +8,12 @@ namespace UnityEngine.EventSystems
     {
     }
 
-    public interface ISubmitHandler : IEventSystemHandler
-    {
-        void OnSubmit(BaseEventData eventData);
-    }
-
     public class BaseEventData
     {
     }
 
     public abstract class UIBehaviour : MonoBehaviour
     {
-        public bool IsActive() => enabled && gameObject.activeInHierarchy;
     }
 
     public static class ExecuteEvents

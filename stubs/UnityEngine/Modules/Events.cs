@@ -7,21 +7,14 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-
-    public abstract class UnityEventBase
-    {
-        public abstract void RemoveAllListeners();
-    }
 
     [System.Serializable]
-    public class UnityEvent : UnityEventBase
+    public class UnityEvent
     {
         private readonly List<UnityAction> _Calls = new List<UnityAction>();
 
         public void AddListener(UnityAction call) => _Calls.Add(call);
         public void RemoveListener(UnityAction call) => _Calls.Remove(call);
-        public override void RemoveAllListeners() => _Calls.Clear();
 
         public void Invoke()
         {
@@ -30,13 +23,12 @@ namespace UnityEngine.Events
     }
 
     [System.Serializable]
-    public class UnityEvent<T0> : UnityEventBase
+    public class UnityEvent<T0>
     {
         private readonly List<UnityAction<T0>> _Calls = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) => _Calls.Add(call);
         public void RemoveListener(UnityAction<T0> call) => _Calls.Remove(call);
-        public override void RemoveAllListeners() => _Calls.Clear();
 
         public void Invoke(T0 arg0)
         {

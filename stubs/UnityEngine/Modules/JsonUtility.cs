@@ -12,22 +12,18 @@ namespace UnityEngine
 {
     public static class JsonUtility
     {
-        private static readonly JsonSerializerOptions _Options = Make(false);
-        private static readonly JsonSerializerOptions _Pretty = Make(true);
+        private static readonly JsonSerializerOptions _Options = new JsonSerializerOptions
+        {
+            TypeInfoResolver = new DefaultJsonTypeInfoResolver { Modifiers = { UnityFields } },
+        };
 
         public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
 
         public static object FromJson(string json, Type type) =>
             string.IsNullOrEmpty(json) ? null : JsonSerializer.Deserialize(json, type, _Options);
 
-        public static string ToJson(object obj, bool prettyPrint = false) =>
-            obj == null ? string.Empty : JsonSerializer.Serialize(obj, obj.GetType(), prettyPrint ? _Pretty : _Options);
-
-        private static JsonSerializerOptions Make(bool pretty) => new JsonSerializerOptions
-        {
-            WriteIndented = pretty,
-            TypeInfoResolver = new DefaultJsonTypeInfoResolver { Modifiers = { UnityFields } },
-        };
+        public static string ToJson(object obj) =>
+            obj == null ? string.Empty : JsonSerializer.Serialize(obj, obj.GetType(), _Options);
 
         private static void UnityFields(JsonTypeInfo info)
         {

@@ -2,40 +2,23 @@
 // clips the host adds (AddClip) by time: OnGraphStart at Play, OnBehaviourPlay when its time
 // enters a clip, PrepareFrame/ProcessFrame each frame inside, OnBehaviourPause when it leaves or
 // the director pauses, `stopped` once the time passes the duration. Exposed references resolve
-// through the director's table.
+// to their default value.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-    public readonly record struct PropertyName(string name)
-    {
-        public static implicit operator PropertyName(string name) => new PropertyName(name);
-    }
-
     public interface IExposedPropertyTable
     {
-        void SetReferenceValue(PropertyName id, Object value);
-        Object GetReferenceValue(PropertyName id, out bool idValid);
-        void ClearReferenceValue(PropertyName id);
     }
 
     [Serializable]
     public struct ExposedReference<T> where T : Object
     {
-        public PropertyName exposedName;
         public Object defaultValue;
 
-        public T Resolve(IExposedPropertyTable resolver)
-        {
-            if (resolver != null)
-            {
-                var value = resolver.GetReferenceValue(exposedName, out var valid);
-                if (valid) return value as T;
-            }
-            return defaultValue as T;
-        }
+        public T Resolve(IExposedPropertyTable resolver) => defaultValue as T;
     }
 }
 
@@ -122,7 +105,6 @@ namespace UnityEngine.Playables
         }
 
         private List<Clip> _Clips = new List<Clip>();
-        private Dictionary<PropertyName, Object> _References = new Dictionary<PropertyName, Object>();
         private double? _Duration;
         private bool _HasGraph;
 
@@ -142,16 +124,6 @@ namespace UnityEngine.Playables
         /// <summary>Host-only: a clip of the timeline, as a track in the timeline asset.</summary>
         public void AddClip(PlayableAsset asset, double start, double duration) =>
             _Clips.Add(new Clip { Asset = asset, Start = start, Duration = duration });
-
-        public void SetReferenceValue(PropertyName id, Object value) => _References[id] = value;
-
-        public Object GetReferenceValue(PropertyName id, out bool idValid)
-        {
-            idValid = _References.TryGetValue(id, out var value);
-            return value;
-        }
-
-        public void ClearReferenceValue(PropertyName id) => _References.Remove(id);
 
         public void Play()
         {

@@ -19,12 +19,6 @@ namespace UnityEngine
 
         public Color color = Color.white;
 
-        public Vector2 mainTextureOffset
-        {
-            get => GetTextureOffset("_MainTex");
-            set => SetTextureOffset("_MainTex", value);
-        }
-
         public void SetTextureOffset(string name, Vector2 value) => _Offsets[name] = value;
 
         public Vector2 GetTextureOffset(string name) =>
@@ -52,7 +46,6 @@ namespace UnityEngine
         public Sprite sprite;
         public Color color = Color.white;
         public bool flipX;
-        public bool flipY;
         public Vector2 size = Vector2.one;
     }
 

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.UI (Unity UI): Selectable/Button, Graphic/Image/Text and CanvasGroup as
-// plain state; nothing is drawn. A tap is the host's onClick.Invoke() or Button.OnSubmit (which,
-// as in Unity, clicks only an active, enabled and interactable button).
+// plain state; nothing is drawn. A tap is the host's onClick.Invoke().
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -9,11 +8,9 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour
     {
         public bool interactable = true;
-
-        public bool IsInteractable() => interactable;
     }
 
-    public class Button : Selectable, ISubmitHandler
+    public class Button : Selectable
     {
         [System.Serializable]
         public class ButtonClickedEvent : UnityEvent
@@ -21,11 +18,6 @@ namespace UnityEngine.UI
         }
 
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
-
-        public void OnSubmit(BaseEventData eventData)
-        {
-            if (IsActive() && IsInteractable()) onClick.Invoke();
-        }
     }
 
     [RequireComponent(typeof(RectTransform))]
