@@ -61,9 +61,7 @@ public class SceneTests : TestBase
         var user = Visit("Gacha", () =>
         {
             Host.Server.Prizes.Add(new GameServer.Prize { Code = "goods_1", Name = "cap" });
-            // A new game: no user id saved yet; its guid has one gold ticket on the server.
-            Host.Server.Users.Last().Gold = 1;
-            Host.Server.Users.Last().Guid = SaveManager.Instance.Gacha.Guid;
+            // A new game: no user id saved yet and no user with its guid on the server.
             SaveManager.Instance.Gacha.UserId = null;
         });
         var gacha = Find<Gacha>();
@@ -79,6 +77,9 @@ public class SceneTests : TestBase
         var result = Popup<GachaResultPopup>();
         Assert.True(result.gameObject.activeSelf);
         Assert.Equal("cap", Text(result, "_TextName"));
+        // The login registered the user, whose starting ticket the draw spent.
+        user = Host.Server.Users.Single(x => x.Guid == SaveManager.Instance.Gacha.Guid);
+        Assert.Equal(user.Id.ToString(), SaveManager.Instance.Gacha.UserId);
         Assert.Equal(0, user.Gold);
         Assert.False(SaveManager.Instance.Gacha.IsGachaVisited);
 

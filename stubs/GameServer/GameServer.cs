@@ -52,6 +52,8 @@ public class GameServer
     public string ExchangeLimitDate { get; set; } = "";
     /// <summary>Days a drawn prize may be accepted in: each capsule's limit_date.</summary>
     public double CapsuleLimitDays { get; set; } = 7;
+    /// <summary>Gold tickets a user registered by login starts with: the first guided draw.</summary>
+    public int NewUserGold { get; set; } = 1;
     public int VersionAction { get; set; }
     public string VersionMessage { get; set; } = "";
     public string UrlAndroid { get; set; } = "";
@@ -143,7 +145,13 @@ public class GameServer
             case "login":
                 var guid = args["guid"];
                 if (string.IsNullOrEmpty(guid)) return (400, new { });
-                return (200, new { user = new { id = (Users.Find(x => x.Guid == guid) ?? AddUser(guid)).Id } });
+                var known = Users.Find(x => x.Guid == guid);
+                if (known == null)
+                {
+                    known = AddUser(guid);
+                    known.Gold = NewUserGold;
+                }
+                return (200, new { user = new { id = known.Id } });
             case "login_bonus/list":
                 return (200, new { present_lists = LoginBonusNames.Select((name, i) => new { day = i + 1, name }) });
             case "version_checks":
