@@ -92,6 +92,7 @@ public class NavigationTests : TestBase
         Host.Server.VersionAction = action;
         Host.Server.VersionMessage = "update";
         Host.Server.UrlAndroid = "market://app";
+        Host.Server.UrlIos = "itms-apps://app";
         Host.Run(5);
         var popup = Popup<MessagePopup>();
         Assert.Equal(action != 0, popup.gameObject.activeSelf);
@@ -103,7 +104,9 @@ public class NavigationTests : TestBase
         {
             Assert.Equal("update", Host.Get<UnityEngine.UI.Text>(popup, "_TextMessage").text);
             Click(popup, "_BtnContinue");
-            Assert.Equal(new[] { "market://app" }, Application.OpenedUrls);
+            Application.platform = RuntimePlatform.IPhonePlayer;
+            Click(popup, "_BtnContinue");
+            Assert.Equal(new[] { "market://app", "itms-apps://app" }, Application.OpenedUrls);
         }
 
         // Top again in the same run: no second check.

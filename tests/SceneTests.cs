@@ -193,6 +193,7 @@ public class SceneTests : TestBase
         SceneManager.Instance.Change("Bonus");
         Host.Run(5);
         Assert.Equal(saved, Board());
+        Assert.Equal(1, Shown());
         Assert.False(Popup<FirstVisitedPresenter>().gameObject.activeSelf);
     }
 
@@ -271,6 +272,11 @@ public class SceneTests : TestBase
         Assert.True(On(fever, "_Disable"));
         Assert.False(On(fever, "_ActiveInFever"));
         Assert.True(Host.Get<Button>(fever, "_Button").enabled);
+        // After the scene is left, the video's availability reaches the panel no more.
+        SceneManager.Instance.Change("Menu");
+        Host.Run(2);
+        ((UniRx.ReactiveProperty<bool>)LansaNo.Ad.AdVideo.OnStream()).Value = false;
+        Assert.True(Host.Get<Button>(fever, "_Button").interactable);
     }
 
     private static Product Subscription(double daysAgo, bool renewing)

@@ -24,6 +24,9 @@ public class ServiceTests : TestBase
         return IronSource.Calls.ToArray();
     }
 
+    /// <summary>The calls of an ad kind taking the native slot.</summary>
+    private static string[] Switch(string size) => new[] { "destroyBanner", $"loadBanner {size} BOTTOM", "displayBanner" };
+
     private static AudioSource Source(string name) => Host.Get<AudioSource>(SoundManager.Instance, name);
 
     [Fact]
@@ -33,7 +36,7 @@ public class ServiceTests : TestBase
         Host.Run(2);
         Assert.Equal(new[] { "init rewardedvideo interstitial banner", "loadInterstitial" }, IronSource.Calls);
 
-        Assert.Equal(new[] { "destroyBanner", "loadBanner RECTANGLE_BANNER BOTTOM", "displayBanner" }, Calls(AdRectangle.Show));
+        Assert.Equal(Switch("RECTANGLE_BANNER"), Calls(AdRectangle.Show));
         Assert.Equal(new[] { "hideBanner" }, Calls(AdRectangle.Hide));
         // A ready interstitial shows and the next one loads after it closes.
         Assert.Equal(new[] { "showInterstitial", "loadInterstitial" }, Calls(LansaNo.Ad.AdInterstitial.Show));
@@ -48,17 +51,27 @@ public class ServiceTests : TestBase
     {
         Boot();
         Host.Run(2);
-        Assert.Equal(new[] { "destroyBanner", "displayBanner" }, Calls(AdBanner.Show));
+        Assert.Equal(Switch("BANNER"), Calls(AdBanner.Show));
         Assert.Empty(Calls(AdBanner.Show));
-        // The rectangle takes the slot from the banner, then the popup from the rectangle.
-        Assert.Equal(new[] { "destroyBanner", "loadBanner RECTANGLE_BANNER BOTTOM", "displayBanner" }, Calls(AdRectangle.Show));
+        // The rectangle takes the slot from the banner, which then counts as hidden: its Hide
+        // leaves the rectangle alone and its Show takes the slot back.
+        Assert.Equal(Switch("RECTANGLE_BANNER"), Calls(AdRectangle.Show));
         Assert.Empty(Calls(AdRectangle.Show));
+        Assert.Empty(Calls(AdBanner.Hide));
+        Assert.Equal(Switch("BANNER"), Calls(AdBanner.Show));
+        Assert.Equal(Switch("RECTANGLE_BANNER"), Calls(AdRectangle.Show));
         AdRectanglePopup.Show();
+        Assert.Empty(Calls(AdRectangle.Hide));
+        // Back from the popup: the rectangle's slot is destroyed and reloaded, and a load stays hidden until a Show.
+        Assert.Equal(Switch("RECTANGLE_BANNER"), Calls(AdRectangle.Show));
+        Assert.Equal(new[] { "loadBanner RECTANGLE_BANNER BOTTOM", "hideBanner" }, Calls(AdRectangle.Load));
+        Assert.Equal(new[] { "displayBanner" }, Calls(AdRectangle.Show));
         Assert.Equal(new[] { "hideBanner" }, Calls(AdRectangle.Hide));
         Assert.Empty(Calls(AdRectangle.Hide));
-        // Back from the popup: the rectangle's slot is destroyed and reloaded, and a load stays hidden.
-        Assert.Equal(new[] { "destroyBanner", "loadBanner RECTANGLE_BANNER BOTTOM", "displayBanner" }, Calls(AdRectangle.Show));
-        Assert.Equal(new[] { "loadBanner RECTANGLE_BANNER BOTTOM", "hideBanner" }, Calls(AdRectangle.Load));
+        // An Admob rectangle takes the rectangle's calls, not the banner's.
+        Host.Add<LansaNo.Ad.Admob.AdRectangle>("AdmobRectangle");
+        Host.Run(1);
+        Assert.Equal(Switch("BANNER"), Calls(AdBanner.Show));
     }
 
     [Fact]
@@ -70,13 +83,13 @@ public class ServiceTests : TestBase
         try
         {
             Assert.Empty(Calls(() => { AdRectangle.Show(); AdRectangle.Load(); AdRectanglePopup.Show(); AdRectanglePopup.Load(); }));
-            Assert.Equal(new[] { "destroyBanner", "displayBanner" }, Calls(AdBanner.Show));
+            Assert.Equal(Switch("BANNER"), Calls(AdBanner.Show));
         }
         finally
         {
             Screen.SetResolution(1080, 1920, true);
         }
-        Assert.Equal(new[] { "destroyBanner", "loadBanner RECTANGLE_BANNER BOTTOM", "displayBanner" }, Calls(AdRectangle.Show));
+        Assert.Equal(Switch("RECTANGLE_BANNER"), Calls(AdRectangle.Show));
     }
 
     [Fact]

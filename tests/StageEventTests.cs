@@ -161,6 +161,8 @@ public class StageEventTests : TestBase
         var body = C<Rigidbody2D>();
         var done = C<Count>(false);
         On<EventRigidVelocity>(Go(), "_Rigid", body, "_Velocity", new Vector2(6, 0), "_StopPos", new Vector2(3, 0), "IsStop", true, "_CompleteAct", G(done)).OnReceive();
+        var diagonal = C<Rigidbody2D>();
+        On<EventRigidVelocity>(Go(), "_Rigid", diagonal, "_Velocity", new Vector2(6, -6), "_StopPos", new Vector2(3, -3), "IsStop", true, "_CompleteAct", G(done)).OnReceive();
         // Without IsStop it moves on.
         var free = C<Rigidbody2D>();
         On<EventRigidVelocity>(Go(), "_Rigid", free, "_Velocity", new Vector2(0, -6), "_StopPos", new Vector2(0, -3), "_CompleteAct", G(done)).OnReceive();
@@ -168,7 +170,7 @@ public class StageEventTests : TestBase
         Assert.Equal(0, done.N);
         Assert.InRange(body.position.x, 1.5f, 2.9f);
         Host.Run(20);
-        Assert.Equal((new Vector2(3, 0), Vector2.zero, 1), (body.position, body.velocity, done.N));
+        Assert.Equal((new Vector2(3, 0), new Vector2(3, -3), 2), (body.position, diagonal.position, done.N));
         Assert.Equal(-4f, free.position.y, 3);
     }
 

@@ -137,6 +137,8 @@ public class StagePlayTests : TestBase
         Host.Run(1);
         Assert.Equal(("Player", false), (_Player.tag, _Anim.GetBool("Dead")));
         Assert.Null(_Player.transform.Find("EffectDead(Clone)"));
+        // The game controller may outlive the stage: the old stage's presenter counts no more.
+        Object.DontDestroyOnLoad(GameController.Instance);
         Enter();
         _Player.OnDead().Subscribe(_ => dead++);
         ParticleCollision(Thing(Tag.Dead).gameObject, _Player.gameObject);
@@ -240,6 +242,10 @@ public class StagePlayTests : TestBase
         Assert.Null(_Player.transform.parent);
         Assert.True(_Sprite.enabled);
         Assert.False(stage.IsDisableControl);
+        // Off the machine, a death hides the player and leaves the machine alone.
+        Trigger(_Coll, Thing(Tag.Dead, true), true);
+        Assert.Equal((false, false, RigidbodyType2D.Kinematic), (machine.Find("Crash").gameObject.activeSelf, _Sprite.enabled, _Rigid.bodyType));
+        _Player.Revive();
 
         var other = Machine();
         Trigger(_Coll, other.GetComponent<Collider2D>(), true);

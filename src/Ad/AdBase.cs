@@ -48,6 +48,8 @@ namespace LansaNo.Ad
             // A different ad kind owned the slot last, so it is released and reloaded before
             // showing.
             if (_CurrentInstance != this) {
+                // The kind that owned the slot loses its native banner, so it counts as hidden.
+                if (_CurrentInstance != null) _CurrentInstance._IsShow = false;
                 _CurrentInstance = this;
                 ChangeInstance();
                 LoadAd(false);
@@ -69,6 +71,7 @@ namespace LansaNo.Ad
 
         public void LoadBase() {
             if (_CurrentInstance != this) {
+                if (_CurrentInstance != null) _CurrentInstance._IsShow = false;
                 _CurrentInstance = this;
                 ChangeInstance();
             }
@@ -76,6 +79,7 @@ namespace LansaNo.Ad
             // Loading also hides, so a freshly loaded ad stays invisible until ShowBase.
             LoadAd(false);
             HideAd();
+            _IsShow = false;
         }
 
         protected void CreateTexture(int width, int height, Func<int, int> offset = null) {

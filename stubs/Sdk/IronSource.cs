@@ -1,6 +1,6 @@
 // Stand-in for the ironSource ads SDK (IronSource, IronSourceEvents and their small types):
 // plain and synchronous; records each call in IronSource.Calls. Rewarded video is available
-// after init, an interstitial is ready after a load, a banner load reports loaded at once.
+// after init, an interstitial is ready after a load, a banner load reports loaded on the next frame.
 using System;
 using System.Collections.Generic;
 
@@ -34,7 +34,7 @@ public class IronSource
     public void loadBanner(IronSourceBannerSize size, IronSourceBannerPosition position)
     {
         Calls.Add($"loadBanner {size.Description} {position}");
-        IronSourceEvents.onBannerAdLoadedEvent?.Invoke();
+        UniRx.MainThreadDispatcher.Add(() => { IronSourceEvents.onBannerAdLoadedEvent?.Invoke(); return false; });
     }
 
     public void displayBanner() => Calls.Add("displayBanner");
@@ -78,6 +78,7 @@ public static class IronSourceAdUnits
 
 public class IronSourceBannerSize
 {
+    public static readonly IronSourceBannerSize BANNER = new IronSourceBannerSize("BANNER");
     public static readonly IronSourceBannerSize RECTANGLE_BANNER = new IronSourceBannerSize("RECTANGLE_BANNER");
 
     public string Description { get; }

@@ -1,6 +1,6 @@
 namespace LansaNo.Ad.Admob
 {
-    public class AdRectangle : Ad.AdBanner
+    public class AdRectangle : Ad.AdRectangle
     {
         protected override void LoadAd(bool isSetup) {
             // The setup call from Start is skipped, so loading happens only on later calls.

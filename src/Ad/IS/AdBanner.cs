@@ -9,6 +9,10 @@ namespace LansaNo.Ad.IS
 
         protected override void LoadAd(bool isSetup)
         {
+            // The setup call from Start requests nothing; the banner is requested whenever Load or
+            // Show switches to it, since the rectangle may have destroyed the shared banner.
+            if (!isSetup) IronSource.Agent.loadBanner(IronSourceBannerSize.BANNER, IronSourceBannerPosition.BOTTOM);
+
             // Looks up the ironSource Android bridge so its banner layout can be moved after a
             // load.
             AndroidJavaObject bridge = null;
@@ -21,9 +25,11 @@ namespace LansaNo.Ad.IS
             AndroidJavaClass classPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
             AndroidJavaObject oCurrentActivity = classPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 
-            // A new handler is added on every LoadAd call, so handlers accumulate across loads.
-            IronSourceEvents.onBannerAdLoadedEvent += () =>
+            // Each LoadAd adds a handler that removes itself once the next load has finished.
+            System.Action onLoaded = null;
+            onLoaded = () =>
             {
+                IronSourceEvents.onBannerAdLoadedEvent -= onLoaded;
                 oCurrentActivity.Call("runOnUiThread", new AndroidJavaRunnable( () =>
                     {
                         // Resets the vertical translation to zero, undoing any shift the rectangle
@@ -32,6 +38,7 @@ namespace LansaNo.Ad.IS
                     })
                 );
             };
+            IronSourceEvents.onBannerAdLoadedEvent += onLoaded;
         }
     
         protected override void ShowAd()

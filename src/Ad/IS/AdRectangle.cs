@@ -37,9 +37,12 @@ namespace LansaNo.Ad.IS
             AndroidJavaClass classPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
             AndroidJavaObject oCurrentActivity = classPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 
-            // Adds a handler on every non-setup load; each one sets the same translation.
-            IronSourceEvents.onBannerAdLoadedEvent += () =>
+            // Adds a handler on every non-setup load; it removes itself once that load has
+            // finished, so a later banner load is not shifted.
+            System.Action onLoaded = null;
+            onLoaded = () =>
             {
+                 IronSourceEvents.onBannerAdLoadedEvent -= onLoaded;
                  oCurrentActivity.Call("runOnUiThread", new AndroidJavaRunnable( () =>
                      {
                          // UI changes must run on the Android UI thread, hence runOnUiThread.
@@ -47,6 +50,7 @@ namespace LansaNo.Ad.IS
                      })
                  );
             };
+            IronSourceEvents.onBannerAdLoadedEvent += onLoaded;
         }
     
         protected override void ShowAd()

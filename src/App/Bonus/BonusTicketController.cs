@@ -199,6 +199,7 @@ namespace LansaNo.App.Bonus
                                 .OnStateUpdateAsObservable()
                                 .Where(x => x.StateInfo.IsName("Play"))
                                 .Where(x => x.StateInfo.normalizedTime >= 1.0f)
+                                .Take(1)
                                 .Subscribe(__ =>
                                 {
                                     _EffectMove.SetActive(false);
@@ -253,7 +254,8 @@ namespace LansaNo.App.Bonus
             streamSave.Subscribe(_ => 
             {
                 var save = SaveManager.Instance.Bonus;
-                // Saves the timer with the enabled flag of each slot, in child order.
+                // Saves the timer with whether each slot holds a ticket not yet tapped, in child
+                // order; a tapped slot stays enabled until its effect ends.
                 save.GenerationTicks = timer.Save();
 
                 save.IsBonusTickets.Clear();
@@ -261,7 +263,7 @@ namespace LansaNo.App.Bonus
                     .ToList()
                     .ForEach(x => 
                     {
-                        save.IsBonusTickets.Add(tickets[x].IsEnable);
+                        save.IsBonusTickets.Add(tickets[x].IsEnable && tickets[x].IsShow);
                     });
 
                 SaveManager.Instance.Save();

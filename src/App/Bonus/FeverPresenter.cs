@@ -115,7 +115,8 @@ namespace LansaNo.App.Bonus
                 {
                     isVideo = x;
                     streamUpdate.OnNext(Unit.Default);
-                });
+                })
+                .AddTo(this);
 
             GameObject.FindWithTag("Vip").GetComponent<Vip>().OnStreamVip()
                         .Subscribe(x =>

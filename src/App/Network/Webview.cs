@@ -132,8 +132,9 @@ namespace LansaNo.App.Network
 			// for each form shown.
 			if(_CallbackHide != null)
 			{
-				_CallbackHide();
+				var callbackHide = _CallbackHide;
 				_CallbackHide = null;
+				callbackHide();
 			}
         }
 

@@ -41,7 +41,8 @@ namespace LansaNo.App.Presenter
 
                         LansaNo.Ad.AdInterstitial.Show();
                     }
-                });
+                })
+                .AddTo(this);
         }
     }
 }

@@ -58,7 +58,7 @@ namespace LansaNo.App.Scene
             Vector2 v = this._ComingImage.rectTransform.anchoredPosition;
             // Moves the image down past every row and gap, and Start runs once so the shift is not
             // repeated.
-            v.y -= ((itemSize.y * (gapCount + 1)) + (this.GridSpace.y * gapCount)) + ComingSpaceY;
+            v.y -= ((itemSize.y * count) + (this.GridSpace.y * gapCount)) + ComingSpaceY;
             this._ComingImage.rectTransform.anchoredPosition = v;
             SoundManager.Instance?.PlayBgm(SoundManager.Bgm.Menu, 1f);
         }

@@ -208,8 +208,8 @@ namespace LansaNo.App.Scene
 							var param = new PopupParam();
 							var messageParam = MessagePopup.GetParamOne(string.Empty, result.messages);
 							messageParam.IsContinue = true;
-							// Only the android URL is opened, whatever the platform.
-							messageParam.Callback0 = () => Application.OpenURL(urls.android);
+							// The store URL of the platform the game runs on is opened.
+							messageParam.Callback0 = () => Application.OpenURL(Application.platform == RuntimePlatform.IPhonePlayer ? urls.ios : urls.android);
 							param.SetParam(messageParam);
 							UIManager.Instance.Show(nameof(MessagePopup), param);
 							break;

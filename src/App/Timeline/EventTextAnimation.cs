@@ -71,8 +71,9 @@ namespace LansaNo.App.Timeline
 					// タグの途中であるか判定し、途中の場合は、途中までを表示してあとはタグを埋める
 					var lastOpen = displayMessage.LastIndexOf("<");
 					// When the last visible character opens a tag, the display jumps to the end of
-					// the closing tag so that no half-written markup is shown.
-					if (lastOpen >= 0 && (lastOpen == displayMessage.Length - 1)) {
+					// the closing tag so that no half-written markup is shown; a '<' with no closing
+					// tag after it is plain text.
+					if (lastOpen >= 0 && (lastOpen == displayMessage.Length - 1) && message.IndexOf("</", lastOpen + 1) >= 0) {
 						lastOpen = message.IndexOf("</", lastOpen + 1);	// タグの終了時置を検索
 						lastOpen = message.IndexOf(">", lastOpen + 1);		// タグの終了位置を検索
 						timer = lastOpen + 1;					// 終端まで到達した状態にする

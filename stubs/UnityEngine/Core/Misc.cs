@@ -31,10 +31,14 @@ namespace UnityEngine
         /// <summary>EngineLoop.DataPath, created when missing.</summary>
         public static string persistentDataPath => Directory.CreateDirectory(EngineLoop.DataPath).FullName;
         public static int targetFrameRate { get; set; } = -1;
+        /// <summary>The device the game runs on (Android unless the host sets another).</summary>
+        public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
         public static void OpenURL(string url) => OpenedUrls.Add(url);
 
-        internal static void Reset() { OpenedUrls.Clear(); targetFrameRate = -1; }
+        internal static void Reset() { OpenedUrls.Clear(); targetFrameRate = -1; platform = RuntimePlatform.Android; }
     }
+
+    public enum RuntimePlatform { Android, IPhonePlayer }
 
     public class Screen
     {

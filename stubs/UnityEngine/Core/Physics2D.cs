@@ -28,8 +28,8 @@ namespace UnityEngine
             if (bodyType == RigidbodyType2D.Static) return;
             var v = velocity;
             if (bodyType == RigidbodyType2D.Dynamic && drag > 0) v *= 1f / (1f + drag * dt);
-            if (bodyType == RigidbodyType2D.Dynamic && (constraints & RigidbodyConstraints2D.FreezePositionX) != 0) v.x = 0; // kinematic: moved by its velocity alone
-            if (bodyType == RigidbodyType2D.Dynamic && (constraints & RigidbodyConstraints2D.FreezePositionY) != 0) v.y = 0;
+            if ((constraints & RigidbodyConstraints2D.FreezePositionX) != 0) v.x = 0;
+            if ((constraints & RigidbodyConstraints2D.FreezePositionY) != 0) v.y = 0;
             velocity = v;
             transform.position += (Vector3)(v * dt);
         }

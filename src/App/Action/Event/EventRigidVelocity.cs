@@ -39,9 +39,8 @@ namespace LansaNo.App.Action.Event
             _InitPos = _Rigid.transform.position;
 
             _Rigid.bodyType = RigidbodyType2D.Kinematic;
-            // Position is frozen for physics contacts while the velocity is set directly each
-            // fixed step.
-            _Rigid.constraints = RigidbodyConstraints2D.FreezeRotation | RigidbodyConstraints2D.FreezePositionX | RigidbodyConstraints2D.FreezePositionY;
+            // Only rotation is frozen, so the velocity set directly each fixed step moves the body.
+            _Rigid.constraints = RigidbodyConstraints2D.FreezeRotation;
 
             // Each call adds another subscription, so receiving twice sets the velocity twice per
             // step.
@@ -59,13 +58,13 @@ namespace LansaNo.App.Action.Event
             }
 
             // 制限あり
-            var a = _InitPos.x + _InitPos.y;
-            // Progress is compared on x plus y, so a start of (0,0), a stop of (3,1) and a body at
-            // (2,0) give 2 of 4, or 0.5.
-            var b = _StopPos.x + _StopPos.y;
-            var c = _Rigid.transform.position.x + _Rigid.transform.position.y;
-            // InverseLerp clamps to 0..1, and when start and stop sums are equal it returns 0, so
-            // the stop is never reached.
+            var a = 0f;
+            // Progress is the body's offset from the start projected on the way to the stop point,
+            // so a start of (0,0), a stop of (4,-4) and a body at (2,-2) give 0.5.
+            var b = (_StopPos - _InitPos).sqrMagnitude;
+            var c = Vector2.Dot((Vector2)_Rigid.transform.position - _InitPos, _StopPos - _InitPos);
+            // InverseLerp clamps to 0..1, and with the stop point at the start it returns 0, so
+            // that stop is never reached.
             var p = Mathf.InverseLerp(a, b, c);
 
             if (p < 1.0f && IsComplete == false)

@@ -13,12 +13,11 @@ namespace LansaNo.App.Action.Event
 
         void IReceiveMessage.OnReceive()
         {
-            // Sends to the listed objects after _Sec seconds; the subscription is not tied to this
-            // object's lifetime.
+            // Sends to the listed objects after _Sec seconds, unless this object is destroyed first.
             Observable.ReturnUnit().Delay( TimeSpan.FromSeconds( _Sec ) ).Subscribe( _ =>
             {
                 _Gameobjects.ForEach( x => x?.SendEvent() );
-            } );
+            } ).AddTo( this );
         }
     }
 }

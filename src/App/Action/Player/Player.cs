@@ -507,6 +507,8 @@ namespace LansaNo.App.Action.Player
 		private void FinishedMachine()
 		{
 			_IsRiding = false;
+			// The machine left behind is not crashed by a later death.
+			_Machine = null;
 			// InitMove runs before the sprite and parent are restored. The order does not matter
 			// here because neither is read by InitMove.
 			SetAction(InitMove);
@@ -850,7 +852,7 @@ namespace LansaNo.App.Action.Player
 			InitWarpPipe();
 
 			// SE再生
-			SoundManager.Instance.PlaySe(SoundManager.Se.EnterPipe);
+			SoundManager.Instance?.PlaySe(SoundManager.Se.EnterPipe);
 		}
 		#endregion
 	}
