@@ -1,6 +1,7 @@
 // Stand-in for the ironSource ads SDK (IronSource, IronSourceEvents and their small types):
-// plain and synchronous; records each call in IronSource.Calls. Rewarded video is available
-// after init, an interstitial is ready after a load, a banner load reports loaded on the next frame.
+// plain, and synchronous but for the banner's loaded event; records each call in IronSource.Calls.
+// Rewarded video is available after init, an interstitial is ready after a load, a banner load
+// reports loaded on the next frame.
 using System;
 using System.Collections.Generic;
 
