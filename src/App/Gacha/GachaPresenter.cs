@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.AddressableAssets;
-using LansaNo.Core;
 using LansaNo.Core.UI;
 using LansaNo.App.Manager;
 using LansaNo.App.Network;
@@ -42,11 +41,11 @@ namespace LansaNo.App.Gacha
         {
             _IsDraw = true;
             List<CapsuleItem> capsules = null;
-            Singleton<ConnectionManager>.Instance.BeginConnect();
+            ConnectionManager.Instance.BeginConnect();
             // 初回訪問はシーンのログインを通らないので, ここでログインする.
-            yield return Singleton<ConnectionManager>.Instance.Connect(Singleton<ApiManager>.Instance.Login()).Take(1).ToYieldInstruction().AddTo(this);
-            yield return Singleton<ConnectionManager>.Instance.Connect(Singleton<ApiManager>.Instance.Gacha(1, x => capsules = x)).Take(1).ToYieldInstruction().AddTo(this);
-            Singleton<ConnectionManager>.Instance.EndConnect();
+            yield return ConnectionManager.Instance.Connect(ApiManager.Instance.Login()).Take(1).ToYieldInstruction().AddTo(this);
+            yield return ConnectionManager.Instance.Connect(ApiManager.Instance.Gacha(1, x => capsules = x)).Take(1).ToYieldInstruction().AddTo(this);
+            ConnectionManager.Instance.EndConnect();
 
             // 結果を閉じる前に離れても次回表示できるよう, 未受け取りとして保存する.
             foreach (var capsule in capsules)

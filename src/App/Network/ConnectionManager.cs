@@ -101,7 +101,7 @@ namespace LansaNo.App.Network
                                         .SetClose(() =>
                                         {
                                             //  メニューへ戻る.
-                                            Core.Singleton<Manager.SceneManager>.Instance.Change(
+                                            Manager.SceneManager.Instance.Change(
                                                     typeof(Scene.Menu).Name, isAnimation:true);
                                         });
                                     }
@@ -129,7 +129,7 @@ namespace LansaNo.App.Network
                                         param.SetCancel(() =>
                                         {
                                             //  メニューへ戻る.
-                                            Core.Singleton<Manager.SceneManager>.Instance.Change(
+                                            Manager.SceneManager.Instance.Change(
                                                     typeof(Scene.Menu).Name, isAnimation:true);
                                         });
 

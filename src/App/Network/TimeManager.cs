@@ -67,7 +67,7 @@ namespace LansaNo.App.Network
 
         public static void CreateInstance()
         {
-            if (null == Core.Singleton<TimeManager>.Instance)
+            if (null == TimeManager.Instance)
             {
                 var obj = new GameObject("TimeManager");
 

@@ -63,9 +63,9 @@ namespace LansaNo.App.Network
         /// </summary>
         public long Save()
         {
-            var runtime_sub = Core.Singleton<TimeManager>.Instance.NowTime - Timer;
+            var runtime_sub = TimeManager.Instance.NowTime - Timer;
 
-            var date = Core.Singleton<TimeManager>.Instance.NowDateTime.AddSeconds(-runtime_sub);
+            var date = TimeManager.Instance.NowDateTime.AddSeconds(-runtime_sub);
 
             return date.Ticks;
     	}
@@ -78,9 +78,9 @@ namespace LansaNo.App.Network
         {
             var save_date = new DateTime(ticks);
 
-            var date = Core.Singleton<TimeManager>.Instance.NowDateTime.Subtract(save_date);
+            var date = TimeManager.Instance.NowDateTime.Subtract(save_date);
 
-            Timer = Core.Singleton<TimeManager>.Instance.NowTime - (float)date.TotalSeconds;
+            Timer = TimeManager.Instance.NowTime - (float)date.TotalSeconds;
         }
     }
 }

@@ -20,7 +20,7 @@ namespace LansaNo.App.Presenter
         private void Start()
         {
             //  ゲームオーバーになった場合.
-            Core.Singleton<GameController>.Instance.StreamStatus.Where(x => x == GameStatus.GameOver)
+            GameController.Instance.StreamStatus.Where(x => x == GameStatus.GameOver)
                 .Subscribe(_ =>
                 {
                     // The counter grows on every game over, and it is saved to disk only when the

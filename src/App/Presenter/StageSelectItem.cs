@@ -21,7 +21,7 @@ namespace LansaNo.App.Presenter
             _TextNo.text = $"{index + 1}";
 
             _Button.OnClickAsObservable()
-                .Subscribe(_ => Core.Singleton<SceneManager>.Instance.Change($"Stage{stageNo}", true))
+                .Subscribe(_ => SceneManager.Instance.Change($"Stage{stageNo}", true))
                 .AddTo(this);
         }
     }

@@ -1,6 +1,5 @@
 namespace LansaNo.App.Scene
 {
-    using Core;
     using Network;
     using System.Collections;
     using UniRx;
@@ -18,7 +17,7 @@ namespace LansaNo.App.Scene
 
         protected override IEnumerator StartScene()
         {
-            yield return Singleton<ConnectionManager>.Instance.Connect(Singleton<ApiManager>.Instance.Collection(presents =>
+            yield return ConnectionManager.Instance.Connect(ApiManager.Instance.Collection(presents =>
             {
                 presents.ForEach(x => Instantiate(_PrefabItem, _Content).GetComponent<LansaNo.App.Collection.CollectionItem>().Item = x);
             })).Take(1).ToYieldInstruction().AddTo(this);

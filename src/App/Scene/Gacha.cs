@@ -1,6 +1,5 @@
 namespace LansaNo.App.Scene
 {
-    using Core;
     using Core.UI;
     using App.Gacha;
     using Manager;
@@ -51,16 +50,16 @@ namespace LansaNo.App.Scene
 
         protected override IEnumerator StartScene()
         {
-            yield return Singleton<ConnectionManager>.Instance.Connect(Singleton<ApiManager>.Instance.Medal()).Take(1).ToYieldInstruction().AddTo(this);
+            yield return ConnectionManager.Instance.Connect(ApiManager.Instance.Medal()).Take(1).ToYieldInstruction().AddTo(this);
             // Prizes left unreceived from an earlier session are shown one at a time before the
             // scene is handed over.
             if (SaveManager.Instance.Gacha.NotAccepted.Count > 0)
             {
                 // Ends the connection state before the popups, since they wait on the player.
-                Singleton<ConnectionManager>.Instance.EndConnect();
+                ConnectionManager.Instance.EndConnect();
                 List<SaveManager.NotAcceptedData> notAccepted = SaveManager.Instance.Gacha.NotAccepted;
                 List<SaveManager.NotAcceptedData> goods = new List<SaveManager.NotAcceptedData>();
-                float now = Singleton<TimeManager>.Instance.NowTime;
+                float now = TimeManager.Instance.NowTime;
                 // Expired entries are dropped; i is stepped back after RemoveAt so the element
                 // shifted into slot i is still checked.
                 for (int i = 0; i < notAccepted.Count; i++)
@@ -149,7 +148,7 @@ namespace LansaNo.App.Scene
             });
             yield return null;
             // Reloading with IsGachaVisited set makes Init take the normal network path.
-            Singleton<SceneManager>.Instance.Reload();
+            SceneManager.Instance.Reload();
         }
     }
 }

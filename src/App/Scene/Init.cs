@@ -1,7 +1,6 @@
 namespace LansaNo.App.Scene
 {
     using App.Manager;
-    using Core;
     using Data;
     using IgaworksUnityAOS;
     using Manager;
@@ -32,7 +31,7 @@ namespace LansaNo.App.Scene
                 SaveManager.Instance?.Save();
                 Sdk.Adbrix.FirstTimeExperience("0-000-0");
                 Sdk.Adbrix.Retention("0-000-0");
-                DataStage dataStage = Singleton<LansaNo.App.Manager.DataStageManager>.Instance._DataStage;
+                DataStage dataStage = DataStageManager.Instance._DataStage;
                 // Find returns null if no EASY stage exists, and reading StageNo then throws.
                 int stageNo = dataStage.Order.Find(delegate (DataStage.OrderData x) {
                     return x.Level.Equals(LansaNo.App.Scene.Stage.Level.EASY);
@@ -40,11 +39,11 @@ namespace LansaNo.App.Scene
                 Sdk.Adbrix.FirstTimeExperience(Sdk.Adbrix.Type.Select, LansaNo.App.Scene.Stage.Level.EASY, 1);
                 Sdk.Adbrix.Retention(Sdk.Adbrix.Type.Select, LansaNo.App.Scene.Stage.Level.EASY, 1);
                 // Scene names are "Stage" plus the stage number, e.g. 3 gives "Stage3".
-                Singleton<SceneManager>.Instance?.Change($"Stage{stageNo}", true, null);
+                SceneManager.Instance?.Change($"Stage{stageNo}", true, null);
             }
             else
             {
-                Singleton<SceneManager>.Instance?.Change("Top", true, null);
+                SceneManager.Instance?.Change("Top", true, null);
             }
         }
 

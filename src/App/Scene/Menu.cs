@@ -38,13 +38,13 @@ namespace LansaNo.App.Scene
                 if (!isTransition)
                 {
                     isTransition = true;
-                    Singleton<SceneManager>.Instance.Change(type.Name, single, null);
+                    SceneManager.Instance.Change(type.Name, single, null);
                     SoundManager.Instance?.PlaySe(SoundManager.Se.Decide);
                 }
             };
             // The guard is cleared only when Menu becomes the current scene again, so additive
             // scenes opened from here block further taps until return.
-            Singleton<SceneManager>.Instance.OnChangeScene().Where(x => x.Name.Equals(typeof(Menu).Name)).Subscribe((SceneParam _) => isTransition = false).AddTo(this);
+            SceneManager.Instance.OnChangeScene().Where(x => x.Name.Equals(typeof(Menu).Name)).Subscribe((SceneParam _) => isTransition = false).AddTo(this);
             (from _ in this._BtnBack.OnClickAsObservable().ThrottleFirst(TimeSpan.FromSeconds(0.1f))
              select _).Subscribe(delegate (Unit _) {
                 transition.Invoke(typeof(Top), false);

@@ -1,6 +1,5 @@
 namespace LansaNo.App.Scene
 {
-    using Core;
     using Core.UI;
     using App.Gacha;
     using Manager;
@@ -45,34 +44,34 @@ namespace LansaNo.App.Scene
         {
             // Lets scene objects finish Awake and Start before the first request.
             yield return null;
-            Singleton<ConnectionManager>.Instance.BeginConnect();
-            yield return Singleton<ConnectionManager>.Instance.Connect(Singleton<ApiManager>.Instance.Login()).Take(1).ToYieldInstruction().AddTo(this);
+            ConnectionManager.Instance.BeginConnect();
+            yield return ConnectionManager.Instance.Connect(ApiManager.Instance.Login()).Take(1).ToYieldInstruction().AddTo(this);
             // Count before the bonus call; a change afterwards means the server granted a new
             // bonus.
             int pre = SaveManager.Instance.LoginBonus.Count;
-            yield return Singleton<ConnectionManager>.Instance.Connect(Singleton<ApiManager>.Instance.LoginBonus()).Take(1).ToYieldInstruction().AddTo(this);
+            yield return ConnectionManager.Instance.Connect(ApiManager.Instance.LoginBonus()).Take(1).ToYieldInstruction().AddTo(this);
             // Negative pending amounts are sent as 0; the counter resets only in the success
             // callback, so failed sends retry next time.
-            IObservable<ApiResult> streamTicket = Singleton<ApiManager>.Instance.Ticket(0, UnityEngine.Mathf.Max(SaveManager.Instance.Gacha.TicketGoldAdd, 0), delegate {
+            IObservable<ApiResult> streamTicket = ApiManager.Instance.Ticket(0, UnityEngine.Mathf.Max(SaveManager.Instance.Gacha.TicketGoldAdd, 0), delegate {
                 if (SaveManager.Instance.Gacha.TicketGoldAdd > 0)
                 {
                     SaveManager.Instance.Gacha.TicketGoldAdd = 0;
                     SaveManager.Instance.Save();
                 }
             });
-            yield return Singleton<ConnectionManager>.Instance.Connect(streamTicket).Take(1).ToYieldInstruction().AddTo(this);
+            yield return ConnectionManager.Instance.Connect(streamTicket).Take(1).ToYieldInstruction().AddTo(this);
             App.Gacha.CampaignData getGameCampaignData = null;
             // Subscribed before the Campaign request so the data pushed by SetData is caught.
             GameObject.FindWithTag("Campaign").GetComponent<App.Gacha.Campaign>().OnStream().Subscribe(delegate (App.Gacha.CampaignData x) {
                 getGameCampaignData = x;
             }).AddTo(this);
-            yield return Singleton<ConnectionManager>.Instance.Connect(Singleton<ApiManager>.Instance.Campaign(delegate (Network.Api.CampaignData x) {
+            yield return ConnectionManager.Instance.Connect(ApiManager.Instance.Campaign(delegate (Network.Api.CampaignData x) {
                 GameObject.FindWithTag("Campaign").GetComponent<App.Gacha.Campaign>().SetData(x);
             })).Take(1).ToYieldInstruction().AddTo(this);
             Debug.Log("startScene");
             yield return StartScene();
             // Ends the connection even if a subclass ended it earlier.
-            Singleton<ConnectionManager>.Instance.EndConnect();
+            ConnectionManager.Instance.EndConnect();
             if ((getGameCampaignData != null) && (getGameCampaignData.Campaign != null))
             {
                 bool isShow = false;
@@ -125,7 +124,7 @@ namespace LansaNo.App.Scene
                     }
                 }
             }
-            DateTime date = Singleton<TimeManager>.Instance.NowDateTime;
+            DateTime date = TimeManager.Instance.NowDateTime;
             Debug.Log($"login {date}");
             // Shows the popup when the local date check passes or the server count changed.
             if (SaveManager.Instance.LoginBonus.Check(date) || (pre != SaveManager.Instance.LoginBonus.Count))
@@ -134,7 +133,7 @@ namespace LansaNo.App.Scene
                 LoginBonusPresenter.Data paramLogin = new LoginBonusPresenter.Data();
                 paramLogin.Count = SaveManager.Instance.LoginBonus.Count;
                 // The item list is fetched before the popup so it opens with data filled in.
-                yield return Singleton<ConnectionManager>.Instance.Connect(Singleton<ApiManager>.Instance.LoginBonusList(delegate (List<LoginBonusItem> x) {
+                yield return ConnectionManager.Instance.Connect(ApiManager.Instance.LoginBonusList(delegate (List<LoginBonusItem> x) {
                     paramLogin.ItemList = x;
                 })).Take(1).ToYieldInstruction().AddTo(this);
                 bool isNext = false;

@@ -1,6 +1,5 @@
 namespace LansaNo.App.Scene
 {
-    using Core;
     using Data;
     using Manager;
     using System;
@@ -30,7 +29,7 @@ namespace LansaNo.App.Scene
                 SaveManager.Instance.Save();
                 // Uses the first entry of this object's own stage order, not the one in
                 // DataStageManager.
-                Singleton<SceneManager>.Instance?.Change($"Stage{this._DataStage.Order[0].StageNo}", true, null);
+                SceneManager.Instance?.Change($"Stage{this._DataStage.Order[0].StageNo}", true, null);
             };
             PlayableDirector pd = base.GetComponent<PlayableDirector>();
             pd.stopped += onStopped;

@@ -31,7 +31,7 @@ namespace LansaNo.App.Scene
         private void Start()
         {
             this._TextStageType.text = $"{LevelType}";
-            List<LansaNo.Data.DataStage.OrderData> stageList = LansaNo.Core.Singleton<LansaNo.App.Manager.DataStageManager>.Instance._DataStage.Order.FindAll(delegate (LansaNo.Data.DataStage.OrderData x) {
+            List<LansaNo.Data.DataStage.OrderData> stageList = DataStageManager.Instance._DataStage.Order.FindAll(delegate (LansaNo.Data.DataStage.OrderData x) {
                 return x.Level.Equals(Select.LevelType);
             });
             Vector2 itemSize = this._PrefabItem.GetComponent<RectTransform>().sizeDelta;

@@ -4,7 +4,6 @@ using System;
 using LansaNo.App.Manager;
 using UniRx;
 using UniRx.Triggers;
-using LansaNo.Core;
 
 namespace LansaNo.App.Scene
 {
@@ -72,7 +71,7 @@ namespace LansaNo.App.Scene
 			}
 	
 			// 登場ステージ情報を更新
-			var data = Core.Singleton<DataStageManager>.Instance._DataStage;
+			var data = DataStageManager.Instance._DataStage;
 			// FindIndex returns -1 when the stage is not in the order list, and the next line then
 			// throws.
 			var index = data.Order.FindIndex(x => x.StageNo.Equals(StageNo));

@@ -3,7 +3,6 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using LansaNo.App.Manager;
-using LansaNo.Core;
 using LansaNo.Core.UI;
 using UnityEngine.Events;
 using LansaNo.App.Network;
@@ -130,7 +129,7 @@ namespace LansaNo.App.Scene
 			if (LansaNo.App.Manager.SaveManager.Instance.Gacha.NotAccepted.Count > 0 || Config.IsShowGameCampaign) {
 				var isExpired = false;
 				var isInTime = false;
-				var time = Core.Singleton<TimeManager>.Instance.NowTime;
+				var time = TimeManager.Instance.NowTime;
 				// The list shrinks while it is walked; the completion callback steps i back so
 				// that the next item is not skipped.
 				for (var i = 0; i < LansaNo.App.Manager.SaveManager.Instance.Gacha.NotAccepted.Count; i++) {
@@ -141,15 +140,15 @@ namespace LansaNo.App.Scene
 						var isClose = false;
 						// Each expired claim is cancelled one at a time, and the loop waits on
 						// isClose until the request completes.
-						Core.Singleton<ConnectionManager>.Instance.BeginConnect();
-						Core.Singleton<ConnectionManager>.Instance
-							.Connect(Core.Singleton<ApiManager>.Instance.CancelGoods(item.Id))
+						ConnectionManager.Instance.BeginConnect();
+						ConnectionManager.Instance
+							.Connect(ApiManager.Instance.CancelGoods(item.Id))
 							.Take(1)
 							.Subscribe(_ => {}, () => 
 							{
 								isClose = true;
 								LansaNo.App.Manager.SaveManager.Instance.Gacha.NotAccepted.Remove(item);
-								Core.Singleton<ConnectionManager>.Instance.EndConnect();
+								ConnectionManager.Instance.EndConnect();
 								// This runs only when the request completes, so items stay in the
 								// list if the connection never completes.
 								i--;
@@ -188,7 +187,7 @@ namespace LansaNo.App.Scene
 				// The flag is set before the request, so the version is checked once even if the
 				// call fails.
 				Config.IsCheckVersion = true;
-				yield return Core.Singleton<ApiManager>.Instance.VersionChecks(result =>
+				yield return ApiManager.Instance.VersionChecks(result =>
 				{
 					switch (result.actions) {
 						case 0: { break; }
