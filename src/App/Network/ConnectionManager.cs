@@ -30,7 +30,7 @@ namespace LansaNo.App.Network
                 //  起動.
                 var param = new Core.UI.PopupParam().SetParam(data);
 
-                Manager.UIManager.Instance.Show(typeof(Presenter.Connection).Name, param);
+                Manager.UIManager.Instance.Show(nameof(Presenter.Connection), param);
 
                 //  ストリーム生成.
                 _StreamConnect = new Subject<Unit>();
@@ -95,14 +95,14 @@ namespace LansaNo.App.Network
                                         string message = string.Format("{0}", common_data.maintenance_info.message);
 
                                         Manager.UIManager.Instance.Show(
-                                            typeof(Presenter.MessagePopup).Name,
+                                            nameof(Presenter.MessagePopup),
                                             new Core.UI.PopupParam().SetParam<Presenter.MessagePopup.PopupParam>(
                                                 Presenter.MessagePopup.GetParamOne(title, message)))
                                         .SetClose(() =>
                                         {
                                             //  メニューへ戻る.
                                             Manager.SceneManager.Instance.Change(
-                                                    typeof(Scene.Menu).Name, isAnimation:true);
+                                                    nameof(Scene.Menu), isAnimation:true);
                                         });
                                     }
                                     else
@@ -130,10 +130,10 @@ namespace LansaNo.App.Network
                                         {
                                             //  メニューへ戻る.
                                             Manager.SceneManager.Instance.Change(
-                                                    typeof(Scene.Menu).Name, isAnimation:true);
+                                                    nameof(Scene.Menu), isAnimation:true);
                                         });
 
-                                        Manager.UIManager.Instance.Show(typeof(Presenter.Error).Name, param);
+                                        Manager.UIManager.Instance.Show(nameof(Presenter.Error), param);
                                     }
                                 }
                                 //  正常.

@@ -34,7 +34,7 @@ namespace LansaNo.App.Scene
             // Runs once the timeline stops; the review popup's close callback is what moves on to
             // Top, so closing it is required to leave.
             Action<PlayableDirector> onStopped = delegate (PlayableDirector _) {
-                UIManager.Instance?.Show(typeof(Review).Name, null).SetClose(() => SceneManager.Instance.Change(typeof(Top).Name, true, null));
+                UIManager.Instance?.Show(nameof(Review), null).SetClose(() => SceneManager.Instance.Change(nameof(Top), true, null));
             };
             PlayableDirector pd = base.GetComponent<PlayableDirector>();
             pd.stopped += onStopped;

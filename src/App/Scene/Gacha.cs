@@ -94,7 +94,7 @@ namespace LansaNo.App.Scene
                         param.SetClose(delegate {
                             isNext = true;
                         });
-                        UIManager.Instance.Show(typeof(GachaResultPopup).Name, param);
+                        UIManager.Instance.Show(nameof(GachaResultPopup), param);
                     };
                     // Waits for the popup's close so prizes appear strictly one after another.
                     while (!isNext)
@@ -115,7 +115,7 @@ namespace LansaNo.App.Scene
             // Waits one frame so the UI manager and scene objects are ready before the popup.
             yield return null;
             Subject<Unit> streamClose = new Subject<Unit>();
-            UIManager.Instance.Show(typeof(LansaNo.App.Gacha.FirstVisitedPresenter).Name, null).SetClose(delegate {
+            UIManager.Instance.Show(nameof(LansaNo.App.Gacha.FirstVisitedPresenter), null).SetClose(delegate {
                 streamClose.OnCompleted();
             });
             this._BtnLockedFirstVisited.ForEach(delegate (Button x) {

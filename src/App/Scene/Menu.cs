@@ -44,7 +44,7 @@ namespace LansaNo.App.Scene
             };
             // The guard is cleared only when Menu becomes the current scene again, so additive
             // scenes opened from here block further taps until return.
-            SceneManager.Instance.OnChangeScene().Where(x => x.Name.Equals(typeof(Menu).Name)).Subscribe((SceneParam _) => isTransition = false).AddTo(this);
+            SceneManager.Instance.OnChangeScene().Where(x => x.Name.Equals(nameof(Menu))).Subscribe((SceneParam _) => isTransition = false).AddTo(this);
             (from _ in this._BtnBack.OnClickAsObservable().ThrottleFirst(TimeSpan.FromSeconds(0.1f))
              select _).Subscribe(delegate (Unit _) {
                 transition.Invoke(typeof(Top), false);

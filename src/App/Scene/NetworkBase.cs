@@ -94,7 +94,7 @@ namespace LansaNo.App.Scene
                     param.SetClose(delegate {
                         isNext = true;
                     });
-                    UIManager.Instance.Show(typeof(CampaignPresenter).Name, param);
+                    UIManager.Instance.Show(nameof(CampaignPresenter), param);
                     while (!isNext)
                     {
                         yield return null;
@@ -116,7 +116,7 @@ namespace LansaNo.App.Scene
                         param.SetClose(delegate {
                             isNext = true;
                         });
-                        UIManager.Instance.Show(typeof(GetGamePresenter).Name, param);
+                        UIManager.Instance.Show(nameof(GetGamePresenter), param);
                         while (!isNext)
                         {
                             yield return null;
@@ -142,7 +142,7 @@ namespace LansaNo.App.Scene
                 param.SetClose(delegate {
                     isNext = true;
                 });
-                UIManager.Instance.Show(typeof(LoginBonusPresenter).Name, param);
+                UIManager.Instance.Show(nameof(LoginBonusPresenter), param);
                 while (!isNext)
                 {
                     yield return null;
