@@ -9,7 +9,7 @@ namespace LansaNo.App.Presenter
     /// <summary>
     /// インタースティシャル広告.
     /// </summary>
-    public class AdInterstitial : UnityEngine.MonoBehaviour
+    public class AdInterstitial : MonoBehaviour
     {
         //  DataSystem.
         [SerializeField] private DataSystem _DataSystem = null;
@@ -25,7 +25,7 @@ namespace LansaNo.App.Presenter
                 {
                     // The counter grows on every game over, and it is saved to disk only when the
                     // ad is shown.
-                    var save_data = Manager.SaveManager.Instance;
+                    var save_data = SaveManager.Instance;
 
                     //  広告表示管理回数をインクリメントする.
                     save_data.Ad.InterstitialCount++;

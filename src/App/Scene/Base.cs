@@ -1,5 +1,3 @@
-using System;
-using UniRx;
 using UnityEngine;
 using LansaNo.App.Manager;
 
@@ -29,7 +27,5 @@ namespace LansaNo.App.Scene
         {
             SoundManager.Instance?.PlaySe(SoundManager.Se.Decide);
         }
-
-        public IObservable<Unit> OnDestroyAsObservable() => UniRx.Triggers.ObservableTriggerExtensions.OnDestroyAsObservable(this);
     }
 }

@@ -19,7 +19,7 @@ namespace LansaNo.App.Scene
         {
             yield return ConnectionManager.Instance.Connect(ApiManager.Instance.Collection(presents =>
             {
-                presents.ForEach(x => Instantiate(_PrefabItem, _Content).GetComponent<LansaNo.App.Collection.CollectionItem>().Item = x);
+                presents.ForEach(x => Instantiate(_PrefabItem, _Content).GetComponent<App.Collection.CollectionItem>().Item = x);
             })).Take(1).ToYieldInstruction().AddTo(this);
         }
     }

@@ -20,13 +20,9 @@ namespace LansaNo.App.Scene
         [SerializeField]
         private GameObject _Camera;
 
-        public Ending()
-        {
-        }
-
         protected override void Init()
         {
-            this.gameObject.SetActiveChild(false);
+            gameObject.SetActiveChild(false);
         }
 
         private void Start()
@@ -34,29 +30,29 @@ namespace LansaNo.App.Scene
             // Runs once the timeline stops; the review popup's close callback is what moves on to
             // Top, so closing it is required to leave.
             Action<PlayableDirector> onStopped = delegate (PlayableDirector _) {
-                UIManager.Instance?.Show(nameof(Review), null).SetClose(() => SceneManager.Instance.Change(nameof(Top), true, null));
+                UIManager.Instance?.Show(nameof(Review), null).SetClose(() => SceneManager.Instance.Change(nameof(Top), true));
             };
-            PlayableDirector pd = base.GetComponent<PlayableDirector>();
+            PlayableDirector pd = GetComponent<PlayableDirector>();
             pd.stopped += onStopped;
             // Detaches the handler on destroy so a director outliving this scene cannot call into
             // a destroyed object.
-            base.OnDestroyAsObservable().Subscribe(delegate (Unit _) {
+            this.OnDestroyAsObservable().Subscribe(delegate (Unit _) {
                 pd.stopped -= onStopped;
             });
             // Without Data the player and camera keep their scene-placed positions.
-            if (base._Param is Data)
+            if (_Param is Data)
             {
-                Data data = base._Param as Data;
-                this._Player.transform.position = data.PlayerPos;
-                this._Camera.transform.position = data.CameraPos;
-                this._Camera.GetComponent<Camera>().orthographicSize = data.CameraSize;
+                Data data = _Param as Data;
+                _Player.transform.position = data.PlayerPos;
+                _Camera.transform.position = data.CameraPos;
+                _Camera.GetComponent<Camera>().orthographicSize = data.CameraSize;
                 // Marks for the caller that the passed positions were applied.
                 data.IsPrepared = true;
             }
             // Children stay hidden from Init until positioning is done, so nothing shows in the
             // wrong place for a frame.
-            this.gameObject.SetActiveChild(true);
-            SoundManager.Instance?.PlayBgm(SoundManager.Bgm.Top, 1f);
+            gameObject.SetActiveChild(true);
+            SoundManager.Instance?.PlayBgm(SoundManager.Bgm.Top);
         }
 
         public class Data

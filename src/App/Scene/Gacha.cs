@@ -26,10 +26,6 @@ namespace LansaNo.App.Scene
         [SerializeField]
         private List<GameObject> _InvisibleFirstVisted;
 
-        public Gacha()
-        {
-        }
-
         private void Start()
         {
         }
@@ -44,7 +40,7 @@ namespace LansaNo.App.Scene
             }
             else
             {
-                base.StartCoroutine(this.FirstVisited());
+                StartCoroutine(FirstVisited());
             }
         }
 
@@ -87,10 +83,10 @@ namespace LansaNo.App.Scene
                     Addressables.LoadAsset<GameObject>(item.Code).Completed += delegate (IAsyncOperation<GameObject> op) {
                         if (op.Result)
                         {
-                            capsule.Item = op.Result.GetComponent<LansaNo.App.Collection.PrefabCollectionItem>();
+                            capsule.Item = op.Result.GetComponent<App.Collection.PrefabCollectionItem>();
                         }
                         PopupParam param = new PopupParam();
-                        param.SetParam<CapsuleItem>(capsule);
+                        param.SetParam(capsule);
                         param.SetClose(delegate {
                             isNext = true;
                         });
@@ -115,16 +111,16 @@ namespace LansaNo.App.Scene
             // Waits one frame so the UI manager and scene objects are ready before the popup.
             yield return null;
             Subject<Unit> streamClose = new Subject<Unit>();
-            UIManager.Instance.Show(nameof(LansaNo.App.Gacha.FirstVisitedPresenter), null).SetClose(delegate {
+            UIManager.Instance.Show(nameof(FirstVisitedPresenter), null).SetClose(delegate {
                 streamClose.OnCompleted();
             });
-            this._BtnLockedFirstVisited.ForEach(delegate (Button x) {
+            _BtnLockedFirstVisited.ForEach(delegate (Button x) {
                 x.interactable = false;
             });
-            this._VisibleFirstVisited.ForEach(delegate (GameObject x) {
+            _VisibleFirstVisited.ForEach(delegate (GameObject x) {
                 x.SetActive(true);
             });
-            this._InvisibleFirstVisted.ForEach(delegate (GameObject x) {
+            _InvisibleFirstVisted.ForEach(delegate (GameObject x) {
                 x.SetActive(false);
             });
             yield return streamClose.Take(1).ToYieldInstruction();
@@ -137,13 +133,13 @@ namespace LansaNo.App.Scene
             // Moves the menu unlock state so the next Menu visit reveals Bonus and Present.
             SaveManager.Instance.Config.MenuProcess = SaveManager.MenuProcessType.UnLockedBonus;
             SaveManager.Instance.Save();
-            this._BtnLockedFirstVisited.ForEach(delegate (Button x) {
+            _BtnLockedFirstVisited.ForEach(delegate (Button x) {
                 x.interactable = true;
             });
-            this._VisibleFirstVisited.ForEach(delegate (GameObject x) {
+            _VisibleFirstVisited.ForEach(delegate (GameObject x) {
                 x.SetActive(false);
             });
-            this._InvisibleFirstVisted.ForEach(delegate (GameObject x) {
+            _InvisibleFirstVisted.ForEach(delegate (GameObject x) {
                 x.SetActive(true);
             });
             yield return null;

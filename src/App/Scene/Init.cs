@@ -1,6 +1,5 @@
 namespace LansaNo.App.Scene
 {
-    using App.Manager;
     using Data;
     using IgaworksUnityAOS;
     using Manager;
@@ -9,10 +8,6 @@ namespace LansaNo.App.Scene
 
     public class Init : MonoBehaviour
     {
-        public Init()
-        {
-        }
-
         private void Awake()
         {
             // Turns off all Unity logging, including the Debug.Log calls in other scenes.
@@ -21,7 +16,7 @@ namespace LansaNo.App.Scene
 
         private void Start()
         {
-            this.SetupSdk();
+            SetupSdk();
             // First launch goes straight into the first EASY stage; later launches open Top.
             if (!SaveManager.Instance.Config.IsOpning)
             {
@@ -34,16 +29,16 @@ namespace LansaNo.App.Scene
                 DataStage dataStage = DataStageManager.Instance._DataStage;
                 // Find returns null if no EASY stage exists, and reading StageNo then throws.
                 int stageNo = dataStage.Order.Find(delegate (DataStage.OrderData x) {
-                    return x.Level.Equals(LansaNo.App.Scene.Stage.Level.EASY);
+                    return x.Level.Equals(Stage.Level.EASY);
                 }).StageNo;
-                Sdk.Adbrix.FirstTimeExperience(Sdk.Adbrix.Type.Select, LansaNo.App.Scene.Stage.Level.EASY, 1);
-                Sdk.Adbrix.Retention(Sdk.Adbrix.Type.Select, LansaNo.App.Scene.Stage.Level.EASY, 1);
+                Sdk.Adbrix.FirstTimeExperience(Sdk.Adbrix.Type.Select, Stage.Level.EASY, 1);
+                Sdk.Adbrix.Retention(Sdk.Adbrix.Type.Select, Stage.Level.EASY, 1);
                 // Scene names are "Stage" plus the stage number, e.g. 3 gives "Stage3".
-                SceneManager.Instance?.Change($"Stage{stageNo}", true, null);
+                SceneManager.Instance?.Change($"Stage{stageNo}", true);
             }
             else
             {
-                SceneManager.Instance?.Change("Top", true, null);
+                SceneManager.Instance?.Change("Top", true);
             }
         }
 

@@ -25,45 +25,36 @@ namespace LansaNo.App.Scene
         [SerializeField]
         private Button _BtnPresent;
 
-        public Menu()
-        {
-        }
-
         private void Start()
         {
-            SoundManager.Instance?.PlayBgm(SoundManager.Bgm.Menu, 1f);
+            SoundManager.Instance?.PlayBgm(SoundManager.Bgm.Menu);
             // Guards against two scene changes started from taps on different buttons.
             bool isTransition = false;
             UnityAction<Type, bool> transition = delegate (Type type, bool single) {
                 if (!isTransition)
                 {
                     isTransition = true;
-                    SceneManager.Instance.Change(type.Name, single, null);
+                    SceneManager.Instance.Change(type.Name, single);
                     SoundManager.Instance?.PlaySe(SoundManager.Se.Decide);
                 }
             };
             // The guard is cleared only when Menu becomes the current scene again, so additive
             // scenes opened from here block further taps until return.
-            SceneManager.Instance.OnChangeScene().Where(x => x.Name.Equals(nameof(Menu))).Subscribe((SceneParam _) => isTransition = false).AddTo(this);
-            (from _ in this._BtnBack.OnClickAsObservable().ThrottleFirst(TimeSpan.FromSeconds(0.1f))
-             select _).Subscribe(delegate (Unit _) {
-                transition.Invoke(typeof(Top), false);
+            SceneManager.Instance.OnChangeScene().Where(x => x.Name.Equals(nameof(Menu))).Subscribe(_ => isTransition = false).AddTo(this);
+            _BtnBack.OnClickAsObservable().ThrottleFirst(TimeSpan.FromSeconds(0.1f)).Subscribe(delegate (Unit _) {
+                transition(typeof(Top), false);
             });
-            (from _ in this._BtnSelect.OnClickAsObservable().ThrottleFirst(TimeSpan.FromSeconds(0.1f))
-             select _).Subscribe(delegate (Unit _) {
-                transition.Invoke(typeof(Select), false);
+            _BtnSelect.OnClickAsObservable().ThrottleFirst(TimeSpan.FromSeconds(0.1f)).Subscribe(delegate (Unit _) {
+                transition(typeof(Select), false);
             });
-            (from _ in this._BtnGacha.OnClickAsObservable().ThrottleFirst(TimeSpan.FromSeconds(0.1f))
-             select _).Subscribe(delegate (Unit _) {
-                transition.Invoke(typeof(Gacha), true);
+            _BtnGacha.OnClickAsObservable().ThrottleFirst(TimeSpan.FromSeconds(0.1f)).Subscribe(delegate (Unit _) {
+                transition(typeof(Gacha), true);
             });
-            (from _ in this._BtnBonus.OnClickAsObservable().ThrottleFirst(TimeSpan.FromSeconds(0.1f))
-             select _).Subscribe(delegate (Unit _) {
-                transition.Invoke(typeof(Bonus), true);
+            _BtnBonus.OnClickAsObservable().ThrottleFirst(TimeSpan.FromSeconds(0.1f)).Subscribe(delegate (Unit _) {
+                transition(typeof(Bonus), true);
             });
-            (from _ in this._BtnPresent.OnClickAsObservable().ThrottleFirst(TimeSpan.FromSeconds(0.1f))
-             select _).Subscribe(delegate (Unit _) {
-                transition.Invoke(typeof(Collection), true);
+            _BtnPresent.OnClickAsObservable().ThrottleFirst(TimeSpan.FromSeconds(0.1f)).Subscribe(delegate (Unit _) {
+                transition(typeof(Collection), true);
             });
             // Turning the Animator on plays the unlock animation of the revealed button.
             UnityAction<GameObject> activeGachaBonus = delegate (GameObject go) {
@@ -75,13 +66,13 @@ namespace LansaNo.App.Scene
             switch (SaveManager.Instance.Config.MenuProcess)
             {
                 case SaveManager.MenuProcessType.UnLockedGacha:
-                    activeGachaBonus(this._BtnGacha.gameObject);
-                    this._BtnBonus.gameObject.SetActive(false);
-                    this._BtnPresent.gameObject.SetActive(false);
+                    activeGachaBonus(_BtnGacha.gameObject);
+                    _BtnBonus.gameObject.SetActive(false);
+                    _BtnPresent.gameObject.SetActive(false);
                     break;
                 case SaveManager.MenuProcessType.UnLockedBonus:
-                    activeGachaBonus(this._BtnBonus.gameObject);
-                    activeGachaBonus(this._BtnPresent.gameObject);
+                    activeGachaBonus(_BtnBonus.gameObject);
+                    activeGachaBonus(_BtnPresent.gameObject);
                     // Advanced and saved right away so the unlock animation plays only once.
                     SaveManager.Instance.Config.MenuProcess = SaveManager.MenuProcessType.UnLockedAll;
                     SaveManager.Instance.Save();

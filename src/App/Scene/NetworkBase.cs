@@ -19,14 +19,10 @@ namespace LansaNo.App.Scene
     /// </summary>
     public class NetworkBase : Base
     {
-        public NetworkBase()
-        {
-        }
-
         protected override void Init()
         {
             base.Init();
-            base.StartCoroutine(this.Run());
+            StartCoroutine(Run());
         }
 
         /// <summary>
@@ -52,7 +48,7 @@ namespace LansaNo.App.Scene
             yield return ConnectionManager.Instance.Connect(ApiManager.Instance.LoginBonus()).Take(1).ToYieldInstruction().AddTo(this);
             // Negative pending amounts are sent as 0; the counter resets only in the success
             // callback, so failed sends retry next time.
-            IObservable<ApiResult> streamTicket = ApiManager.Instance.Ticket(0, UnityEngine.Mathf.Max(SaveManager.Instance.Gacha.TicketGoldAdd, 0), delegate {
+            IObservable<ApiResult> streamTicket = ApiManager.Instance.Ticket(0, Mathf.Max(SaveManager.Instance.Gacha.TicketGoldAdd, 0), delegate {
                 if (SaveManager.Instance.Gacha.TicketGoldAdd > 0)
                 {
                     SaveManager.Instance.Gacha.TicketGoldAdd = 0;
@@ -62,11 +58,11 @@ namespace LansaNo.App.Scene
             yield return ConnectionManager.Instance.Connect(streamTicket).Take(1).ToYieldInstruction().AddTo(this);
             App.Gacha.CampaignData getGameCampaignData = null;
             // Subscribed before the Campaign request so the data pushed by SetData is caught.
-            GameObject.FindWithTag("Campaign").GetComponent<App.Gacha.Campaign>().OnStream().Subscribe(delegate (App.Gacha.CampaignData x) {
+            GameObject.FindWithTag("Campaign").GetComponent<Campaign>().OnStream().Subscribe(delegate (App.Gacha.CampaignData x) {
                 getGameCampaignData = x;
             }).AddTo(this);
             yield return ConnectionManager.Instance.Connect(ApiManager.Instance.Campaign(delegate (Network.Api.CampaignData x) {
-                GameObject.FindWithTag("Campaign").GetComponent<App.Gacha.Campaign>().SetData(x);
+                GameObject.FindWithTag("Campaign").GetComponent<Campaign>().SetData(x);
             })).Take(1).ToYieldInstruction().AddTo(this);
             Debug.Log("startScene");
             yield return StartScene();
@@ -138,7 +134,7 @@ namespace LansaNo.App.Scene
                 })).Take(1).ToYieldInstruction().AddTo(this);
                 bool isNext = false;
                 PopupParam param = new PopupParam();
-                param.SetParam<LoginBonusPresenter.Data>(paramLogin);
+                param.SetParam(paramLogin);
                 param.SetClose(delegate {
                     isNext = true;
                 });
@@ -150,7 +146,7 @@ namespace LansaNo.App.Scene
             }
             Debug.Log("preparedScene");
             // Runs only after every popup above is closed.
-            this.PreparedScene();
+            PreparedScene();
         }
     }
 }

@@ -17,10 +17,6 @@ namespace LansaNo.App.Scene
         [SerializeField]
         private DataStage _DataStage;
 
-        public Opening()
-        {
-        }
-
         private void Start()
         {
             Action<PlayableDirector> onStopped = delegate (PlayableDirector _) {
@@ -29,11 +25,11 @@ namespace LansaNo.App.Scene
                 SaveManager.Instance.Save();
                 // Uses the first entry of this object's own stage order, not the one in
                 // DataStageManager.
-                SceneManager.Instance?.Change($"Stage{this._DataStage.Order[0].StageNo}", true, null);
+                SceneManager.Instance?.Change($"Stage{_DataStage.Order[0].StageNo}", true);
             };
-            PlayableDirector pd = base.GetComponent<PlayableDirector>();
+            PlayableDirector pd = GetComponent<PlayableDirector>();
             pd.stopped += onStopped;
-            base.OnDestroyAsObservable().Subscribe(delegate (Unit _) {
+            this.OnDestroyAsObservable().Subscribe(delegate (Unit _) {
                 pd.stopped -= onStopped;
             });
         }

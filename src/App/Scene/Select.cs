@@ -24,29 +24,25 @@ namespace LansaNo.App.Scene
         private Image _ComingImage;
         private const float ComingSpaceY = 90f;
 
-        public Select()
-        {
-        }
-
         private void Start()
         {
-            this._TextStageType.text = $"{LevelType}";
-            List<LansaNo.Data.DataStage.OrderData> stageList = DataStageManager.Instance._DataStage.Order.FindAll(delegate (LansaNo.Data.DataStage.OrderData x) {
-                return x.Level.Equals(Select.LevelType);
+            _TextStageType.text = $"{LevelType}";
+            List<Data.DataStage.OrderData> stageList = DataStageManager.Instance._DataStage.Order.FindAll(delegate (Data.DataStage.OrderData x) {
+                return x.Level.Equals(LevelType);
             });
-            Vector2 itemSize = this._PrefabItem.GetComponent<RectTransform>().sizeDelta;
+            Vector2 itemSize = _PrefabItem.GetComponent<RectTransform>().sizeDelta;
             for (int i = 0; i < stageList.Count; i++)
             {
                 int stageNo = stageList[i].StageNo;
-                StageSelectItem item = UnityEngine.Object.Instantiate<GameObject>(this._PrefabItem, this._Content).GetComponent<StageSelectItem>();
-                item.Set(i, stageNo, Select.LevelType);
+                StageSelectItem item = Instantiate(_PrefabItem, _Content).GetComponent<StageSelectItem>();
+                item.Set(i, stageNo, LevelType);
                 RectTransform rt = item.GetComponent<RectTransform>();
                 // Column i % 3 maps to -step, 0, +step, where step is item width plus spacing;
                 // with width 200 that is -260, 0, 260.
-                float posX = (i % 3) == 0 ? -(itemSize.x + this.GridSpace.x) : ((i % 3) == 1 ? 0f : (itemSize.x + this.GridSpace.x));
+                float posX = (i % 3) == 0 ? -(itemSize.x + GridSpace.x) : ((i % 3) == 1 ? 0f : (itemSize.x + GridSpace.x));
                 // Rows go downward; i / 3 is integer division, so index 4 is row 1 and its centre
                 // is half the height plus one pitch.
-                float posY = (itemSize.y / 2f) + (Mathf.FloorToInt((float) (i / 3)) * (this.GridSpace.y + itemSize.y));
+                float posY = (itemSize.y / 2f) + (Mathf.FloorToInt((float) (i / 3)) * (GridSpace.y + itemSize.y));
                 rt.anchoredPosition = new Vector2(posX, -posY);
             }
             // Row count rounds up, e.g. 7 stages give 3 rows with 2 gaps.
@@ -54,13 +50,13 @@ namespace LansaNo.App.Scene
             int gapCount = count > 0 ? count - 1 : 0;
             // Content height covers the rows, gaps, the coming image and its 90 px margin; with no
             // stages only the image and margin remain.
-            this._Content.sizeDelta = new Vector2(0f, (itemSize.y * count) + (this.GridSpace.y * gapCount) + this._ComingImage.rectTransform.sizeDelta.y + ComingSpaceY);
-            Vector2 v = this._ComingImage.rectTransform.anchoredPosition;
+            _Content.sizeDelta = new Vector2(0f, (itemSize.y * count) + (GridSpace.y * gapCount) + _ComingImage.rectTransform.sizeDelta.y + ComingSpaceY);
+            Vector2 v = _ComingImage.rectTransform.anchoredPosition;
             // Moves the image down past every row and gap, and Start runs once so the shift is not
             // repeated.
-            v.y -= ((itemSize.y * count) + (this.GridSpace.y * gapCount)) + ComingSpaceY;
-            this._ComingImage.rectTransform.anchoredPosition = v;
-            SoundManager.Instance?.PlayBgm(SoundManager.Bgm.Menu, 1f);
+            v.y -= ((itemSize.y * count) + (GridSpace.y * gapCount)) + ComingSpaceY;
+            _ComingImage.rectTransform.anchoredPosition = v;
+            SoundManager.Instance?.PlayBgm(SoundManager.Bgm.Menu);
         }
 
         /// <summary>

@@ -123,17 +123,17 @@ namespace LansaNo.App.Scene
 			yield return null;
 	
 			// ガチャ期限切れチェック
-			if (!run && LansaNo.App.Manager.SaveManager.Instance.Campaign.IsNotAccepted) {
+			if (!run && SaveManager.Instance.Campaign.IsNotAccepted) {
 				Config.IsShowGameCampaign = true;
 			}
-			if (LansaNo.App.Manager.SaveManager.Instance.Gacha.NotAccepted.Count > 0 || Config.IsShowGameCampaign) {
+			if (SaveManager.Instance.Gacha.NotAccepted.Count > 0 || Config.IsShowGameCampaign) {
 				var isExpired = false;
 				var isInTime = false;
 				var time = TimeManager.Instance.NowTime;
 				// The list shrinks while it is walked; the completion callback steps i back so
 				// that the next item is not skipped.
-				for (var i = 0; i < LansaNo.App.Manager.SaveManager.Instance.Gacha.NotAccepted.Count; i++) {
-					var item = LansaNo.App.Manager.SaveManager.Instance.Gacha.NotAccepted[i];
+				for (var i = 0; i < SaveManager.Instance.Gacha.NotAccepted.Count; i++) {
+					var item = SaveManager.Instance.Gacha.NotAccepted[i];
 					if (!item.IsInTime(time)) {
 						isExpired = true;
 						// カード取りこぼし
@@ -147,7 +147,7 @@ namespace LansaNo.App.Scene
 							.Subscribe(_ => {}, () => 
 							{
 								isClose = true;
-								LansaNo.App.Manager.SaveManager.Instance.Gacha.NotAccepted.Remove(item);
+								SaveManager.Instance.Gacha.NotAccepted.Remove(item);
 								ConnectionManager.Instance.EndConnect();
 								// This runs only when the request completes, so items stay in the
 								// list if the connection never completes.
@@ -178,7 +178,7 @@ namespace LansaNo.App.Scene
 	
 					// This runs only after the in-time popup closes, then moves to the gacha
 					// scene.
-					SceneManager.Instance.Change(nameof(LansaNo.App.Scene.Gacha), true);
+					SceneManager.Instance.Change(nameof(Gacha), true);
 				}
 			}
 	

@@ -494,7 +494,7 @@ namespace LansaNo.App.Action.Player
 			transform.localPosition = Vector3.zero;
 
 			// Stage input is disabled while riding, and FinishedMachine turns it back on.
-			GameObject.FindWithTag("Stage").GetComponent<LansaNo.App.Scene.Stage>().IsDisableControl = true;
+			GameObject.FindWithTag("Stage").GetComponent<Stage>().IsDisableControl = true;
 
 			// 死亡時の処理
 			SetDeadActionForMachine();
@@ -515,7 +515,7 @@ namespace LansaNo.App.Action.Player
 			_SpriteRenderer.enabled = true;
 			transform.SetParent(null, true);
 			
-			GameObject.FindWithTag("Stage").GetComponent<LansaNo.App.Scene.Stage>().IsDisableControl = false;
+			GameObject.FindWithTag("Stage").GetComponent<Stage>().IsDisableControl = false;
 		}
 
 		/// <summary> マシン死亡アクションを設定 </summary>
@@ -757,16 +757,16 @@ namespace LansaNo.App.Action.Player
 			Vector3 move = transform.position;
 			switch(_PipeFrom)
 			{
-			case LansaNo.App.Action.Event.PipeDir.Upward:
+			case PipeDir.Upward:
 				move.y += WarpOffset;
 				break;
-			case LansaNo.App.Action.Event.PipeDir.Downward:
+			case PipeDir.Downward:
 				move.y -= WarpOffset;
 				break;
-			case LansaNo.App.Action.Event.PipeDir.Rightward:
+			case PipeDir.Rightward:
 				move.x += WarpOffset;
 				break;
-			case LansaNo.App.Action.Event.PipeDir.Leftward:
+			case PipeDir.Leftward:
 				move.x -= WarpOffset;
 				break;
 			}
@@ -787,16 +787,16 @@ namespace LansaNo.App.Action.Player
 					// Example: Upward starts 1.5 below the target.
 					switch(_PipeTo)
 					{
-					case LansaNo.App.Action.Event.PipeDir.Upward:
+					case PipeDir.Upward:
 						transform.position = _Target.TransformPoint(new Vector3(0f, -WarpOffset, 0f));
 						break;
-					case LansaNo.App.Action.Event.PipeDir.Downward:
+					case PipeDir.Downward:
 						transform.position = _Target.TransformPoint(new Vector3(0f, WarpOffset, 0f));
 						break;
-					case LansaNo.App.Action.Event.PipeDir.Rightward:
+					case PipeDir.Rightward:
 						transform.position = _Target.TransformPoint(new Vector3(-WarpOffset, 0f, 0f));
 						break;
-					case LansaNo.App.Action.Event.PipeDir.Leftward:
+					case PipeDir.Leftward:
 						transform.position = _Target.TransformPoint(new Vector3(WarpOffset, 0f, 0f));
 						break;
 					}
