@@ -23,7 +23,7 @@ namespace LansaNo.App
             var stageNo = GameObject.FindWithTag("Stage").GetComponent<Stage>().StageNo;
             // Applies the states only after a checkpoint has been reached, so restarts from a
             // checkpoint show the post-checkpoint layout.
-            var isCheck = SaveManager.Instance.Game.Stage[stageNo].CheckPointNo > 0 ? true : false;
+            var isCheck = SaveManager.Instance.Game.Stage[stageNo].CheckPointNo > 0;
 
             if (isCheck) {
                 _TargetList.ForEach(n => {

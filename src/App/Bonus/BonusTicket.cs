@@ -49,7 +49,7 @@ namespace LansaNo.App.Bonus
                     };
                     LeanTween.alphaCanvas(cg, 0.0f, 0.3f);
 
-                    (SoundManager.Instance as SoundManager)?.PlaySe(SoundManager.Se.BonusTicket);
+                    SoundManager.Instance?.PlaySe(SoundManager.Se.BonusTicket);
                 });
 
             _StreamAppear.Subscribe(_ => 

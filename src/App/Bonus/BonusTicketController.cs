@@ -161,7 +161,6 @@ namespace LansaNo.App.Bonus
 
             streamGetTicket.Subscribe(_ => 
             {
-                var save = SaveManager.Instance.Bonus;
                 var gacha = SaveManager.Instance.Gacha;
                 // Every pickup adds to the pending count that is sent to the server.
                 gacha.TicketNormalAdd++;

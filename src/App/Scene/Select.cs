@@ -42,11 +42,11 @@ namespace LansaNo.App.Scene
                 float posX = (i % 3) == 0 ? -(itemSize.x + GridSpace.x) : ((i % 3) == 1 ? 0f : (itemSize.x + GridSpace.x));
                 // Rows go downward; i / 3 is integer division, so index 4 is row 1 and its centre
                 // is half the height plus one pitch.
-                float posY = (itemSize.y / 2f) + (Mathf.FloorToInt((float) (i / 3)) * (GridSpace.y + itemSize.y));
+                float posY = (itemSize.y / 2f) + (Mathf.FloorToInt(i / 3) * (GridSpace.y + itemSize.y));
                 rt.anchoredPosition = new Vector2(posX, -posY);
             }
             // Row count rounds up, e.g. 7 stages give 3 rows with 2 gaps.
-            int count = Mathf.CeilToInt(((float) stageList.Count) / 3f);
+            int count = Mathf.CeilToInt(stageList.Count / 3f);
             int gapCount = count > 0 ? count - 1 : 0;
             // Content height covers the rows, gaps, the coming image and its 90 px margin; with no
             // stages only the image and margin remain.

@@ -93,8 +93,7 @@ namespace LansaNo.App.Scene
 					transition(typeof(Select));
 				});
 	
-			var isOpning = SaveManager.Instance.Config.IsOpning;
-				Ad.AdRectangle.Hide();
+			Ad.AdRectangle.Hide();
 		}
 	
 	    protected override void Init()

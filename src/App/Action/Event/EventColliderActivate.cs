@@ -18,7 +18,7 @@ namespace LansaNo.App.Action.Event
         /// <summary>
         /// Starts each collider in the opposite state from _Value, so OnReceive flips it to _Value.
         /// </summary>
-        private void Start() => _Target.ForEach(x => x._Coll.enabled = !x._Value ? true : false);
+        private void Start() => _Target.ForEach(x => x._Coll.enabled = !x._Value);
 
         public void OnReceive() {
             // Every entry needs a collider assigned; a missing one throws.
