@@ -30,8 +30,8 @@ namespace LansaNo.App.Timeline
 			_Arrow.SetActive(false);
 
 			// 終了で閉じます
-			System.IDisposable key2 = null;
-			key2 = this
+			System.IDisposable disposableClose = null;
+			disposableClose = this
 				.UpdateAsObservable()
 				.Where(_ => isFinish)
 				.Where(_ => Input.GetMouseButtonUp(0))
@@ -40,12 +40,12 @@ namespace LansaNo.App.Timeline
 					// The callback runs only after all the text is shown and the mouse button or
 					// tap is then released.
 					cb?.Invoke();
-					key2.Dispose();
+					disposableClose.Dispose();
 				});
 
 			// 文章表示
-			System.IDisposable key = null;
-			key = this
+			System.IDisposable disposableShow = null;
+			disposableShow = this
 				.UpdateAsObservable()
 				.Where(_ => Time.timeScale > 0f)
 				.Where(_ => !isFinish)
@@ -63,7 +63,7 @@ namespace LansaNo.App.Timeline
 					if (displayMessageSize >= message.Length) {
 						displayMessageSize = message.Length;
 						isFinish = true;
-						key.Dispose();
+						disposableShow.Dispose();
 						_Arrow.SetActive(true);
 					}
 					var displayMessage = message.Substring(0, displayMessageSize);

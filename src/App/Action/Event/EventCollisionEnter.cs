@@ -21,7 +21,7 @@ namespace LansaNo.App.Action.Event
             // Handles both solid collisions and triggers with the tagged object, so either fires
             // the targets.
             _Collider2D.OnCollisionEnter2DAsObservable()
-                    .Where(collison => collison.gameObject.CompareTag(_Tag))
+                    .Where(collision => collision.gameObject.CompareTag(_Tag))
                     .Subscribe(_ => {
                         _Target.ForEach(x => {
                             x?.SendEvent();
@@ -29,7 +29,7 @@ namespace LansaNo.App.Action.Event
                     });
 
             _Collider2D.OnTriggerEnter2DAsObservable()
-                .Where(collison => collison.CompareTag(_Tag))
+                .Where(collision => collision.CompareTag(_Tag))
                 .Subscribe(_ => {
                     _Target.ForEach(x => {
                         x?.SendEvent();

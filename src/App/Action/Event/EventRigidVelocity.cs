@@ -58,16 +58,16 @@ namespace LansaNo.App.Action.Event
             }
 
             // 制限あり
-            var a = 0f;
+            var start = 0f;
             // Progress is the body's offset from the start projected on the way to the stop point,
             // so a start of (0,0), a stop of (4,-4) and a body at (2,-2) give 0.5.
-            var b = (_StopPos - _InitPos).sqrMagnitude;
-            var c = Vector2.Dot((Vector2)_Rigid.transform.position - _InitPos, _StopPos - _InitPos);
+            var stop = (_StopPos - _InitPos).sqrMagnitude;
+            var current = Vector2.Dot((Vector2)_Rigid.transform.position - _InitPos, _StopPos - _InitPos);
             // InverseLerp clamps to 0..1, and with the stop point at the start it returns 0, so
             // that stop is never reached.
-            var p = Mathf.InverseLerp(a, b, c);
+            var progress = Mathf.InverseLerp(start, stop, current);
 
-            if (p < 1.0f && IsComplete == false)
+            if (progress < 1.0f && IsComplete == false)
             {
                 _Rigid.velocity = _Velocity;
                 return;
@@ -75,7 +75,7 @@ namespace LansaNo.App.Action.Event
 
             // IsComplete keeps the snap and the events to a single run, and after that no velocity
             // is set at all.
-            if (p >= 1.0f && IsComplete == false)
+            if (progress >= 1.0f && IsComplete == false)
             {
                 _Rigid.velocity = Vector2.zero;
                 _Rigid.transform.position = _StopPos;

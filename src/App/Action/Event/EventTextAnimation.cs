@@ -31,10 +31,10 @@ namespace LansaNo.App.Action.Event
             // the trigger.
             tm.text = string.Empty;
 
-            System.IDisposable d2 = null;
+            System.IDisposable disposableNext = null;
             // Runs only after the full text is shown, and disposes itself so the next event is
             // sent once.
-            d2 = this.UpdateAsObservable().Where( _ => _IsRunning )
+            disposableNext = this.UpdateAsObservable().Where( _ => _IsRunning )
                 .Where( _ => isFinish )
                 .Where( _ => !stage.IsTapHud )
                 .Where( _ => Input.GetMouseButtonUp( 0 ) || _IsAuto )
@@ -42,12 +42,12 @@ namespace LansaNo.App.Action.Event
                 {
                     // 次が指定されていなければ送らない
                     _GameObject?.SendEvent();
-                    d2.Dispose();
+                    disposableNext.Dispose();
                 } );
 
             // 再生
-            System.IDisposable d1 = null;
-            d1 = this.UpdateAsObservable().Where( _ => _IsRunning )
+            System.IDisposable disposablePlay = null;
+            disposablePlay = this.UpdateAsObservable().Where( _ => _IsRunning )
                 .Where( _ => Time.timeScale > 0f )
                 .Where( _ => !isFinish )
                 .Where( _ => !string.IsNullOrEmpty( message ) )
@@ -65,7 +65,7 @@ namespace LansaNo.App.Action.Event
                         t = message.Length;
                         isFinish = true;
                         // Stops the reveal; isFinish now lets the advance stream above run.
-                        d1.Dispose();
+                        disposablePlay.Dispose();
                     }
 
                     var str = message.Substring( 0, t );

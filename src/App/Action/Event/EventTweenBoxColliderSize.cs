@@ -41,22 +41,22 @@ namespace LansaNo.App.Action.Event
             Tween tweener = null;
 
             // Height
-            var _Size = _BoxCollider.size;
-            var to = _Size.y + Amount;
+            var size = _BoxCollider.size;
+            var to = size.y + Amount;
             // Height is kept positive: a height of 1 with Amount -2 becomes 0.01 instead of -1.
             to = to > 0.0f ? to : 0.01f;
 
             tweener = DOTween
-                .To(() => _BoxCollider.size, n => _BoxCollider.size = n, new Vector2(_Size.x, to), Sec)
+                .To(() => _BoxCollider.size, n => _BoxCollider.size = n, new Vector2(size.x, to), Sec)
                 .SetDelay(Delay)
                 .SetEase(_Ease);
 
             // Offset
-            var _Offset = _BoxCollider.offset;
+            var offset = _BoxCollider.offset;
             // An offset of half the height keeps the bottom at local y 0, so a height of 3 gives
             // an offset y of 1.5.
             DOTween
-                .To(() => _BoxCollider.offset, n => _BoxCollider.offset = n, new Vector2(_Offset.x, to / 2.0f), Sec)
+                .To(() => _BoxCollider.offset, n => _BoxCollider.offset = n, new Vector2(offset.x, to / 2.0f), Sec)
                 .SetDelay(Delay)
                 .SetEase(_Ease);
 

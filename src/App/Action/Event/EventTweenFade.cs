@@ -39,9 +39,9 @@ namespace LansaNo.App.Action.Event
             _GameObjects.ForEach(x =>
             {
                 // Includes the object's own renderer and inactive children are skipped.
-                var SpriteRenderers = x._GameObject.GetComponentsInChildren<SpriteRenderer>();
+                var spriteRenderers = x._GameObject.GetComponentsInChildren<SpriteRenderer>();
 
-                foreach (var sr in SpriteRenderers)
+                foreach (var sr in spriteRenderers)
                 {
                     sr.DOFade(x._Alpha, Sec)
                         .SetDelay(Delay)

@@ -14,17 +14,17 @@ namespace LansaNo.App.Action.Gimmick
             var sr = GetComponent<SpriteRenderer>();
 
             // 伸びる
-            System.IDisposable d = null;
-            d = this.UpdateAsObservable().Subscribe( _ =>
+            System.IDisposable disposableGrow = null;
+            disposableGrow = this.UpdateAsObservable().Subscribe( _ =>
             {
                 // Height grows 50 units per second until it passes 30 or a Ground-tagged trigger
                 // is entered.
                 sr.size = new Vector2( sr.size.x, sr.size.y + Time.deltaTime * Speed );
-                if( sr.size.y > Limit ) d?.Dispose();
+                if( sr.size.y > Limit ) disposableGrow?.Dispose();
             });
 
             // 地面にぶつかったら
-            this.OnTriggerEnter2DAsObservable().Where( x => x.CompareTag( Tag.Ground ) ).Subscribe( _ => d?.Dispose() );
+            this.OnTriggerEnter2DAsObservable().Where( x => x.CompareTag( Tag.Ground ) ).Subscribe( _ => disposableGrow?.Dispose() );
         }
     }
 }

@@ -16,7 +16,7 @@ namespace LansaNo.App.Action.Gimmick
         private void Start()
         {
             var rigid2d = GetComponent<Rigidbody2D>();
-            var _GimmickMoveVelocity = GetComponent<GimmickMoveVelocity>();
+            var gimmickMoveVelocity = GetComponent<GimmickMoveVelocity>();
 
             if (_Colls == null)
             {
@@ -29,7 +29,7 @@ namespace LansaNo.App.Action.Gimmick
                 .Subscribe(_ =>
                 {
                     // The move component is optional, and nothing happens without it.
-                    _GimmickMoveVelocity?.TurnBack();
+                    gimmickMoveVelocity?.TurnBack();
                 });
         }
     }

@@ -157,24 +157,24 @@ namespace LansaNo.App.Action.Player
 
 			// Once the stage is cleared, every trigger below (death, goal, hide, mushroom,
 			// machine) is ignored.
-			IObservable<Collider2D> ssTigger = this.OnTriggerEnter2DAsObservable()
+			IObservable<Collider2D> triggerEnter = this.OnTriggerEnter2DAsObservable()
 			.Where(_ => !_IsClear);
 
-			ssTigger
+			triggerEnter
 			.Where(collision => collision.CompareTag("Dead"))
 			.Subscribe(_ =>
 			{
 				SetAction(InitDead);
 			});
 
-			ssTigger
+			triggerEnter
 			.Where(collision => collision.CompareTag("Goal"))
 			.Subscribe(_ =>
 			{
 				SetAction(InitClear);
 			});
 
-			ssTigger
+			triggerEnter
 			.Where(collision => collision.CompareTag("Hide"))
 			.Subscribe(x =>
 			{
@@ -187,14 +187,14 @@ namespace LansaNo.App.Action.Player
 				_SpriteRenderer.sortingOrder = renderer.sortingOrder - 1;
 			});
 
-			ssTigger
+			triggerEnter
 			.Where(collision => collision.CompareTag("Mushroom"))
 			.Subscribe(_ =>
 			{
 				SetAction(InitMushroom);
 			});
 
-			ssTigger.Where(collision => collision.CompareTag("Machine"))
+			triggerEnter.Where(collision => collision.CompareTag("Machine"))
 			.Subscribe(collision =>
 			{
 				_Machine = collision.transform;
@@ -529,8 +529,8 @@ namespace LansaNo.App.Action.Player
 					_Machine.GetComponent<SpriteRenderer>().enabled = false;
 					_Machine.Find("Crash").gameObject.SetActive(true);
 					_Machine.Find("Plate").gameObject.SetActive(false);
-					Component plTop = _Machine.Find("Player/EffectDead");
-					if(plTop != null){ plTop.gameObject.SetActive(false); }
+					Component effectDead = _Machine.Find("Player/EffectDead");
+					if(effectDead != null){ effectDead.gameObject.SetActive(false); }
 
 					_Machine.GetComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
 					_Machine = null;
